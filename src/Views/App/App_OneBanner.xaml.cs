@@ -1,0 +1,63 @@
+using System.Net.Mime;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using cc.brirazo.evvetia.Models;
+using cc.brirazo.evvetia.ViewModels;
+using cc.brirazo.evvetia.Views.common;
+using MessageBox = Infralution.Localization.Wpf.MessageBox;
+using UserControl = System.Windows.Controls.UserControl;
+
+namespace cc.brirazo.evvetia.Views.App
+{
+    /// <summary>
+    /// App_OneBanner.xaml 的交互逻辑
+    /// </summary>
+    public partial class App_OneBanner : UserControl
+    {
+        public App_OneBanner()
+        {
+            InitializeComponent();
+        }
+
+        private void Border_Banner_OnMouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+        }
+
+        private void Border_Banner_OnMouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Re-reads the icon, title and toggle from their sources so that changes which raise no
+        /// notification are shown. The null checks cover elements that have no binding.
+        /// </summary>
+        public void UpdateBindings()
+        {
+            BindingExpression bindingExpression =
+                Image_Icon.GetBindingExpression(System.Windows.Controls.Image.SourceProperty);
+            bindingExpression?.UpdateTarget();
+
+            BindingExpression bindingExpression1 =
+                Label_Title.GetBindingExpression(TextBlock.TextProperty);
+            bindingExpression1?.UpdateTarget();
+
+            BindingExpression bindingExpression2 =
+                Toggle_Enable.GetBindingExpression(RoundToggleButton.IsCheckedProperty);
+            bindingExpression2?.UpdateTarget();
+        }
+
+        private void Toggle_Enable_OnMouseEnter(object sender, MouseEventArgs e)
+        {
+            // OverrideCursor applies to the whole application, so the leave handler must always
+            // put it back.
+            Mouse.OverrideCursor = Cursors.Hand;
+        }
+
+        private void Toggle_Enable_OnMouseLeave(object sender, MouseEventArgs e)
+        {
+            Mouse.OverrideCursor = Cursors.Arrow;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using Button = System.Windows.Controls.Button;
+using UserControl = System.Windows.Controls.UserControl;
+
+namespace cc.brirazo.evvetia.Views.App
+{
+    /// <summary>
+    /// App_OneStartBanner.xaml 的交互逻辑
+    /// </summary>
+    public partial class App_OneStartBanner : UserControl
+    {
+        public App_OneStartBanner()
+        {
+            InitializeComponent();
+        }
+
+        private void Border_Banner_OnMouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Only the start label is refreshed. The icon and title are not re-read here.
+        /// </summary>
+        public void UpdateBindings()
+        {
+            BindingExpression bindingExpression2 =
+                Label_Start.GetBindingExpression(TextBlock.TextProperty);
+            bindingExpression2?.UpdateTarget();
+        }
+
+        private void Button_Start_OnClick(object sender, RoutedEventArgs e)
+        {
+        }
+
+        private void Button_Start_OnMouseEnter(object sender, MouseEventArgs e)
+        {
+            // The cursor override is application-wide. The leave handler restores the arrow.
+            Mouse.OverrideCursor = Cursors.Hand;
+        }
+
+        private void Button_Start_OnMouseLeave(object sender, MouseEventArgs e)
+        {
+            Mouse.OverrideCursor = Cursors.Arrow;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using cc.brirazo.evvetia.Models;
+using cc.brirazo.evvetia.Models.NewVipCharge;
+using cc.brirazo.evvetia.Util;
+
+namespace cc.brirazo.evvetia.Views.PayTrack
+{
+    /// <summary>
+    /// PayTrackHidenWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class PayTrackHidenWindow : Window
+    {
+        /// <summary>
+        /// Only builds the browser host; nothing here navigates or shows the window.
+        /// </summary>
+        public PayTrackHidenWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
