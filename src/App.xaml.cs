@@ -5,7 +5,6 @@ using System.Windows;
 using System.ServiceProcess;
 using System.Diagnostics;
 using System.ServiceProcess;
-using cc.brirazo.evvetia.Configuration;
 using cc.brirazo.evvetia.Controller;
 using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views;
@@ -173,7 +172,7 @@ namespace cc.brirazo.evvetia
             AdvertiseManager.Instance.UpdateAdvertise();
             Utils.ShowDebugDialog("startup step 12");
 
-            _viewController.RefreshUserLogin(false);
+            _viewController.RefreshUserLogin(false, false);
 
             Utils.ShowDebugDialog("startup step 13");
 

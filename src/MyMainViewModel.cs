@@ -888,9 +888,9 @@ namespace cc.brirazo.evvetia
                 {
                     if (frame >= 1 && frame <= 7)
                     {
-                        // Relative frames 1 to 7 step down by 100/7: frame 1 gives about 85.7 and
-                        // frame 7 gives 0.
-                        var total = 1.0d * 100 / 7;
+                        // Relative frames 1 to 7 step the opacity down by 1/7: frame 1 gives about
+                        // 0.86 and frame 7 gives 0.
+                        var total = 1.0d / 7;
                         var progress = (7 - frame) * total;
 
                         MainViewController.Instance.SetDisconnectButtonOpacity(progress);
@@ -1027,7 +1027,7 @@ namespace cc.brirazo.evvetia
         public async void StartDetectIp()
         {
             MyMainViewModel.Instance.DetectedNation = null;
-            var myIp = await QueryIpWalker.DetectIp();
+            var myIp = await Ip138Walker.DetectIp_1();
             OnDetectIpResult(myIp);
         }
 

@@ -435,6 +435,7 @@ namespace cc.brirazo.evvetia.Advertise
                 targets.Add(target);
             }
             pos.m_listTargets = targets;
+            pos.Enabled = targets.Count > 0;
             lock (m_dictPositionsAds)
             {
                 m_dictPositionsAds.Add(pos.positionId, pos);
@@ -446,8 +447,6 @@ namespace cc.brirazo.evvetia.Advertise
             int posCount = br.ReadInt32();
             for (int indexPos = 0; indexPos < posCount; indexPos++)
             {
-                // Enabled is not stored in the file, so positions read here stay disabled and show
-                // no banner until a server result replaces them.
                 PositionAdvertise pos = new PositionAdvertise();
                 pos.positionId = br.ReadString();
                 List<AdvertiseTarget> targets = new List<AdvertiseTarget>();
@@ -481,6 +480,7 @@ namespace cc.brirazo.evvetia.Advertise
                     targets.Add(target);
                 }
                 pos.m_listTargets = targets;
+                pos.Enabled = targets.Count > 0;
                 lock (m_dictPositionsAds)
                 {
                     // Add throws on a duplicate id. LoadConfig then returns false, and positions

@@ -344,8 +344,7 @@ namespace cc.brirazo.evvetia.Models
             {
                 var ipAddress = System.Net.IPAddress.Parse(Address);
                 var ping = new Ping();
-                // TimeSpan(long) takes ticks of 100 ns, so a node delay of 3000 waits 0.3 ms.
-                await Task.Delay(new TimeSpan(ServerNode.delay));
+                await Task.Delay(TimeSpan.FromMilliseconds(ServerNode.delay));
                 var pingReply = await ping.SendPingAsync(ipAddress);
                 if (pingReply.Status == IPStatus.Success)
                 {

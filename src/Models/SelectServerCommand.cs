@@ -29,7 +29,7 @@ namespace cc.brirazo.evvetia.Models
 
         public void Execute(object parameter)
         {
-            MainViewController.Instance.OnSelectLinkCommand(_parameter,false);
+            MainViewController.Instance.OnSelectLinkCommand(_parameter,false, null);
         }
 
         protected virtual void OnCanExecuteChanged()

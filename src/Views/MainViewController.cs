@@ -315,7 +315,7 @@ namespace cc.brirazo.evvetia.Views
             choosedServer = choosedServer.Where((x, i) => choosedServer.FindIndex(
                                 z => (z.Address == x.Address) && (z.Port == x.Port)) == i).ToList();
             choosedServer =
-                choosedServer.OrderByDescending(s => s.Delay).ToList();
+                choosedServer.OrderBy(s => s.Delay).ToList();
 
             if (choosedServer.Count > 0)
             {
@@ -1945,7 +1945,7 @@ namespace cc.brirazo.evvetia.Views
         internal void CheckRule()
         {
             Util.Utils.ShowDebugDialog("startup step 8.3.1");
-            string ruleString = null;
+            string ruleString = _ruleManager.Load();
             Util.Utils.ShowDebugDialog("startup step 8.3.2");
             if (ruleString != null)
             {

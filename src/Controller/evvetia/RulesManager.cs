@@ -77,6 +77,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 }
 
                 Utils.ShowDebugDialog("startup step 8.3.5.5.1");
+                QueryRules(MainViewController.Instance);
 
                 Utils.ShowDebugDialog("startup step 8.3.5.6");
 

@@ -261,7 +261,7 @@ namespace cc.brirazo.evvetia.Views.viewControl
         {
             if (strResult.IsNullOrEmpty())
             {
-                MainViewController.Instance.StartProbeBaiduAndSpeedin($"Refresh");
+                MainViewController.Instance.StartProbeBaiduAndBrirazo($"Refresh");
 
                 return;
             }
@@ -602,7 +602,7 @@ namespace cc.brirazo.evvetia.Views.viewControl
         /// </summary>
         private void OnLoggingError(int code)
         {
-            MainViewController.Instance.StartProbeBaiduAndSpeedin($"Logging{code}");
+            MainViewController.Instance.StartProbeBaiduAndBrirazo($"Logging{code}");
 
             OnLoggingError(evvetiaTranslate.GetString("S_Title_LogFail"),code);
         }
