@@ -19,7 +19,6 @@ using cc.brirazo.evvetia.Encryption;
 using cc.brirazo.evvetia.Model;
 using BrirazoTutorDataSdk;
 using cc.brirazo.evvetia.Myga;
-using cc.brirazo.evvetia.Crypt;
 using cc.brirazo.evvetia.Advertise;
 using cc.brirazo.evvetia.Models;
 using Infralution.Localization.Wpf;

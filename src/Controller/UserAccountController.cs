@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using cc.brirazo.evvetia.Controller.evvetia;
-using cc.brirazo.evvetia.Tools.Utils;
 using cc.brirazo.evvetia.Views;
 using Newtonsoft.Json;
 using BrirazoTutorDataSdk;

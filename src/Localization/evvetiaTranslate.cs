@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System.Windows;
-using cc.brirazo.tutor.frame;
-using brirazo_common.Properties;
 
 namespace cc.brirazo.evvetia.Localization
 {

@@ -125,8 +125,8 @@ namespace cc.brirazo.evvetia.Myga
             dict.Add("httpstatus", httpStatus);
             dict.Add("httpresponse", httpResponse);
             dictEvent.Add("properties", dict);
-            SpeedinTutorDataSdk.TDSClient.Instance.track("Probe", "track", dictEvent, MainViewController.Instance.IsFirstTime());
-            SpeedinTutorDataSdk.TDSClient.Instance.Flush();
+            BrirazoTutorDataSdk.TDSClient.Instance.track("Probe", "track", dictEvent, MainViewController.Instance.IsFirstTime());
+            BrirazoTutorDataSdk.TDSClient.Instance.Flush();
         }
 
         public void PromoEvent()
@@ -144,8 +144,8 @@ namespace cc.brirazo.evvetia.Myga
             dictEvent.Add("properties", dict);
             // This is tracked under the name "Probe" as well, so the "type" field is what
             // separates it from a real probe.
-            SpeedinTutorDataSdk.TDSClient.Instance.track("Probe", "track", dictEvent, MainViewController.Instance.IsFirstTime());
-            SpeedinTutorDataSdk.TDSClient.Instance.Flush();
+            BrirazoTutorDataSdk.TDSClient.Instance.track("Probe", "track", dictEvent, MainViewController.Instance.IsFirstTime());
+            BrirazoTutorDataSdk.TDSClient.Instance.Flush();
         }
 
         /// <summary>
@@ -176,8 +176,8 @@ namespace cc.brirazo.evvetia.Myga
             InitEventProperties(dictEvent, eventAction, param);
             // The first-time flag passed to track comes from MainViewController, not from this
             // class's IsFirstTime, which only feeds the $AppStart properties.
-            SpeedinTutorDataSdk.TDSClient.Instance.track(eventAction, "track", dictEvent, MainViewController.Instance.IsFirstTime());
-            SpeedinTutorDataSdk.TDSClient.Instance.Flush();
+            BrirazoTutorDataSdk.TDSClient.Instance.track(eventAction, "track", dictEvent, MainViewController.Instance.IsFirstTime());
+            BrirazoTutorDataSdk.TDSClient.Instance.Flush();
         }
 
         #region private

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Data;
 using System.Globalization;
 using cc.brirazo.evvetia.Util;
-using cc.brirazo.evvetia.ViewModels;
 using System.Windows;
 using cc.brirazo.evvetia.Advertise;
 using System.Windows.Media.Imaging;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Collections.Generic;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.ViewModels;
 using MahApps.Metro.Controls;
 using cc.brirazo.evvetia.Views.Lines;
 using cc.brirazo.evvetia.Localization;

@@ -2,7 +2,6 @@ using MahApps.Metro.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using cc.brirazo.evvetia.ViewModels;
 using System.Windows.Interop;
 
 namespace cc.brirazo.evvetia.Views

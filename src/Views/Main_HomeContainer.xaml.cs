@@ -4,9 +4,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using cc.brirazo.evvetia.Advertise;
 using cc.brirazo.evvetia.Localization;
-using cc.brirazo.evvetia.Net;
 using cc.brirazo.evvetia.Util;
-using cc.brirazo.evvetia.Views.channelControl;
 
 namespace cc.brirazo.evvetia.Views
 {

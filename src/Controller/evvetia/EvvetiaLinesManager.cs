@@ -318,7 +318,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                             MainViewController.Instance.SendEvent_AlertWords(queryResult.msg);
                         }
 
-                        SpeedinTutorDataSdk.TDSClient.Instance.trackApiRequest("ApiRequest",
+                        BrirazoTutorDataSdk.TDSClient.Instance.trackApiRequest("ApiRequest",
                             userActionData.pathAction,
                             queryResult.status.ToString(), result, Convert.ToInt64(userActionData.msDelay),
                             MainViewController.Instance.IsFirstTime());

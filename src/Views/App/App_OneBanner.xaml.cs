@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.ViewModels;
 using cc.brirazo.evvetia.Views.common;
 using MessageBox = Infralution.Localization.Wpf.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;

@@ -4,11 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using cc.brirazo.evvetia.Translate;
 using cc.brirazo.evvetia.Coupon;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Argument;
 
 namespace cc.brirazo.evvetia.Views.Coupon
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using cc.brirazo.evvetia.Localization;
-using cc.brirazo.evvetia.Log;
 using cc.brirazo.evvetia.Models;
 
 namespace cc.brirazo.evvetia.Views.Coupon

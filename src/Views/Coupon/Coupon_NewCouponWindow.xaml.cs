@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Advertise;
-using cc.brirazo.evvetia.Dashboard;
 using cc.brirazo.evvetia.Localization;
-using cc.brirazo.evvetia.Log;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Util;
 

@@ -3,11 +3,9 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using cc.brirazo.evvetia.Constant;
 using cc.brirazo.evvetia.Localization;
 using MahApps.Metro.Controls;
 using Newtonsoft.Json;
-using SpeedinTutorDataSdk;
 
 namespace cc.brirazo.evvetia.Views.Filter
 {

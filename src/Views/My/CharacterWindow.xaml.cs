@@ -8,13 +8,9 @@ using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views;
 using cc.brirazo.evvetia.Advertise;
-using MahApps.Metro.Controls.Dialogs;
-using BrirazoTutor.Sdk.Client;
-using BrirazoTutor.Sdk.Client.Result;
 using cc.brirazo.evvetia.Controller.evvetia.login;
 using System.Windows.Media.Imaging;
 using Infralution.Localization.Wpf;
-using cc.brirazo.evvetia.Analytics;
 
 namespace cc.brirazo.evvetia.Views.My
 {

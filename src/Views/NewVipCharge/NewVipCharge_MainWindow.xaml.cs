@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using cc.brirazo.evvetia.Coupon;
-using cc.brirazo.evvetia.evvetiaUtil;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
 

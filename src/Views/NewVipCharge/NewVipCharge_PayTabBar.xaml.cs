@@ -5,7 +5,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Properties;
 using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge

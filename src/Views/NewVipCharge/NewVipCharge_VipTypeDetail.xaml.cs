@@ -5,9 +5,6 @@ using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views;
-using MahApps.Metro.Controls.Dialogs;
-using BrirazoTutor.Sdk.Client;
-using BrirazoTutor.Sdk.Client.Result;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {

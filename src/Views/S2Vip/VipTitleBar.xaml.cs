@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Models.NewVipCharge;
 using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views.S2Vip

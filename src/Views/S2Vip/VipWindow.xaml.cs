@@ -1,11 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using cc.brirazo.evvetia.Controller.evvetia.login;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Util;
-using cc.brirazo.evvetia.Models.NewVipCharge;
-using cc.brirazo.evvetia.Models.NewVipCharge.BrazilianBank;
 
 namespace cc.brirazo.evvetia.Views.S2Vip
 {

@@ -13,7 +13,7 @@ using cc.brirazo.evvetia.Views.Update;
 using System.Collections.Generic;
 using cc.brirazo.evvetia.Controller.evvetia.login;
 using cc.brirazo.evvetia.Advertise;
-using SpeedinTutorDataSdk;
+using BrirazoTutorDataSdk;
 
 namespace cc.brirazo.evvetia.Views.viewControl
 {

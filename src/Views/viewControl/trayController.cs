@@ -12,7 +12,6 @@ using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Properties;
 using cc.brirazo.evvetia.Model;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Views.viewControl.View;
 using Microsoft.Win32;
 using WpfAnimatedGif;
 using Bitmap = System.Drawing.Bitmap;

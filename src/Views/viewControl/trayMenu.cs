@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System;
 using System.IO;
 using System.Windows;
@@ -7,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using cc.brirazo.evvetia.Controller;
-using cc.brirazo.evvetia.Views.viewControl.View;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Properties;
 using cc.brirazo.evvetia.Views.viewControl.commands;
