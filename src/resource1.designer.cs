@@ -42,6 +42,24 @@ namespace cc.brirazo.evvetia {
             }
         }
 
+        public static string S_Label_EmptyNotAllowedForUseridOrPassword {
+            get {
+                return ResourceManager.GetString("S_Label_EmptyNotAllowedForUseridOrPassword", resourceCulture);
+            }
+        }
+
+        public static string S_Label_LogIne11Fail {
+            get {
+                return ResourceManager.GetString("S_Label_LogIne11Fail", resourceCulture);
+            }
+        }
+
+        public static string S_Title_CannotLogin {
+            get {
+                return ResourceManager.GetString("S_Title_CannotLogin", resourceCulture);
+            }
+        }
+
         public static string Title_1 {
             get {
                 return ResourceManager.GetString("Title_1", resourceCulture);

@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views.viewControl;
-using Resource1 = cc.brirazo.evvetia.Localization.Resource1;
+using Resource1 = cc.brirazo.evvetia.Resource1;
 
 namespace cc.brirazo.evvetia.Views
 {
@@ -36,25 +34,15 @@ namespace cc.brirazo.evvetia.Views
                     Resource1.ResourceManager.GetString("S_Title_CannotLogin"), MessageBoxButton.OK);
                 return;
             }
-            MainViewController.Instance.LoginInternal(textBox_loginUserid.Text, textBox_loginPassword.Password);
-        }
-
-        private void button_register_Click(object sender, RoutedEventArgs e)
-        {
-            Utils.OpenUri("http://www.signup.example/user/register.cfm");
-        }
-
-        private void Hyperlink_Click(object sender, RoutedEventArgs e)
-        {
-            var hyperlink = sender as Hyperlink;
-            Utils.OpenUri(hyperlink.NavigateUri.AbsoluteUri);
+            MainViewController.Instance.LoginInternal(textBox_loginUserid.Text, textBox_loginPassword.Password,
+                (Window.GetWindow(this) as Login.EvvetiaLoginWindow)?.LoginJumpUrl);
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // PasswordBox.Password is not a dependency property and cannot be bound, so the stored
             // password is copied in on every Loaded.
-            textBox_loginPassword.Password = MyMainViewModel.Instance.LoginPassword;
+            textBox_loginPassword.Password = MyMainViewModel.Instance.ManualLoginPassword ?? "";
         }
 
         /// <summary>
@@ -63,11 +51,13 @@ namespace cc.brirazo.evvetia.Views
         /// </summary>
         private void checkBox_rememberPassword_Checked(object sender, RoutedEventArgs e)
         {
+            MyMainViewModel.Instance.ShouldRememberPassword = true;
             MainViewController.Instance.OnRememberPasswordClick();
         }
 
         private void checkBox_rememberPassword_Unchecked(object sender, RoutedEventArgs e)
         {
+            MyMainViewModel.Instance.ShouldRememberPassword = false;
             MainViewController.Instance.OnRememberPasswordClick();
         }
     }

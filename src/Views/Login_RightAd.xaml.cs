@@ -15,19 +15,19 @@ namespace cc.brirazo.evvetia.Views
         }
 
         /// <summary>
-        /// Walks up the tree until it reaches the LoginWindow, then re-runs that window's layout
+        /// Walks up the tree until it reaches the login window, then re-runs that window's layout
         /// once the advert has finished loading.
         /// </summary>
         private void webBrowser_MainAd_LoadCompleted(object sender, NavigationEventArgs e)
         {
             var parent = TreeHelper.GetParentObject(this);
 
-            while (!(parent is LoginWindow))
+            while (!(parent is Login.EvvetiaLoginWindow))
             {
                 parent = TreeHelper.GetParentObject(parent);
             }
 
-            (parent as LoginWindow).UpdateLayout();
+            (parent as Login.EvvetiaLoginWindow).UpdateLayout();
         }
 
         private void webBrowser_MainAd_Navigating(object sender, NavigatingCancelEventArgs e)

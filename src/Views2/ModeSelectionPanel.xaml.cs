@@ -100,6 +100,10 @@ namespace cc.brirazo.evvetia.Views2
             Label_CurrentMode.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
             Label_SmartMode.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
             Image_SmartModeCheck.GetBindingExpression(VisibilityProperty)?.UpdateTarget();
+            Label_AppMode.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
+            Image_AppModeCheck.GetBindingExpression(VisibilityProperty)?.UpdateTarget();
+            Label_ManualMode.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
+            Image_ManualModeCheck.GetBindingExpression(VisibilityProperty)?.UpdateTarget();
             Label_GlobalMode.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
             Image_GlobalModeCheck.GetBindingExpression(VisibilityProperty)?.UpdateTarget();
         }

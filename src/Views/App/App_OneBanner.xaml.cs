@@ -5,7 +5,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Views.common;
-using MessageBox = Infralution.Localization.Wpf.MessageBox;
+using MessageBox = cc.brirazo.evvetia.Views.evvetiaMessageBox;
 using UserControl = System.Windows.Controls.UserControl;
 
 namespace cc.brirazo.evvetia.Views.App

@@ -160,6 +160,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
                 MainViewController.Instance.SetCouponPageIndex(value);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DiscountPageBorderBackground)));               
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RedeemPageBorderBackground)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(PageSwitchBrush)));
             }
         }
         public Brush PageSwitchBrush

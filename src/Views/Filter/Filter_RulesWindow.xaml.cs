@@ -76,6 +76,7 @@ namespace cc.brirazo.evvetia.Views.Filter
 
         public void UpdateFilterRules()
         {
+            UserRulesPage.UpdateFilterRules();
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
@@ -116,6 +117,7 @@ namespace cc.brirazo.evvetia.Views.Filter
         public void UpdateBindings()
         {
             FixedRulesPage.UpdateBindings();
+            UserRulesPage.UpdateBindings();
         }
 
         private void SwitchButtonsLabel_MouseEnter(object sender, MouseEventArgs e)

@@ -149,6 +149,7 @@ namespace cc.brirazo.evvetia.Views.Filter
             if (NewRuleText.Text.Length > 0 && LooksLikeDomainName(NewRuleText.Text))
             {
                 MainViewController.Instance.AddFilterRule(NewRuleText.Text);
+                UpdateFilterRules();
                 // Clearing the text raises TextChanged, which disables the button again because
                 // empty text fails validation.
                 NewRuleText.Text = "";

@@ -200,7 +200,8 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         private void Button_VipType_OnClick(object sender, RoutedEventArgs e)
         {
-
+            MyNewVipViewModel.Instance.SelectedType = MyNewVipViewModel.Instance.TypeList[_typeIndex];
+            MainViewController.Instance.UpdateVipWindow();
         }
     }
 }

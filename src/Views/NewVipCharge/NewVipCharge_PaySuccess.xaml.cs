@@ -56,6 +56,11 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
             InitializeComponent();
 
             DataContext = this;
+            IsVisibleChanged += delegate
+            {
+                Grid_CreditCardPaySuccess.GetBindingExpression(VisibilityProperty)?.UpdateTarget();
+                Grid_BarcodePaySuccess.GetBindingExpression(VisibilityProperty)?.UpdateTarget();
+            };
         }
 
         /// <summary>
