@@ -1,3 +1,6 @@
+// Stand-in for the vendor's backend, which cannot be had: the API evvetia calls, on HttpListener at
+// 127.0.0.1. Accounts, tokens, messages and coupons are kept in memory; lines, goods, ads and the rule
+// file come from data/. Billing answers unpaid: nothing over HTTP marks an order paid or an account VIP.
 using System;
 using System.Collections.Generic;
 using System.IO;
