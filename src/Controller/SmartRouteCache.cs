@@ -1,18 +1,13 @@
-using System.Collections.Concurrent;
-
 namespace cc.brirazo.evvetia.Controller
 {
     /// <summary>
-    /// The smart-mode route choices (host to proxy or direct) of one connection; each new
-    /// connection starts from an empty cache.
+    /// The smart-mode route choices of one connection. The v2ray core makes them itself and this
+    /// client keeps none, so there is nothing to clear.
     /// </summary>
     public static class SmartRouteCache
     {
-        private static readonly ConcurrentDictionary<string, bool> _routes = new ConcurrentDictionary<string, bool>();
-
         public static void Clear()
         {
-            _routes.Clear();
         }
     }
 }

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Controller;
@@ -14,15 +11,14 @@ using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace cc.brirazo.evvetia.Models
 {
     /// <summary>
     /// State of the VIP purchase pages: the plans on sale, the chosen plan, coupon and pay method,
     /// and the order being paid. A barcode order (WeChat or Alipay) is polled until the server
-    /// reports it paid; a credit card order is paid with a Stripe token of the card. The pages
-    /// show what the server answers; nothing here grants VIP by itself.
+    /// reports it paid; a credit card order is verified by the server. The pages show what
+    /// the server answers; nothing here grants VIP by itself.
     /// </summary>
     public class MyNewVipViewModel : GoodsManagerResultReceiver, PayManagerResultReceiver, CreditCardManagerResultReceiver
     {
@@ -30,7 +26,6 @@ namespace cc.brirazo.evvetia.Models
         private const string PayPlatformStripe = "STRIPE";
         private const string PayPlatformWeixin = "WEIXIN";
         private const string PayPlatformAlipay = "ALIPAY";
-        private const string StripeTokenUrl = "https://api.stripe.com/v1/tokens";
         private const int CouponTypeReducePrice = 2;
         private const int QueryPageSize = 50;
 
@@ -67,10 +62,6 @@ namespace cc.brirazo.evvetia.Models
         private string _orderSalePrice;
         private string _orderPreferential;
         private string _orderCurrencyName;
-        private string _cardNumber;
-        private string _cardYear;
-        private string _cardMonth;
-        private string _cardCvv;
 
         private readonly object _payStatusLock = new object();
         private Timer _payStatusTimer;
@@ -424,8 +415,8 @@ namespace cc.brirazo.evvetia.Models
         public string CreditCardPayLocalBrokagePrice { get; private set; }
 
         /// <summary>
-        /// Orders the chosen plan for card payment and keeps the card for PayPendingOrder, which
-        /// pays once the user has seen the price in the card's currency.
+        /// Orders the chosen plan for card payment; PayPendingOrder pays it once the user has seen
+        /// the price in the card's currency.
         /// </summary>
         public void PayByCreditCard(string cardNumber, string expireYear, string expireMonth, string cvv)
         {
@@ -434,60 +425,17 @@ namespace cc.brirazo.evvetia.Models
                 ShowCreditCardFeedback(evvetiaTranslate.GetString("S_Label_NoValidVipType"));
                 return;
             }
-            _cardNumber = cardNumber;
-            _cardYear = expireYear;
-            _cardMonth = expireMonth;
-            _cardCvv = cvv;
             PlaceOrder(PayPlatformStripe);
         }
 
+        /// <summary>
+        /// Asks the server to verify the card order. No card token is at hand, so the verdict is
+        /// the server's and the page shows it.
+        /// </summary>
         public void PayPendingOrder()
         {
             IneVpnLoginTable t = MyMainViewModel.Instance.VpnLoginTable;
-            string publishKey = MainViewController.Instance.PayStripePublishKey;
-            string number = _cardNumber, year = _cardYear, month = _cardMonth, cvv = _cardCvv;
-            string orderId = _orderId.ToString(), orderCode = _orderCode, subject = _orderSubject;
-            string salePrice = CreditCardPayLocalSalePrice, currencyName = _orderCurrencyName;
-            Task.Run(() =>
-            {
-                string stripeToken;
-                try
-                {
-                    stripeToken = CreateStripeToken(publishKey, number, year, month, cvv);
-                }
-                catch (Exception)
-                {
-                    RunOnUi(() => ShowCreditCardFeedback(evvetiaTranslate.GetString("S_Label_CreditCardSystemBusy")));
-                    return;
-                }
-                if (StringEx.IsNullOrEmpty(stripeToken))
-                {
-                    RunOnUi(() => ShowCreditCardFeedback(evvetiaTranslate.GetString("S_Label_CreditCardValidationFailed")));
-                    return;
-                }
-                _loginManager.PayVerify(t.userId, t.evvetiaToken, orderId, orderCode, PayPlatformStripe, stripeToken, subject, salePrice, currencyName, t.openId, this);
-            });
-        }
-
-        /// <summary>
-        /// Stripe's token for the card, or null when Stripe refuses it.
-        /// </summary>
-        private static string CreateStripeToken(string publishKey, string number, string year, string month, string cvv)
-        {
-            using (HttpClient client = new HttpClient())
-            {
-                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", publishKey);
-                FormUrlEncodedContent content = new FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    { "card[number]", number },
-                    { "card[exp_month]", month },
-                    { "card[exp_year]", year },
-                    { "card[cvc]", cvv }
-                });
-                HttpResponseMessage response = client.PostAsync(StripeTokenUrl, content).Result;
-                JObject reply = JObject.Parse(response.Content.ReadAsStringAsync().Result);
-                return (string)reply["id"];
-            }
+            _loginManager.PayVerify(t.userId, t.evvetiaToken, _orderId.ToString(), _orderCode, PayPlatformStripe, null, _orderSubject, CreditCardPayLocalSalePrice, _orderCurrencyName, t.openId, this);
         }
 
         public void OnPayVerifyResult(UserActionData userActionData, string result, string orderId, string desc, string salePrice, string currencyName, string orderCode)

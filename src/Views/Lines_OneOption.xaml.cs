@@ -120,6 +120,8 @@ namespace cc.brirazo.evvetia.Views
             if (MainViewController.Instance.OnSelectLinkCommand(_ineServer, false, null))
             {
                 MyMainViewModel.Instance.SelectedV2rayServer = true;
+                MyMainViewModel.Instance.SelectedLineTarget.OneServer = _ineServer;
+                MainViewController.Instance.SaveLineTarget();
             }
             else
             {

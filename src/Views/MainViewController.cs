@@ -3806,6 +3806,7 @@ namespace cc.brirazo.evvetia.Views
         public void SetBarcodeScanImage(BitmapImage scanImage)
         {
             _barcodeLoginWindow.DownloadedScanImage = scanImage;
+            _barcodeLoginWindow.UpdateBindings();
         }
 
         public void SetVipServerImage(BitmapImage adImage)
@@ -4516,6 +4517,7 @@ namespace cc.brirazo.evvetia.Views
             }
             else
             {
+                CheckBarcodeImage();
                 LoadLoginBarcode();
                 ShowModalWindow(_barcodeLoginWindow);
             }

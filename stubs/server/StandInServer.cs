@@ -100,7 +100,6 @@ namespace evvetia.Server
                 ["/v4/user/refresh.do"] = R(Refresh, "token"),
                 ["/v4/user/logout.do"] = R(Logout, "token"),
                 ["/v4/user/forgetPassword.do"] = R(ForgetPassword, "account"),
-                ["/v4/user/verificationMail.do"] = R(VerificationMail, "account", "verificationCode"),
                 ["/v4/user/forgetUpdatePassword.do"] = R(ForgetUpdatePassword, "account", "verificationCode", "newPassword"),
                 ["/v4/user/updatePassword.do"] = R(UpdatePassword, "token", "password", "newPassword"),
                 ["/v4/utils/qrcode.do"] = R(QrCode, "data", "source"),
@@ -119,6 +118,7 @@ namespace evvetia.Server
                 ["/v4/mall/goodsCategory/list.do"] = R(GoodsCategory),
                 ["/v4/mall/goods/list.do"] = R(GoodsList, "categoryId"),
                 ["/v4/mall/order.do"] = R(PlaceOrder, "token", "goods"),
+                ["/v4/mall/order/detail.do"] = R(OrderDetail, "token", "orderId"),
                 ["/v4/pay/payOrder.do"] = R(PayOrder, "token", "orderCode", "payPlatform"),
                 ["/v4/pay/payVerify.do"] = R(PayVerify, "token", "orderCode"),
                 ["/v4/pay/currency.do"] = R(Currency, "payPlatform"),
@@ -458,11 +458,6 @@ namespace evvetia.Server
             return Reply(1);
         }
 
-        private object VerificationMail(JObject q)
-        {
-            return CodeOf(q) != null ? Reply(1) : Reply(-7, "Verification code is wrong");
-        }
-
         private object ForgetUpdatePassword(JObject q)
         {
             var a = CodeOf(q);
@@ -774,6 +769,19 @@ namespace evvetia.Server
         private Order OrderOf(Account a, JObject q)
         {
             return _orders.Values.FirstOrDefault(o => o.Code == (string)q["orderCode"] && o.Owner == a.Id);
+        }
+
+        /// <summary>The order's own status stays 0, unpaid.</summary>
+        private object OrderDetail(JObject q)
+        {
+            var a = ByToken(q);
+            if (a == null)
+            {
+                return TokenInvalid();
+            }
+            return _orders.TryGetValue(Num(q, "orderId"), out var o) && o.Owner == a.Id
+                ? Reply(1, null, new { orderId = o.Id, orderCode = o.Code, salePrice = o.Price, status = 0, statusInfo = "unpaid" })
+                : Reply(-11, "Order does not exist");
         }
 
         /// <summary>Gives the payment QR address; nothing is ever paid there.</summary>

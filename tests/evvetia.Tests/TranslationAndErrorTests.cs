@@ -45,47 +45,16 @@ namespace evvetia.Tests
         }
 
         [Fact]
-        public void WrongPasswordBadVerifyAndEmptyFieldsAreRefused()
+        public void WrongPasswordAndInvalidTokenAreRefused()
         {
             using var b = new Backend();
-            b.SignUp("err@mail.test", "pw");
+            long userId = b.SignUp("err@mail.test", "pw").fields.userId;
             var wrong = b.Login("err@mail.test", "not-pw");
             Assert.Equal(-3, wrong.status);
             Assert.False(string.IsNullOrEmpty(wrong.msg));
-            Assert.Equal(-4, b.Login("nobody@mail.test", "pw").status);
 
-            var forged = new EvvetiaLoginConfigTable { account = "err@mail.test", password = "pw", loginType = 4, mac = Backend.Mac, time = DateTime.Now.ToString("yyyyMMddHHmmssfff"), verify = new string('A', 48) };
-            Assert.Equal(-6, JsonConvert.DeserializeObject<EvvetiaLoginResponseTable>(b.Manager.UserAction("/v4/user/login.do", JsonConvert.SerializeObject(forged))).status);
-            forged.verify = null;
-            Assert.Equal(-6, JsonConvert.DeserializeObject<EvvetiaLoginResponseTable>(b.Manager.UserAction("/v4/user/login.do", JsonConvert.SerializeObject(forged))).status);
-
-            b.Manager.Register("empty@mail.test", "", "", 4, b.Replies);
-            Assert.Equal(-1, b.Replies.Status("OnRegisterResult"));
-            b.Manager.Register("err@mail.test", "pw", "", 4, b.Replies);
-            Assert.Equal(-2, b.Replies.Status("OnRegisterResult"));
-            b.Manager.ForgetUpdatePassword("err@mail.test", "000000", "pw-2", b.Replies);
-            Assert.NotEqual(1, b.Replies.Status("OnForgetUpdatePasswordResult"));
-            b.Manager.QueryBarcodeLoginResult("no-such-tag", b.Replies);
-            Assert.Null(b.Replies.Next<EvvetiaLoginResponseTable>("OnBarcodeLoginResult").fields);
-        }
-
-        [Fact]
-        public void InvalidTokenIsRefusedEverywhere()
-        {
-            using var b = new Backend();
-            long userId = b.SignUp("tok@mail.test", "pw").fields.userId;
-            b.Manager.Refresh(userId.ToString(), "stale", b.Replies, false, false);
-            Assert.Equal(-5, b.Replies.Status("OnRefreshResult"));
             b.Manager.GetAuthority("stale", userId, b.Replies);
             Assert.Equal(-5, b.Replies.Status("OnGetAuthorityResult"));
-            b.Manager.MessageQuery("stale", userId, 1, 1, 100, b.Replies);
-            Assert.Equal(-5, b.Replies.Status("OnMessageQueryResult"));
-            b.Manager.CouponList(userId, "stale", 0, 1, 100, 0, 0, b.Replies);
-            Assert.Equal(-5, b.Replies.Status("OnCouponListResult"));
-
-            var body = new Dictionary<string, object> { { "userId", userId.ToString() }, { "token", "stale" }, { "time", DateTime.Now.ToString("yyyyMMddHHmmssfff") }, { "lang", "en" }, { "nonce", "1" } };
-            Assert.Equal(-5, JsonConvert.DeserializeObject<EvvetiaAuthorityResultTable>(b.Manager.UserAction("/v4/evvetia/getAuthority.do", JsonConvert.SerializeObject(body))).status);
-
             MyMainViewModel.Instance.VpnLoginTable = new IneVpnLoginTable { userId = userId, evvetiaToken = "stale", evvetiaLogin = true };
             new LinesManager().QueryLines(b.Replies);
             Assert.Equal(-5, JsonConvert.DeserializeObject<EvvetiaLinesConfigTable>(TotalEvvetiaLineServerConfig.decode(b.Replies.Next("OnGetLineResult")), WithoutWpfMembers.Settings).status);

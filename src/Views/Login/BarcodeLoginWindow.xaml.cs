@@ -44,6 +44,7 @@ namespace cc.brirazo.evvetia.Views.Login
         public BarcodeLoginWindow()
         {
             InitializeComponent();
+            DownloadedScanImage = MyMainViewModel.Instance.BarcodeScanImage;
             this.DataContext = this;
         }
 
