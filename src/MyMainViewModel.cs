@@ -1097,6 +1097,7 @@ namespace cc.brirazo.evvetia
             this.InitServers();
             this.InitCommands();
             AnimationCache.LoadStartButtonAnimation();
+            this.StatusAnimationImage = AnimationCache.StartButtonAnimation;
             this.CurrentAccount = new LoginAccount()
             {
                 DisplayName = "user@mail.example",

@@ -11,6 +11,11 @@ namespace cc.brirazo.evvetia.Views
     {
         private static BitmapImage _startButtonAnimation;
 
+        public static BitmapImage StartButtonAnimation
+        {
+            get { return _startButtonAnimation; }
+        }
+
         /// <summary>
         /// Loads the strip once; later calls keep the loaded one.
         /// </summary>
