@@ -1429,6 +1429,7 @@ namespace cc.brirazo.evvetia.Views
                 MyMessageModel.Instance.UpdateSystemMessageReadStatus();
                 _mainWindow.Page_Notification.UpdateMessageList();
                 _mainWindow.Page_Notification.UpdateBindings();
+                _mainWindow.Panel_Title.UpdateBindings();
             }));
         }
 

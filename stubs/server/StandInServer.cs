@@ -639,8 +639,8 @@ namespace evvetia.Server
             {
                 return TokenInvalid();
             }
-            long status = Num(q, "couponStatus"), pageSize = Num(q, "pageSize"), lastId = Num(q, "lastId");
-            var mine = _coupons.Values.Where(c => c.Owner == a.Id && StatusOf(c) == status).Select(c => c.Coupon).OrderBy(c => c.id).ToList();
+            long status = Num(q, "couponStatus"), type = Num(q, "couponType"), pageSize = Num(q, "pageSize"), lastId = Num(q, "lastId");
+            var mine = _coupons.Values.Where(c => c.Owner == a.Id && StatusOf(c) == status && (type == 0 || c.Coupon.couponType == type)).Select(c => c.Coupon).OrderBy(c => c.id).ToList();
             var page = mine.Where(c => c.id > lastId).Take(pageSize > 0 ? (int)pageSize : int.MaxValue).ToList();
             return new EvvetiaCouponListResponseTable { status = 1, total = mine.Count, fields = new EvvetiaCouponListResponseTable.Fields { coupons = page } };
         }

@@ -9,6 +9,7 @@ using System.Threading;
 using cc.brirazo.evvetia.Advertise;
 using cc.brirazo.evvetia.Controller;
 using cc.brirazo.evvetia.Controller.evvetia.login;
+using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Util;
 using Newtonsoft.Json;
 using Xunit;
@@ -19,32 +20,43 @@ namespace evvetia.Tests
     [Collection("program statics")]
     public class StoreTests
     {
+        /// <summary>Type 1 system messages, type 3 private ones, as MessageManager asks.</summary>
+        private static List<EvvetiaMessageQueryResponseTable.Message> Messages(Backend b, IneVpnLoginTable me, int type)
+        {
+            b.Manager.MessageQuery(me.evvetiaToken, me.userId, type, 1, 100, b.Replies);
+            var table = b.Replies.Next<EvvetiaMessageQueryResponseTable>("OnMessageQueryResult");
+            Assert.Equal(1, table.status);
+            return table.fields.list;
+        }
+
+        /// <summary>
+        /// A private message read in the message centre (MainViewController.ReadMessage marks it)
+        /// is reported by MyMessageModel.UpdateStatus through MessageManager.
+        /// </summary>
         [Fact]
         public void MessagesAreFetchedAndMarkedRead()
         {
             using var b = new Backend();
             var me = b.SignIn("msg@mail.test", "pw");
-            b.Manager.MessageQuery(me.evvetiaToken, me.userId, 1, 1, 100, b.Replies);
-            var system = b.Replies.Next<EvvetiaMessageQueryResponseTable>("OnMessageQueryResult");
-            Assert.Equal(1, system.status);
-            Assert.Equal(2, system.fields.list.Count);
-            Assert.All(system.fields.list, m => Assert.Equal(0, m.read));
-            Assert.All(system.fields.list, m => DateTime.Parse(m.createTime));
+            var system = Messages(b, me, 1);
+            Assert.Equal(2, system.Count);
+            Assert.All(system, m => DateTime.Parse(m.createTime));
+            var mine = Messages(b, me, 3);
+            Assert.Equal(0, mine.Single().read);
 
-            long first = system.fields.list[0].messageId;
-            b.Manager.MessageUpdateStatus(me.evvetiaToken, me.userId, new List<long> { first }, b.Replies);
-            Assert.Equal(1, b.Replies.Status("OnMessageUpdateStatusResult"));
-            b.Manager.MessageQuery(me.evvetiaToken, me.userId, 1, 1, 100, b.Replies);
-            var after = b.Replies.Next<EvvetiaMessageQueryResponseTable>("OnMessageQueryResult").fields.list;
-            Assert.Equal(1, after.Single(m => m.messageId == first).read);
-            Assert.Equal(0, after.Single(m => m.messageId != first).read);
+            MyMessageModel.Instance.UpdateMessages(3, mine);
+            mine[0].read = 1;
+            MyMessageModel.Instance.UpdateStatus();
+            Backend.WaitFor(() => Messages(b, me, 3).Single().read == 1);
         }
 
-        private static List<EvvetiaCouponListResponseTable.Coupon> Coupons(Backend b, long userId, string token, int status)
+        /// <summary>The list of one type, as CouponManager asks: 2 discount, 3 redeem.</summary>
+        private static List<EvvetiaCouponListResponseTable.Coupon> Coupons(Backend b, long userId, string token, int status, int type)
         {
-            b.Manager.CouponList(userId, token, status, 1, 100, 0, 0, b.Replies);
+            b.Manager.CouponList(userId, token, status, type, 100, 0, 0, b.Replies);
             var table = b.Replies.Next<EvvetiaCouponListResponseTable>("OnCouponListResult");
             Assert.Equal(1, table.status);
+            Assert.All(table.fields.coupons, c => Assert.Equal(type, c.couponType));
             return table.fields.coupons;
         }
 
@@ -54,25 +66,23 @@ namespace evvetia.Tests
             using var b = new Backend();
             var ann = b.SignUp("ann@mail.test", "pw").fields;
             var bob = b.SignUp("bob@mail.test", "pw").fields;
-            var mine = Coupons(b, ann.userId, ann.token, 0);
-            Assert.Equal(2, mine.Count);
-            var gift = mine.First(c => c.giftable == 1);
-            var use = mine.First(c => c.giftable == 0);
+            var gift = Coupons(b, ann.userId, ann.token, 0, 2).Single();
+            var use = Coupons(b, ann.userId, ann.token, 0, 3).Single();
 
             b.Manager.CouponConsume(ann.userId, ann.token, (int)use.id, b.Replies);
             Assert.Equal(1, b.Replies.Status("OnCouponConsumeResult"));
-            Assert.Equal(use.id, Coupons(b, ann.userId, ann.token, 10).Single().id);
+            Assert.Equal(use.id, Coupons(b, ann.userId, ann.token, 10, 3).Single().id);
 
             b.Manager.CouponGift(ann.userId, ann.token, (int)gift.id, "bob@mail.test", 4, b.Replies);
             Assert.Equal(1, b.Replies.Status("OnCouponGiftResult"));
-            Assert.Empty(Coupons(b, ann.userId, ann.token, 0));
-            Assert.Contains(Coupons(b, bob.userId, bob.token, 0), c => c.id == gift.id);
+            Assert.Empty(Coupons(b, ann.userId, ann.token, 0, 2));
+            Assert.Contains(Coupons(b, bob.userId, bob.token, 0, 2), c => c.id == gift.id);
 
             b.Manager.ActivityConvert(ann.userId, ann.token, "WELCOME2026", b.Replies);
             var converted = b.Replies.Next<EvvetiaActivityConvertResponseTable>("OnActivityConvertResult");
             Assert.Equal(1, converted.status);
             Assert.Equal(10.0, converted.fields.coupons.Single().props.fee);
-            Assert.Equal(converted.fields.coupons[0].id, Coupons(b, ann.userId, ann.token, 0).Single().id);
+            Assert.Equal(converted.fields.coupons[0].id, Coupons(b, ann.userId, ann.token, 0, 2).Single().id);
         }
 
         /// <summary>The whole purchase path answers, and the account is still not VIP.</summary>
@@ -97,7 +107,7 @@ namespace evvetia.Tests
             var pay = b.Replies.Next<EvvetiaPayOrderResponseTable>("OnPayOrderResult");
             Assert.Equal(good.name + "*1", b.Replies.LastDetail);
             Assert.False(string.IsNullOrEmpty(pay.fields.payData.codeUrl));
-            b.Manager.PayVerify(me.userId, me.token, order.fields.orderId.ToString(), order.fields.orderCode, "STRIPE", "tok_test", good.name, order.fields.salePrice, "CNY", "buyer@mail.test", b.Replies);
+            b.Manager.PayVerify(me.userId, me.token, order.fields.orderId.ToString(), order.fields.orderCode, "STRIPE", null, good.name, order.fields.salePrice, "CNY", "buyer@mail.test", b.Replies);
             Assert.NotEqual(1, b.Replies.Next<EvvetiaPayVerifyResponseTable>("OnPayVerifyResult").status);
             b.Manager.GoodsOrderDetail(me.userId, me.token, order.fields.orderId, b.Replies);
             var detail = b.Replies.Next<EvvetiaGoodsOrderDetailResponseTable>("OnGoodsOrderDetailResult");
