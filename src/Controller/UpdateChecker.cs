@@ -84,14 +84,13 @@ namespace cc.brirazo.evvetia.Controller
             catch (Exception)
             {
             }
+            NewVersionFound = false;
             if (table == null || table.status != 1)
             {
-                NewVersionFound = false;
                 CheckUpdateCompleted?.Invoke(this, null);
                 return;
             }
 
-            NewVersionFound = false;
             if (table.fields != null && !StringEx.IsNullOrEmpty(table.fields.url) && !IsIgnored(table.fields.url))
             {
                 ForceUpdate = table.fields.enforce;

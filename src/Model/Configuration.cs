@@ -99,7 +99,7 @@ namespace cc.brirazo.evvetia.Model
 
         public List<string> evvetia_ingnoredUpdates;
 
-        public static string GetConfigFile()
+        private static string GetConfigFile()
         {
             return Path.Combine(Utils.GetConfPath(), CONFIG_FILE);
         }

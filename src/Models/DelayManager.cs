@@ -21,13 +21,10 @@ namespace cc.brirazo.evvetia.Models
         private const long TIMEOUT_DELAY_MS = 500;
 
         /// <summary>
-        /// Number of lines tested in this round.
+        /// count is the number of lines tested in this round; each is rated on its own.
         /// </summary>
-        private readonly int _count;
-
         public DelayManager(int count)
         {
-            _count = count;
         }
 
         /// <summary>

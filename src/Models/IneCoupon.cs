@@ -10,7 +10,7 @@ namespace cc.brirazo.evvetia.Models
     /// </summary>
     public class IneCoupon
     {
-        private const int COUPON_TYPE_REDUCE_PRICE = 2;
+        public const int COUPON_TYPE_REDUCE_PRICE = 2;
 
         public long id;
         public string title;

@@ -1,7 +1,7 @@
 using System;
-using System.Security.Cryptography;
 using System.Text;
 using cc.brirazo.evvetia.Controller.evvetia;
+using cc.brirazo.evvetia.Encryption;
 using cc.brirazo.evvetia.Localization;
 using Newtonsoft.Json;
 
@@ -64,16 +64,13 @@ namespace cc.brirazo.evvetia.Models
                 {
                     return "";
                 }
-                using (MD5 md5 = MD5.Create())
+                byte[] hash = MbedTLS.MD5(Encoding.UTF8.GetBytes(evvetiaVisitorAccount));
+                StringBuilder sb = new StringBuilder();
+                for (int i = 0; i < 8; i++)
                 {
-                    byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(evvetiaVisitorAccount));
-                    StringBuilder sb = new StringBuilder();
-                    for (int i = 0; i < 8; i++)
-                    {
-                        sb.Append(hash[i].ToString("x2"));
-                    }
-                    return sb.ToString();
+                    sb.Append(hash[i].ToString("x2"));
                 }
+                return sb.ToString();
             }
         }
 

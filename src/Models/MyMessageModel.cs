@@ -69,10 +69,6 @@ namespace cc.brirazo.evvetia.Models
         public void UpdateSystemMessageReadStatus()
         {
             List<long> readIds = MainViewController.Instance.GetReadSystemMessageId();
-            if (readIds == null)
-            {
-                return;
-            }
             foreach (EvvetiaMessageQueryResponseTable.Message message in SystemMessages)
             {
                 if (readIds.Contains(message.messageId))

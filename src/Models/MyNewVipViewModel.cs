@@ -26,7 +26,6 @@ namespace cc.brirazo.evvetia.Models
         private const string PayPlatformStripe = "STRIPE";
         private const string PayPlatformWeixin = "WEIXIN";
         private const string PayPlatformAlipay = "ALIPAY";
-        private const int CouponTypeReducePrice = 2;
         private const int QueryPageSize = 50;
 
         /// <summary>
@@ -51,8 +50,6 @@ namespace cc.brirazo.evvetia.Models
 
         private UserLoginManager _loginManager = new UserLoginManager();
         private long _rootCategoryId;
-        private List<int> _vipCategoryIds = new List<int>();
-        private List<int> _svipCategoryIds = new List<int>();
         private Dictionary<string, BitmapImage> _localBanners = new Dictionary<string, BitmapImage>();
         private Dictionary<string, EvvetiaPayExtraResponseTable.MetaData> _payMetadata = new Dictionary<string, EvvetiaPayExtraResponseTable.MetaData>();
 
@@ -79,20 +76,15 @@ namespace cc.brirazo.evvetia.Models
         /// </summary>
         public int ProductTabIndex { get; set; }
 
+        /// <summary>
+        /// Each plan carries its own category id into the order, so nothing here keeps the ids.
+        /// </summary>
         public void AddVipCategoryId(int categoryId)
         {
-            if (!_vipCategoryIds.Contains(categoryId))
-            {
-                _vipCategoryIds.Add(categoryId);
-            }
         }
 
         public void AddSvipCategoryId(int categoryId)
         {
-            if (!_svipCategoryIds.Contains(categoryId))
-            {
-                _svipCategoryIds.Add(categoryId);
-            }
         }
 
         /// <summary>
@@ -212,7 +204,7 @@ namespace cc.brirazo.evvetia.Models
             get
             {
                 DateTime now = DateTime.Now;
-                return AllCoupons.FindAll(c => c.couponType == CouponTypeReducePrice && c.startTime <= now && now < c.expireTime);
+                return AllCoupons.FindAll(c => c.couponType == IneCoupon.COUPON_TYPE_REDUCE_PRICE && c.startTime <= now && now < c.expireTime);
             }
         }
 

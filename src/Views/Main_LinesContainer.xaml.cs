@@ -62,7 +62,6 @@ namespace cc.brirazo.evvetia.Views
         {
             Label_PickLine.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
             Label_Refresh.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
-            PageChinaLinesOptions.UpdateBindings();
             PageLinesConnectionFailed.UpdateBindings();
             UpdateAdvertisement();
         }

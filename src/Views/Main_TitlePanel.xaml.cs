@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using cc.brirazo.evvetia.Controller.evvetia.login;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
 
@@ -19,27 +18,10 @@ namespace cc.brirazo.evvetia.Views
         /// <summary>
         /// The mark shows while any system or private message is unread.
         /// </summary>
-        public Visibility UnreadVisibility
-        {
-            get
-            {
-                foreach (EvvetiaMessageQueryResponseTable.Message message in MyMessageModel.Instance.SystemMessages)
-                {
-                    if (message.read == 0)
-                    {
-                        return Visibility.Visible;
-                    }
-                }
-                foreach (EvvetiaMessageQueryResponseTable.Message message in MyMessageModel.Instance.PrivateMessages)
-                {
-                    if (message.read == 0)
-                    {
-                        return Visibility.Visible;
-                    }
-                }
-                return Visibility.Collapsed;
-            }
-        }
+        public Visibility UnreadVisibility =>
+            MyMessageModel.Instance.SystemMessages.Exists(m => m.read == 0) || MyMessageModel.Instance.PrivateMessages.Exists(m => m.read == 0)
+                ? Visibility.Visible
+                : Visibility.Collapsed;
 
         /// <summary>
         /// The service chat is opened for the logged-in user, so the button shows only then.

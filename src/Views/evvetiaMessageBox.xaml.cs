@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using cc.brirazo.evvetia.Localization;
+using cc.brirazo.evvetia.Views.common;
 using MahApps.Metro.Controls;
 
 namespace cc.brirazo.evvetia.Views
@@ -23,7 +24,7 @@ namespace cc.brirazo.evvetia.Views
 
         /// <summary>
         /// Runs on the UI thread whatever thread calls it. Closing the box without a button gives
-        /// OK for an OK box, No for a yes/no box and Cancel otherwise.
+        /// OK for an OK box and No for a yes/no box.
         /// </summary>
         public static MessageBoxResult Show(string messageBoxText, string caption = "", MessageBoxButton button = MessageBoxButton.OK,
             bool showCustomerEvvetiaMessageBox = false, string yesButtonContent = null, string noButtonContent = null,
@@ -51,17 +52,14 @@ namespace cc.brirazo.evvetia.Views
 
             if (showCustomerEvvetiaMessageBox)
             {
-                Label_CustomerService.Text = evvetiaTranslate.GetString("S_Label_SmartMode_Help_Tip_9")
-                    .Replace("$(QQ)", MainViewController.Instance.GetCustomServiceQQ())
-                    .Replace("$(QQGROUP)", MainViewController.Instance.GetCustomServiceQQGroup());
+                Label_CustomerService.Text = CommonStrings.GetSmartModeHelpTip(9);
                 Label_CustomerService.Visibility = Visibility.Visible;
             }
 
-            bool twoButtons = button != MessageBoxButton.OK;
-            bool okButtons = button == MessageBoxButton.OK || button == MessageBoxButton.OKCancel;
-            Label_Yes.Text = yesButtonContent ?? evvetiaTranslate.GetString(okButtons ? "S_Button_OK" : "S_Button_Yes");
+            bool okBox = button == MessageBoxButton.OK;
+            Label_Yes.Text = yesButtonContent ?? evvetiaTranslate.GetString(okBox ? "S_Button_OK" : "S_Button_Yes");
             Label_No.Text = noButtonContent ?? evvetiaTranslate.GetString("S_Button_No");
-            Button_No.Visibility = twoButtons ? Visibility.Visible : Visibility.Collapsed;
+            Button_No.Visibility = okBox ? Visibility.Collapsed : Visibility.Visible;
             if (yesButtonLabelStyle)
             {
                 SetLabelStyle(Button_Yes);
@@ -71,18 +69,7 @@ namespace cc.brirazo.evvetia.Views
                 SetLabelStyle(Button_No);
             }
 
-            if (button == MessageBoxButton.OK)
-            {
-                _result = MessageBoxResult.OK;
-            }
-            else if (button == MessageBoxButton.YesNo)
-            {
-                _result = MessageBoxResult.No;
-            }
-            else
-            {
-                _result = MessageBoxResult.Cancel;
-            }
+            _result = okBox ? MessageBoxResult.OK : MessageBoxResult.No;
         }
 
         /// <summary>
@@ -96,27 +83,13 @@ namespace cc.brirazo.evvetia.Views
 
         private void Button_Yes_OnClick(object sender, RoutedEventArgs e)
         {
-            if (_button == MessageBoxButton.OK || _button == MessageBoxButton.OKCancel)
-            {
-                _result = MessageBoxResult.OK;
-            }
-            else
-            {
-                _result = MessageBoxResult.Yes;
-            }
+            _result = _button == MessageBoxButton.OK ? MessageBoxResult.OK : MessageBoxResult.Yes;
             Close();
         }
 
         private void Button_No_OnClick(object sender, RoutedEventArgs e)
         {
-            if (_button == MessageBoxButton.OKCancel)
-            {
-                _result = MessageBoxResult.Cancel;
-            }
-            else
-            {
-                _result = MessageBoxResult.No;
-            }
+            _result = MessageBoxResult.No;
             Close();
         }
     }

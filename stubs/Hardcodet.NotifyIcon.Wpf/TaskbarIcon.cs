@@ -7,21 +7,12 @@ namespace Hardcodet.Wpf.TaskbarNotification
 {
     public enum BalloonIcon
     {
-        None,
-        Info,
-        Warning,
-        Error
+        Info
     }
 
     /// <summary>A tray icon: a FrameworkElement so that ContextMenu and Visibility come from the base.</summary>
     public class TaskbarIcon : FrameworkElement
     {
-        public static readonly RoutedEvent TrayBalloonTipClickedEvent = EventManager.RegisterRoutedEvent(
-            "TrayBalloonTipClicked", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
-
-        public static readonly RoutedEvent TrayBalloonTipClosedEvent = EventManager.RegisterRoutedEvent(
-            "TrayBalloonTipClosed", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
-
         public System.Drawing.Icon Icon { get; set; }
 
         public string ToolTipText { get; set; }
@@ -30,16 +21,17 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
         public ICommand DoubleClickCommand { get; set; }
 
+        /// <summary>No balloon is shown, so the balloon events never fire.</summary>
         public event RoutedEventHandler TrayBalloonTipClicked
         {
-            add { AddHandler(TrayBalloonTipClickedEvent, value); }
-            remove { RemoveHandler(TrayBalloonTipClickedEvent, value); }
+            add { }
+            remove { }
         }
 
         public event RoutedEventHandler TrayBalloonTipClosed
         {
-            add { AddHandler(TrayBalloonTipClosedEvent, value); }
-            remove { RemoveHandler(TrayBalloonTipClosedEvent, value); }
+            add { }
+            remove { }
         }
 
         public void ShowBalloonTip(string title, string message, BalloonIcon symbol)

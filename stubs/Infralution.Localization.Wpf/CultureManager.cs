@@ -1,5 +1,5 @@
-// Stand-in for Infralution.Localization.Wpf: only the members evvetia calls. It keeps the UI
-// culture and gives it to the UI thread; the program's own evvetiaTranslate does the translating.
+// Stand-in for Infralution.Localization.Wpf: only the members evvetia calls. The UI culture is the
+// UI thread's; the program's own evvetiaTranslate does the translating.
 using System.Globalization;
 using System.Threading;
 
@@ -8,16 +8,10 @@ namespace Infralution.Localization.Wpf
     /// <summary>The culture the user interface is shown in.</summary>
     public static class CultureManager
     {
-        private static CultureInfo _uiCulture;
-
         public static CultureInfo UICulture
         {
-            get { return _uiCulture ?? Thread.CurrentThread.CurrentUICulture; }
-            set
-            {
-                _uiCulture = value;
-                Thread.CurrentThread.CurrentUICulture = value;
-            }
+            get { return Thread.CurrentThread.CurrentUICulture; }
+            set { Thread.CurrentThread.CurrentUICulture = value; }
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for MahApps.Metro: only the members evvetia calls. A MetroWindow is a plain Window,
-// the watermark is a plain attached property and the tree helper walks the logical/visual tree.
+// the watermark is a plain attached property and the tree helper gives the logical or visual parent.
 using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -30,24 +30,10 @@ namespace MahApps.Metro.Controls
 
     public static class TreeHelper
     {
-        /// <summary>The parent of a child: its logical parent where it has one, else its visual parent.</summary>
+        /// <summary>The parent of an element: its logical parent where it has one, else its visual parent.</summary>
         public static DependencyObject GetParentObject(DependencyObject child)
         {
-            if (child == null)
-            {
-                return null;
-            }
-            var frameworkElement = child as FrameworkElement;
-            if (frameworkElement != null && frameworkElement.Parent != null)
-            {
-                return frameworkElement.Parent;
-            }
-            var contentElement = child as FrameworkContentElement;
-            if (contentElement != null)
-            {
-                return contentElement.Parent;
-            }
-            return child is Visual ? VisualTreeHelper.GetParent(child) : null;
+            return (child as FrameworkElement)?.Parent ?? VisualTreeHelper.GetParent(child);
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Shell part of the Windows API Code Pack: only the members evvetia calls. The
 // dropped items are the file paths of the drop (FileDrop); a thumbnail is the file's associated icon.
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
@@ -10,33 +9,20 @@ using System.Windows.Media.Imaging;
 namespace Microsoft.WindowsAPICodePack.Shell
 {
     /// <summary>The shell items carried by a drag-and-drop data object.</summary>
-    public class ShellObjectCollection : IEnumerable<ShellObject>
+    public class ShellObjectCollection : List<ShellObject>
     {
-        private readonly List<ShellObject> _items = new List<ShellObject>();
-
         public static ShellObjectCollection FromDataObject(System.Runtime.InteropServices.ComTypes.IDataObject dataObject)
         {
-            var data = dataObject as IDataObject ?? new DataObject(dataObject);
             var collection = new ShellObjectCollection();
-            var paths = data.GetData(DataFormats.FileDrop) as string[];
+            var paths = new DataObject(dataObject).GetData(DataFormats.FileDrop) as string[];
             if (paths != null)
             {
                 foreach (string path in paths)
                 {
-                    collection._items.Add(new ShellObject(path));
+                    collection.Add(new ShellObject(path));
                 }
             }
             return collection;
-        }
-
-        public IEnumerator<ShellObject> GetEnumerator()
-        {
-            return _items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 

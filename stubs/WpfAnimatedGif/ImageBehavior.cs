@@ -40,11 +40,6 @@ namespace WpfAnimatedGif
             (d as UIElement)?.AddHandler(AnimationLoadedEvent, handler);
         }
 
-        public static void RemoveAnimationLoadedHandler(DependencyObject d, RoutedEventHandler handler)
-        {
-            (d as UIElement)?.RemoveHandler(AnimationLoadedEvent, handler);
-        }
-
         public static ImageAnimationController GetAnimationController(Image imageControl)
         {
             var controller = (ImageAnimationController)imageControl.GetValue(AnimationControllerProperty);

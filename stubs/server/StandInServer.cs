@@ -50,7 +50,7 @@ namespace evvetia.Server
         private class Order
         {
             public long Id, Owner;
-            public string Code, Price, Platform;
+            public string Code, Price;
         }
 
         private class QrTag
@@ -76,7 +76,7 @@ namespace evvetia.Server
         private readonly Dictionary<long, Order> _orders = new Dictionary<long, Order>();
         private readonly Dictionary<string, QrTag> _qrTags = new Dictionary<string, QrTag>();
         private readonly Dictionary<string, Route> _routes;
-        private readonly string _dataDir;
+        private readonly string _dataDir = Path.Combine(AppContext.BaseDirectory, "data");
         private readonly JObject _lines, _goods, _content;
         private long _nextUserId = 10001, _nextCouponId = 1, _nextOrderId = 900001;
         private HttpListener _listener;
@@ -85,10 +85,9 @@ namespace evvetia.Server
         public string BaseUrl => "http://127.0.0.1:" + Port;
 
         /// <summary>Port 0 picks a free port.</summary>
-        public StandInServer(int port, string dataDir = null)
+        public StandInServer(int port)
         {
             Port = port != 0 ? port : FreePort();
-            _dataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "data");
             _lines = ReadData("lines.json");
             _goods = ReadData("goods.json");
             _content = ReadData("content.json");
@@ -133,7 +132,6 @@ namespace evvetia.Server
         {
             _listener = new HttpListener();
             _listener.Prefixes.Add(BaseUrl + "/");
-            _listener.Prefixes.Add("http://localhost:" + Port + "/");
             _listener.Start();
             Task.Run(async () =>
             {
@@ -191,7 +189,7 @@ namespace evvetia.Server
         /// Checks the login verify field against mac + time, as UserLoginManager.GetVerifyString
         /// builds it: the character at 13 records the split point, the four at 10..13 are removed.
         /// </summary>
-        public static bool CheckVerify(string mac, string time, string verify)
+        private static bool CheckVerify(string mac, string time, string verify)
         {
             if (verify == null || verify.Length != 48 || time == null || time.Length < 4 || !time.All(char.IsAsciiDigit))
             {
@@ -426,8 +424,7 @@ namespace evvetia.Server
                 status = status,
                 fields = new EvvetiaLoginResponseTable.Fields
                 {
-                    token = token, openId = a.Name, loginType = 4, userId = a.Id, lastConnectionTime = "", lastCheckInTime = "", smsPhone = "",
-                    isVip = false, vipStartTime = "0", vipEndTime = "0", vipGroups = groups
+                    token = token, openId = a.Name, loginType = 4, userId = a.Id, vipGroups = groups
                 }
             };
         }
@@ -460,19 +457,13 @@ namespace evvetia.Server
 
         private object ForgetUpdatePassword(JObject q)
         {
-            var a = CodeOf(q);
-            if (a == null)
+            if (!_accounts.TryGetValue((string)q["account"], out var a) || a.MailedCode == null || a.MailedCode != (string)q["verificationCode"])
             {
                 return Reply(-7, "Verification code is wrong");
             }
             a.Password = (string)q["newPassword"];
             a.MailedCode = null;
             return Reply(1);
-        }
-
-        private Account CodeOf(JObject q)
-        {
-            return _accounts.TryGetValue((string)q["account"], out var a) && a.MailedCode != null && a.MailedCode == (string)q["verificationCode"] ? a : null;
         }
 
         private object UpdatePassword(JObject q)
@@ -558,12 +549,7 @@ namespace evvetia.Server
             return new EvvetiaAuthorityResultTable
             {
                 status = 1,
-                fields = new EvvetiaAuthorityResultTable.Fields
-                {
-                    token = NewToken(), expireTime = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeMilliseconds(), flowLimit = 0, flowCurrent = 0,
-                    ip = "127.0.0.1", port = Port, areas = "", freeFlowFlag = "0", appTag = "evvetia", authKey = authKey,
-                    baseTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString(), cpOrderNo = orderId
-                }
+                fields = new EvvetiaAuthorityResultTable.Fields { token = NewToken(), authKey = authKey, cpOrderNo = orderId }
             };
         }
 
@@ -581,16 +567,7 @@ namespace evvetia.Server
             int type = (int)Num(q, "type");
             var list = _content["messages"].ToObject<List<EvvetiaMessageQueryResponseTable.Message>>().Where(m => m.evvetia_type == type).ToList();
             list.ForEach(m => m.read = a != null && a.Read.Contains(m.messageId) ? 1 : 0);
-            int pageSize = (int)Math.Max(1, Num(q, "pageSize")), page = (int)Math.Max(1, Num(q, "page"));
-            return new EvvetiaMessageQueryResponseTable
-            {
-                status = 1,
-                fields = new EvvetiaMessageQueryResponseTable.Fields
-                {
-                    page = new EvvetiaCommonPage { current = page, pageSize = pageSize, count = list.Count, total = (list.Count + pageSize - 1) / pageSize },
-                    list = list.Skip((page - 1) * pageSize).Take(pageSize).ToList()
-                }
-            };
+            return new EvvetiaMessageQueryResponseTable { status = 1, fields = new EvvetiaMessageQueryResponseTable.Fields { list = list } };
         }
 
         private object MessageUpdateStatus(JObject q)
@@ -639,10 +616,9 @@ namespace evvetia.Server
             {
                 return TokenInvalid();
             }
-            long status = Num(q, "couponStatus"), type = Num(q, "couponType"), pageSize = Num(q, "pageSize"), lastId = Num(q, "lastId");
-            var mine = _coupons.Values.Where(c => c.Owner == a.Id && StatusOf(c) == status && (type == 0 || c.Coupon.couponType == type)).Select(c => c.Coupon).OrderBy(c => c.id).ToList();
-            var page = mine.Where(c => c.id > lastId).Take(pageSize > 0 ? (int)pageSize : int.MaxValue).ToList();
-            return new EvvetiaCouponListResponseTable { status = 1, total = mine.Count, fields = new EvvetiaCouponListResponseTable.Fields { coupons = page } };
+            long status = Num(q, "couponStatus"), type = Num(q, "couponType");
+            var mine = _coupons.Values.Where(c => c.Owner == a.Id && StatusOf(c) == status && c.Coupon.couponType == type).Select(c => c.Coupon).OrderBy(c => c.id).ToList();
+            return new EvvetiaCouponListResponseTable { status = 1, fields = new EvvetiaCouponListResponseTable.Fields { coupons = mine } };
         }
 
         private object CouponConsume(JObject q)
@@ -715,18 +691,13 @@ namespace evvetia.Server
         {
             long parent = Num(q, "parentCategoryId");
             var list = _goods["categorys"].Where(c => (long)c["parentId"] == parent).Select(c => c.ToObject<EvvetiaGoodsCategoryResponseTable.Category>()).ToList();
-            return new EvvetiaGoodsCategoryResponseTable
-            {
-                status = 1,
-                fields = new EvvetiaGoodsCategoryResponseTable.Fields { page = new EvvetiaCommonPage { current = 1, total = 1, count = list.Count, pageSize = list.Count }, categorys = list }
-            };
+            return new EvvetiaGoodsCategoryResponseTable { status = 1, fields = new EvvetiaGoodsCategoryResponseTable.Fields { categorys = list } };
         }
 
         private object GoodsList(JObject q)
         {
             long category = Num(q, "categoryId");
-            var list = _goods["goods"].Where(g => (long)g["categoryId"] == category).ToList();
-            return Reply(1, null, new { page = new EvvetiaCommonPage { current = 1, total = 1, count = list.Count, pageSize = list.Count }, goods = list });
+            return Reply(1, null, new { goods = _goods["goods"].Where(g => (long)g["categoryId"] == category) });
         }
 
         private object PlaceOrder(JObject q)
@@ -752,17 +723,13 @@ namespace evvetia.Server
                 }
                 off = Math.Min(price, (decimal)c.Coupon.props.fee);
             }
-            var order = new Order { Id = _nextOrderId++, Owner = a.Id, Price = (price - off).ToString("0.00"), Platform = (string)good["payPlatform"] };
+            var order = new Order { Id = _nextOrderId++, Owner = a.Id, Price = (price - off).ToString("0.00") };
             order.Code = "EV" + order.Id;
             _orders[order.Id] = order;
             return new EvvetiaOrderResponseTable
             {
                 status = 1,
-                fields = new EvvetiaOrderResponseTable.Fields
-                {
-                    orderId = order.Id, orderCode = order.Code, salePrice = order.Price, freightPrice = "0.00", preferential = off.ToString("0.00"),
-                    payPlatform = order.Platform, shortage = new List<long>()
-                }
+                fields = new EvvetiaOrderResponseTable.Fields { orderId = order.Id, orderCode = order.Code, salePrice = order.Price, preferential = off.ToString("0.00") }
             };
         }
 
@@ -780,7 +747,7 @@ namespace evvetia.Server
                 return TokenInvalid();
             }
             return _orders.TryGetValue(Num(q, "orderId"), out var o) && o.Owner == a.Id
-                ? Reply(1, null, new { orderId = o.Id, orderCode = o.Code, salePrice = o.Price, status = 0, statusInfo = "unpaid" })
+                ? Reply(1, null, new { orderId = o.Id, salePrice = o.Price, status = 0 })
                 : Reply(-11, "Order does not exist");
         }
 
@@ -797,11 +764,9 @@ namespace evvetia.Server
             {
                 return Reply(-11, "Order does not exist");
             }
-            string platform = (string)q["payPlatform"];
             return Reply(1, null, new
             {
-                currencyName = "CNY", payPlatform = platform, orderId = o.Id.ToString(), salePrice = o.Price, brokage = "0.00", exchangeRate = "1",
-                payData = new { currency = "CNY", codeUrl = BaseUrl + "/pay/" + o.Code + "?platform=" + platform, nonceStr = NewToken(), timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString() }
+                currencyName = "CNY", orderId = o.Id.ToString(), salePrice = o.Price, brokage = "0.00", payData = new { codeUrl = BaseUrl + "/pay/" + o.Code }
             });
         }
 
@@ -854,7 +819,7 @@ namespace evvetia.Server
         #endregion
 
         /// <summary>Draws text as a QR code into a grey-scale PNG.</summary>
-        public static byte[] QrPng(string text, int size)
+        private static byte[] QrPng(string text, int size)
         {
             var matrix = new QRCodeWriter().encode(text, BarcodeFormat.QR_CODE, size, size);
             var raw = new MemoryStream();

@@ -41,13 +41,13 @@ namespace cc.brirazo.evvetia.Views.Filter
         /// <summary>
         /// The per-app lists need the WFP driver; without it the run-app list serves both app modes.
         /// </summary>
-        private bool AppListsMode => CurrentVpnMode == 0 && ConstConfig.UseWfp;
+        private bool AppListsMode => CurrentVpnMode == VpnMode.RunApp && ConstConfig.UseWfp;
 
-        private bool RunAppMode => CurrentVpnMode == 3 || (CurrentVpnMode == 0 && !ConstConfig.UseWfp);
+        private bool RunAppMode => CurrentVpnMode == VpnMode.Sockscap || (CurrentVpnMode == VpnMode.RunApp && !ConstConfig.UseWfp);
 
-        public Visibility BackButtonVisibility => CurrentVpnMode == 1 ? Visibility.Collapsed : Visibility.Visible;
-        public Visibility SmartModePageVisibility => CurrentVpnMode == 1 ? Visibility.Visible : Visibility.Collapsed;
-        public Visibility GlobalModePageVisibility => CurrentVpnMode == 2 ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility BackButtonVisibility => CurrentVpnMode == VpnMode.BrowserSmart ? Visibility.Collapsed : Visibility.Visible;
+        public Visibility SmartModePageVisibility => CurrentVpnMode == VpnMode.BrowserSmart ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility GlobalModePageVisibility => CurrentVpnMode == VpnMode.BrowserGlobal ? Visibility.Visible : Visibility.Collapsed;
         public Visibility AppListsPageVisibility => AppListsMode ? Visibility.Visible : Visibility.Collapsed;
         public Visibility RunAppPageVisibility => RunAppMode ? Visibility.Visible : Visibility.Collapsed;
 

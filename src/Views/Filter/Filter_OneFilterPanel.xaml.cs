@@ -1,11 +1,9 @@
-using System;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Models;
+using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views.Filter
 {
@@ -49,13 +47,13 @@ namespace cc.brirazo.evvetia.Views.Filter
         private void Button_Remove_MouseEnter(object sender, MouseEventArgs e)
         {
             Mouse.OverrideCursor = Cursors.Hand;
-            Image_Remove.Source = new BitmapImage(new Uri("pack://application:,,,/" + Assembly.GetExecutingAssembly().GetName().Name + ";component/Resources/Home_Menu_Close_Across.png", UriKind.Absolute));
+            Image_Remove.Source = Utils.CreateBitmapImageFromResource("Home_Menu_Close_Across.png");
         }
 
         private void Button_Remove_MouseLeave(object sender, MouseEventArgs e)
         {
             Mouse.OverrideCursor = Cursors.Arrow;
-            Image_Remove.Source = new BitmapImage(new Uri("pack://application:,,,/" + Assembly.GetExecutingAssembly().GetName().Name + ";component/Resources/Home_Menu_Close.png", UriKind.Absolute));
+            Image_Remove.Source = Utils.CreateBitmapImageFromResource("Home_Menu_Close.png");
         }
     }
 }

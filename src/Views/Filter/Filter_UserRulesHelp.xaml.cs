@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using cc.brirazo.evvetia.Localization;
+using cc.brirazo.evvetia.Views.common;
 using MahApps.Metro.Controls;
 
 namespace cc.brirazo.evvetia.Views.Filter
@@ -26,13 +26,7 @@ namespace cc.brirazo.evvetia.Views.Filter
             Stack_HelpTips.Children.Clear();
             for (int i = 1; i <= TipCount; i++)
             {
-                string tip = evvetiaTranslate.GetString("S_Label_SmartMode_Help_Tip_" + i);
-                if (MainViewController.Instance != null)
-                {
-                    tip = tip.Replace("$(QQ)", MainViewController.Instance.GetCustomServiceQQ())
-                             .Replace("$(QQGROUP)", MainViewController.Instance.GetCustomServiceQQGroup());
-                }
-                Stack_HelpTips.Children.Add(new TextBlock { Text = tip, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 2, 0, 2) });
+                Stack_HelpTips.Children.Add(new TextBlock { Text = CommonStrings.GetSmartModeHelpTip(i), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 2, 0, 2) });
             }
         }
 

@@ -10,7 +10,6 @@ using cc.brirazo.evvetia.Views;
 using cc.brirazo.evvetia.Advertise;
 using cc.brirazo.evvetia.Controller.evvetia.login;
 using System.Windows.Media.Imaging;
-using Infralution.Localization.Wpf;
 
 namespace cc.brirazo.evvetia.Views.My
 {

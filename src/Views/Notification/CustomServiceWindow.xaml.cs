@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using cc.brirazo.evvetia.Localization;
+using cc.brirazo.evvetia.Views.common;
 
 namespace cc.brirazo.evvetia.Views.Notification
 {
@@ -9,15 +9,7 @@ namespace cc.brirazo.evvetia.Views.Notification
     /// </summary>
     public partial class CustomServiceWindow : UserControl
     {
-        public string CustomServiceLabel
-        {
-            get
-            {
-                return evvetiaTranslate.GetString("S_Label_SmartMode_Help_Tip_9")
-                    .Replace("$(QQ)", MainViewController.Instance.GetCustomServiceQQ())
-                    .Replace("$(QQGROUP)", MainViewController.Instance.GetCustomServiceQQGroup());
-            }
-        }
+        public string CustomServiceLabel => CommonStrings.GetSmartModeHelpTip(9);
 
         public CustomServiceWindow()
         {

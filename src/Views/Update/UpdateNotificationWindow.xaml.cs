@@ -15,7 +15,7 @@ namespace cc.brirazo.evvetia.Views.Update
     {
         public string UpdateNotificationText => evvetiaTranslate.GetString("S_Label_UpdateNotification");
         public string NewVersionText => evvetiaTranslate.GetString("S_Format_NewVersionFound");
-        public string ReleaseNoteText => MainViewController.Instance?.GetNewVersionReleaseNote();
+        public string ReleaseNoteText => MainViewController.Instance.GetNewVersionReleaseNote();
         public string IgnoreThisVersionText => evvetiaTranslate.GetString("S_Button_IgnoreThisVersion");
         public string RemindMeLaterText => evvetiaTranslate.GetString("S_Button_RemindMeLater");
         public string UpdateNowText => evvetiaTranslate.GetString("S_Button_UpdateNow");

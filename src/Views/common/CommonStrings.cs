@@ -24,5 +24,16 @@ namespace cc.brirazo.evvetia.Views.common
                     return evvetiaTranslate.GetString("S_Label_WfpBrowserGlobalMode");
             }
         }
+
+        /// <summary>
+        /// A smart-mode help tip with the customer service QQ and QQ group filled in; tip 9 is the
+        /// customer service contact.
+        /// </summary>
+        public static string GetSmartModeHelpTip(int index)
+        {
+            return evvetiaTranslate.GetString("S_Label_SmartMode_Help_Tip_" + index)
+                .Replace("$(QQ)", MainViewController.Instance.GetCustomServiceQQ())
+                .Replace("$(QQGROUP)", MainViewController.Instance.GetCustomServiceQQGroup());
+        }
     }
 }

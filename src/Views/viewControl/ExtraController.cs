@@ -13,11 +13,8 @@ namespace cc.brirazo.evvetia.Views.viewControl
     {
         private const int CODE_VIP_INFO_EXPIRED = 3034;
 
-        private ShadowsocksController _controller;
-
         public ExtraController(ShadowsocksController controller)
         {
-            _controller = controller;
         }
 
         public void OnExtraResult(int code, int detail)

@@ -5,11 +5,8 @@ namespace cc.brirazo.evvetia.Views.viewControl
 {
     public class LogoutCommand : ICommand
     {
-        private MainViewController _controller;
-
         public LogoutCommand(MainViewController controller)
         {
-            _controller = controller;
         }
 
         public bool CanExecute(object parameter)
@@ -27,10 +24,5 @@ namespace cc.brirazo.evvetia.Views.viewControl
         }
 
         public event EventHandler CanExecuteChanged;
-
-        protected virtual void OnCanExecuteChanged()
-        {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-        }
     }
 }

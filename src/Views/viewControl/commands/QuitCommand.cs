@@ -25,10 +25,5 @@ namespace cc.brirazo.evvetia.Views.viewControl.commands
             _controller.OnQuitCommand();
         }
         public event EventHandler CanExecuteChanged;
-        protected virtual void OnCanExecuteChanged()
-        {
-            if (CanExecuteChanged != null)
-                CanExecuteChanged(this, EventArgs.Empty);
-        }
     }
 }

@@ -22,10 +22,5 @@ namespace cc.brirazo.evvetia.Views.viewControl.commands
             _controller.OnUseZhCn();
         }
         public event EventHandler CanExecuteChanged;
-        protected virtual void OnCanExecuteChanged()
-        {
-            if (CanExecuteChanged != null)
-                CanExecuteChanged(this, EventArgs.Empty);
-        }
     }
 }
