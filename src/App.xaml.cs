@@ -60,6 +60,7 @@ namespace cc.brirazo.evvetia
 
         protected override void OnStartup(StartupEventArgs e)
         {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Utils.ShowDebugDialog("startup step 0");
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             Utils.ShowDebugDialog("startup step 0.1");
