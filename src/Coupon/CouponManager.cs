@@ -79,7 +79,7 @@ namespace cc.brirazo.evvetia.Coupon
             {
                 if (_forVip)
                 {
-                    MyNewVipViewModel.Instance.AllCoupons.AddRange(coupons);
+                    MyNewVipViewModel.Instance.AllCoupons.AddRange(coupons.FindAll(c => !MyNewVipViewModel.Instance.AllCoupons.Exists(listed => listed.id == c.id)));
                     if (nPenddingAction == PenddingLoadBarcode)
                     {
                         MyNewVipViewModel.Instance.LoadPayBarcode();

@@ -33,10 +33,10 @@ namespace evvetia.Tests
     }
 
     /// <summary>
-    /// A fresh stand-in backend, with the program pointed at it as GUIDE "Reaching the code
-    /// without WPF" says: MainViewController and MyMainViewModel are made without their
-    /// constructors, which build windows, and MainViewController holds the real
-    /// ShadowsocksController whose ws_domain names the stand-in.
+    /// A fresh stand-in backend, with the program pointed at it without WPF, which does not run
+    /// here: MainViewController and MyMainViewModel are made without their constructors, which
+    /// build windows, and MainViewController holds the real ShadowsocksController whose ws_domain
+    /// names the stand-in.
     /// </summary>
     internal sealed class Backend : IDisposable
     {

@@ -149,8 +149,8 @@ namespace cc.brirazo.evvetia.Views.Coupon
 
         #region Switch button background
         /// <summary>
-        /// The index is stored in MainViewController, not here. Setting it re-raises only the two
-        /// border brushes, and the XAML also uses those brushes to collapse the coupon lists.
+        /// The index is stored in MainViewController, not here. Setting it re-raises the two border
+        /// brushes and PageSwitchBrush, and the XAML also uses those brushes to collapse the coupon lists.
         /// </summary>
         public int PageSwitchIndex
         {

@@ -60,10 +60,14 @@ namespace cc.brirazo.evvetia.Views.Login
         }
 
         /// <summary>
-        /// Logs in with what the fields hold, as the login button does.
+        /// Logs in with what the fields hold, as the login button does, only while the window is shown.
         /// </summary>
         public void LoginCallback()
         {
+            if (!IsVisible)
+            {
+                return;
+            }
             LeftPanel.button_login.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
         }
 
