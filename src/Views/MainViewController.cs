@@ -246,6 +246,10 @@ namespace cc.brirazo.evvetia.Views
                 tunnelNeededRestarted = false;
                 return;
             }
+            if (MyMainViewModel.Instance.SelectedLineTarget.UsingServer.FreeGroup && MyMainViewModel.Instance.ChinaFreeServer.InternalSubLines.Count > 0)
+            {
+                PreEnableFreeTunnel(MyMainViewModel.Instance.ChinaFreeServer.InternalSubLines[0]);
+            }
             if (GetAutoLine())
             {
                 //handle double click in tray
@@ -253,7 +257,8 @@ namespace cc.brirazo.evvetia.Views
                 autoChooseServerWorker.DoWork += new DoWorkEventHandler(autoChooseServerWorker_DoWork);
                 autoChooseServerWorker.RunWorkerAsync();
             }
-            if (!(MyMainViewModel.Instance.IsInVip || MyMainViewModel.Instance.IsInSVip) && MyMainViewModel.Instance.SelectedLineTarget.UsingServer.FreeGroup == false)
+            if (!(MyMainViewModel.Instance.IsInVip || MyMainViewModel.Instance.IsInSVip) && MyMainViewModel.Instance.SelectedLineTarget.UsingServer.FreeGroup == false
+                && !(MyMainViewModel.Instance.SelectedLineTarget.IsSameTarget(MyMainViewModel.Instance.ChinaFreeServer) && MyMainViewModel.Instance.SelectedLineTarget.UsingServer.Vip == "0"))
             {
                 ShowLoginOrVipWindow(0, true);
                 return;
@@ -2464,7 +2469,7 @@ namespace cc.brirazo.evvetia.Views
                 MyMainViewModel.Instance.SelectedLineTarget.UsingServer.IsInUse = false;
             }
             MyMainViewModel.Instance.ChinaFreeServer.IsInUse = true;
-            MyMainViewModel.Instance.SelectedLineTarget.UsingServer = MyMainViewModel.Instance.ChinaFreeServer;
+            MyMainViewModel.Instance.SelectedLineTarget.OneServer = MyMainViewModel.Instance.ChinaFreeServer;
             ClientStatus cs = MyMainViewModel.Instance.CurrentStatus;
             MyMainViewModel.Instance.SelectedLineTarget.UsingServer = server;
             _controller.SetServerInited(true);
