@@ -46,8 +46,10 @@ namespace Hardcodet.Wpf.TaskbarNotification
             get { return _shownIcon; }
             set
             {
+                System.Drawing.Icon replaced = _shownIcon;
                 _shownIcon = value == null ? null : (System.Drawing.Icon)value.Clone();
                 _icon.Icon = _shownIcon;
+                replaced?.Dispose();
             }
         }
 
