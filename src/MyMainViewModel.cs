@@ -948,9 +948,13 @@ namespace cc.brirazo.evvetia
             this.StatusAnimationCurrentFrame = start;
             this.SetStatusAnimationStartAndEndFrame(start, start + frameNum - 1);
 
-            // Each new segment starts with no pending stop; a stop requested before it does not
-            // carry over.
-            this._penddingAnimationStop = false;
+            // A segment that honours a pending stop keeps one requested before it, such as a
+            // connection made during the idle frames that lead into the connecting loop; every
+            // other segment starts with none.
+            if (!requireFullLoop)
+            {
+                this._penddingAnimationStop = false;
+            }
         }
 
         public bool ActuallyConnected { get; set; }

@@ -343,7 +343,7 @@ namespace cc.brirazo.evvetia.Models
             try
             {
                 var ipAddress = System.Net.IPAddress.Parse(Address);
-                var ping = new Ping();
+                using var ping = new Ping();
                 await Task.Delay(TimeSpan.FromMilliseconds(ServerNode.delay));
                 var pingReply = await ping.SendPingAsync(ipAddress);
                 if (pingReply.Status == IPStatus.Success)
@@ -435,7 +435,7 @@ namespace cc.brirazo.evvetia.Models
                 // Address must be an IP literal; a host name throws here and counts as a failed
                 // probe.
                 var ipAddress = System.Net.IPAddress.Parse(Address);
-                var ping = new Ping();
+                using var ping = new Ping();
                 var pingReply = await ping.SendPingAsync(ipAddress);
                 if (pingReply.Status == IPStatus.Success)
                 {
@@ -611,6 +611,7 @@ namespace cc.brirazo.evvetia.Models
             }
             catch (Exception e)
             {
+                tcpClient.Close();
             }
 
         }
@@ -626,24 +627,24 @@ namespace cc.brirazo.evvetia.Models
                 return;
             }
 
-            tcpClient = new TcpClient();
+            var client = tcpClient = new TcpClient();
             _delayDetectionStartMs = DateTime.Now.Ticks / 10000;
             try
             {
                 // This instance is passed as the async state and read back as s; Port is only
                 // checked above, the connect goes to 61002.
-                tcpClient.BeginConnect(Address, 61002, new AsyncCallback((ar) =>
+                client.BeginConnect(Address, 61002, new AsyncCallback((ar) =>
                 {
                     var s = ar.AsyncState as IneServer;
                     try
                     {
                         // A null Client means the TcpClient was already closed, and then no
-                        // feedback is given.
-                        if (tcpClient.Client != null)
+                        // feedback is given. Each probe looks at its own client only.
+                        if (client.Client != null)
                         {
                             if (s != null)
                             {
-                                if (tcpClient.Connected)
+                                if (client.Connected)
                                 {
                                     OnDetectSucceed(s, dm);
                                 }
@@ -652,7 +653,7 @@ namespace cc.brirazo.evvetia.Models
                                     OnDetectFailed(s, dm);
                                 }
                             }
-                            tcpClient.Close();
+                            client.Close();
                         }
                     }
                     catch (Exception e)
@@ -761,7 +762,7 @@ namespace cc.brirazo.evvetia.Models
             
             if (this.Auto)
             {
-                return -1;
+                return a.Auto ? 0 : -1;
             }
 
             if (a.Auto)

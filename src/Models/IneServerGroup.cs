@@ -176,8 +176,8 @@ namespace cc.brirazo.evvetia.Models
 
         private bool _evvetiaGroupExpanded;
         /// <summary>
-        /// The expand icon is computed from this flag, so the setter raises a change for
-        /// GroupExpandIcon to make bindings reload the arrow.
+        /// The expand icon and the separator are computed from this flag, so the setter raises a
+        /// change for GroupExpandIcon and SeperaterGridVisibility to make bindings reload them.
         /// </summary>
         public bool evvetiaGroupExpanded
         {
@@ -189,6 +189,7 @@ namespace cc.brirazo.evvetia.Models
             {
                 this._evvetiaGroupExpanded = value;
                 OnPropertyChanged("GroupExpandIcon");
+                OnPropertyChanged("SeperaterGridVisibility");
             }
         }
 

@@ -89,7 +89,7 @@ namespace cc.brirazo.evvetia.Models
 
         public static bool IsRightIP(string strIPadd)
         {
-            if (Regex.IsMatch(strIPadd, "[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}"))
+            if (Regex.IsMatch(strIPadd, "^[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}$"))
             {
                 string[] strAry = strIPadd.Split('.');
                 if (strAry.Length == 4 || strAry.Length == 6)
@@ -270,12 +270,12 @@ namespace cc.brirazo.evvetia.Models
                     v2rayProcess.Start();
 
                     bool isRunningV2ray = false;
-                    // The start check is a match on the names of all running processes, not on the
-                    // exit state of the process just launched.
+                    // The start check looks for the process just launched among the running ones,
+                    // so a proxy that exited at once fails it.
                     Process[] process = Process.GetProcesses();
                     foreach (var p in process)
                     {
-                        if(p.ProcessName.Contains("proxy"))
+                        if(p.Id == v2rayProcess.Id)
                         {
                             isRunningV2ray = true;
                             break;
@@ -298,6 +298,7 @@ namespace cc.brirazo.evvetia.Models
                         if (null == tunDeviceName)
                         {
                             errorMessage = "tun2socks启动失败!";
+                            v2rayProcess.Kill();
                             return false;
                         }
                         // The TUN address, gateway and DNS are fixed. The gateway must match the
@@ -309,7 +310,7 @@ namespace cc.brirazo.evvetia.Models
                         process = Process.GetProcesses();
                         foreach (var p in process)
                         {
-                            if (p.ProcessName.Contains("tun2socks"))
+                            if (p.Id == tun2socksProcess.Id)
                             {
                                 //tun2socks started and need to configure route table
                                 Thread.Sleep(1000);
@@ -324,6 +325,7 @@ namespace cc.brirazo.evvetia.Models
                             }
                         }
                         errorMessage = "tun2socks启动失败!";
+                        v2rayProcess.Kill();
                         return false;
                     }
                     else
@@ -343,6 +345,14 @@ namespace cc.brirazo.evvetia.Models
             catch
             {
                 errorMessage = "网关启动异常";
+                try
+                {
+                    // A tun2socks that cannot be started leaves no proxy behind it.
+                    v2rayProcess?.Kill();
+                }
+                catch
+                {
+                }
                 return false;
             }
         }
@@ -484,12 +494,13 @@ namespace cc.brirazo.evvetia.Models
                 Process[] process = Process.GetProcesses();
                 foreach (var p in process)
                 {
-                    if (p.ProcessName.Contains("proxy"))
+                    if (p.ProcessName == Path.GetFileNameWithoutExtension(v2rayExeFullPath))
                     {
                         try
                         {
-                            // Only the first matching process is killed. A Win32Exception, such as
-                            // one thrown when the process has already exited, is ignored.
+                            // Only the first process with the core's own name is killed. A
+                            // Win32Exception, such as one thrown when the process has already
+                            // exited, is ignored.
                             p.Kill();
                         }
                         catch(System.ComponentModel.Win32Exception)

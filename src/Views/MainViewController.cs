@@ -393,8 +393,10 @@ namespace cc.brirazo.evvetia.Views
                         if (MyMainViewModel.Instance.ActuallyConnected == false)
                         {
                             CaltarenBigDataManager.Instance.Event("StartConnectVPN", null);
-                            StartV2RayCoreServer(out tunnelNeededRestarted);
-                            MyMainViewModel.Instance.SetCurrentStatus(ClientStatus.EConnected);
+                            if (StartV2RayCoreServer(out tunnelNeededRestarted))
+                            {
+                                MyMainViewModel.Instance.SetCurrentStatus(ClientStatus.EConnected);
+                            }
                         }
                     }
 
@@ -764,7 +766,7 @@ namespace cc.brirazo.evvetia.Views
                 qqCode += "3";
             }
 
-            qqCode = qqCode.TrimEnd(new char[] { '3' });
+            qqCode = qqCode.Substring(0, qqCode.Length - 1);
             qqCode += "2";
             url = "tencent://groupwpa/?subcmd=all&param=7B22457874506172616D223A7B226170704964223A20223231227D2C2267726F757055696E223A3" + qqCode + "C2276697369746F72223A317D";
 
@@ -2041,7 +2043,7 @@ namespace cc.brirazo.evvetia.Views
                 PingCacheLog plog = new PingCacheLog()
                 {
                     ip = server.Address,
-                    pingTime = server.PingTime.Date.ToString("yyyyMMddHHmmssfff"),
+                    pingTime = server.PingTime.ToString("yyyyMMddHHmmssfff"),
                     pingDelay = server.PingDelay
                 };
                 plogs.Add(plog);

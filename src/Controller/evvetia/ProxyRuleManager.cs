@@ -88,8 +88,8 @@ namespace cc.brirazo.evvetia.Controller.evvetia {
             // Stays null when no domain was recorded for this address, so the rule file must match
             // on the address alone.
             string host = null;
-            if(_dictIpServerMapping.ContainsKey(ip)) {
-                host = _dictIpServerMapping[ip];
+            lock(_dictIpServerMapping) {
+                _dictIpServerMapping.TryGetValue(ip, out host);
             }
 
             int rule = ProxyRuleManager.RULE_UNKNOWN;
@@ -109,8 +109,12 @@ namespace cc.brirazo.evvetia.Controller.evvetia {
         }
 
         private int GetFixedIpRule(IPAddress ip, Model.Configuration config) {
-            if(_dictIpServerMapping.ContainsKey(ip)) {
-                string host = _dictIpServerMapping[ip].ToLower();
+            string host = null;
+            lock(_dictIpServerMapping) {
+                _dictIpServerMapping.TryGetValue(ip, out host);
+            }
+            if(host != null) {
+                host = host.ToLower();
                 string[] arrHostSections = host.Split('.');
                 int sectionCount = arrHostSections.Length;
 

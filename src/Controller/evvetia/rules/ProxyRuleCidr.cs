@@ -13,14 +13,14 @@ namespace cc.brirazo.evvetia.Controller.evvetia.rules
         private IPNetwork _ipNetwork = null;
 
         /// <summary>
-        /// A bare address is stored as a /32 range.
+        /// A bare address is stored as a single-host range: /32 for IPv4, /128 for IPv6.
         /// </summary>
         public void Load(string condition, string operation)
         {
             if (!condition.Contains("/"))
             {
                 // 表示单个IP
-                condition += "/32";
+                condition += condition.Contains(":") ? "/128" : "/32";
             }
 
             this._condition = condition;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 
 namespace cc.brirazo.evvetia.Controller.evvetia.uot
 {
@@ -28,6 +29,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
         private static object _clientLock = new object();
         private static bool _connected;
         private static object _connectedLock = new object();
+        private static volatile bool _stopped;
 
         private const int REMOTE_BUFFER_LENGTH = 8192;
         private static byte[] _remoteBuffer = new byte[REMOTE_BUFFER_LENGTH];
@@ -37,10 +39,12 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
 
         /// <summary>
         /// The ready flag is cleared first so HandleServerMessage drops datagrams while
-        /// reconnecting; any partial frame from the old connection is discarded.
+        /// reconnecting; any partial frame from the old connection is discarded. When the local
+        /// proxy cannot be reached, the start is tried again a second later until it is stopped.
         /// </summary>
         public static void StartUotConnection()
         {
+            _stopped = false;
             lock (_connectedLock)
             {
                 _connected = false;
@@ -73,12 +77,19 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
             }
             catch (Exception ex)
             {
-
+                Task.Delay(1000).ContinueWith(t =>
+                {
+                    if (!_stopped)
+                    {
+                        StartUotConnection();
+                    }
+                });
             }
         }
 
         public static void StopUotConnection()
         {
+            _stopped = true;
             if (_client != null)
             {
                 _client.Close();
@@ -89,28 +100,44 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
             }
         }
 
+        /// <summary>
+        /// A handshake whose connection is closed or replaced meanwhile ends here without a
+        /// connection.
+        /// </summary>
         private static void HandshakeStep2(IAsyncResult ar)
         {
-            NetworkStream stream = ar.AsyncState as NetworkStream;
-            stream.EndRead(ar);
-            // A 10-byte version 5 request whose address type is IPv4, with an all-zero address and
-            // port; the reply is read as 10 bytes.
-            var udpPacket = new byte[] { 0x05, 0x01, 0x63, 0x01, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-            stream.Write(udpPacket, 0, udpPacket.Length);
+            try
+            {
+                NetworkStream stream = ar.AsyncState as NetworkStream;
+                stream.EndRead(ar);
+                // A 10-byte version 5 request whose address type is IPv4, with an all-zero address
+                // and port; the reply is read as 10 bytes.
+                var udpPacket = new byte[] { 0x05, 0x01, 0x63, 0x01, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+                stream.Write(udpPacket, 0, udpPacket.Length);
 
-            var bzReadBuff = new byte[32];
-            stream.BeginRead(bzReadBuff, 0, 10, HandshakeStep3, stream);
+                var bzReadBuff = new byte[32];
+                stream.BeginRead(bzReadBuff, 0, 10, HandshakeStep3, stream);
+            }
+            catch (Exception ex)
+            {
+            }
         }
 
         private static void HandshakeStep3(IAsyncResult ar)
         {
-            NetworkStream stream = ar.AsyncState as NetworkStream;
-            stream.EndRead(ar);
-            // The read loop is armed before the ready flag is set.
-            stream.BeginRead(_remoteBuffer, 0, REMOTE_BUFFER_LENGTH, RemoteRecvCallback, stream);
-            lock (_connectedLock)
+            try
             {
-                _connected = true;
+                NetworkStream stream = ar.AsyncState as NetworkStream;
+                stream.EndRead(ar);
+                // The read loop is armed before the ready flag is set.
+                stream.BeginRead(_remoteBuffer, 0, REMOTE_BUFFER_LENGTH, RemoteRecvCallback, stream);
+                lock (_connectedLock)
+                {
+                    _connected = true;
+                }
+            }
+            catch (Exception ex)
+            {
             }
         }
 
@@ -121,24 +148,30 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
             {
                 var packetLen = stream.EndRead(ar);
                 // A zero-length read means the proxy closed the connection, so the handshake is
-                // redone; any exception does the same.
+                // redone; any exception does the same, unless the relay was stopped.
                 if (packetLen > 0)
                 {
                     HandleRemotePackage(_remoteBuffer, packetLen);
                     stream.BeginRead(_remoteBuffer, 0, REMOTE_BUFFER_LENGTH, RemoteRecvCallback, stream);
                 }
-                else
+                else if (!_stopped)
                 {
                     StartUotConnection();
                 }
             }
             catch (System.IO.IOException ex)
             {
-                StartUotConnection();
+                if (!_stopped)
+                {
+                    StartUotConnection();
+                }
             }
             catch (Exception ex)
             {
-                StartUotConnection();
+                if (!_stopped)
+                {
+                    StartUotConnection();
+                }
             }
         }
 
@@ -194,7 +227,8 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
 
         /// <summary>
         /// A frame body is a relay header, a 2-byte port and the payload. It becomes a datagram of
-        /// three zero bytes, the header and the payload, sent to that port.
+        /// three zero bytes, the header and the payload, sent to that port on this machine, where
+        /// the local client is.
         /// </summary>
         private static void udpovertcp_recv(BinaryReader brTransfer, int data_len)
         {
@@ -209,7 +243,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
             Array.Copy(realData, 0, sendData, 3 + nProxyHeaderLen, realData.Length);
             var local_port = GetMatchPort(dest_port, bzHeader);
 
-            _udpServer.Send(sendData, sendData.Length, "192.168.2.12", local_port);
+            _udpServer.Send(sendData, sendData.Length, "127.0.0.1", local_port);
         }
 
         private static int GetMatchPort(int source_port, byte[] bzHeader)
@@ -262,7 +296,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
             AddMatchPort(sourcePort, sourcePort);
             var realPackage = new byte[length + 1];
             // Bytes 3 to 9 hold the address type, address and port. The source port goes after
-            // them, and the payload is copied from byte 10.
+            // them, and the payload is copied from byte 10. Only IPv4 datagrams are relayed.
             if (packet[3] == 1)
             {
                 realPackage[0] = (byte)((length - 1) >> 8);
@@ -271,6 +305,10 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
                 realPackage[9] = (byte)(sourcePort >> 8);
                 realPackage[10] = (byte)(sourcePort & 0xff);
                 Array.Copy(packet, 10, realPackage, 11, length - 10);
+            }
+            else
+            {
+                return;
             }
             // Keeps concurrent calls from interleaving their frames on the stream.
             lock (_clientLock)
