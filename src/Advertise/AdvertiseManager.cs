@@ -322,7 +322,7 @@ namespace cc.brirazo.evvetia.Advertise
             string advPath = Path.Combine(Utils.GetConfPath(), AdvertiseConfigName);
             try
             {
-                BinaryWriter bw = new BinaryWriter(new FileStream(advPath, FileMode.Create));
+                using BinaryWriter bw = new BinaryWriter(new FileStream(advPath, FileMode.Create));
                 // File layout. First an int version (2) and an int position count. Each position
                 // has a string id and an int target count. Each target has a string URL and an int
                 // image count. Each image has a string URL, an int byte length (0 when absent) and
@@ -368,12 +368,12 @@ namespace cc.brirazo.evvetia.Advertise
             string advPath = Path.Combine(Utils.GetConfPath(), AdvertiseConfigName);
             try
             {
-                FileStream file = new FileStream(advPath, FileMode.Open);
+                using FileStream file = new FileStream(advPath, FileMode.Open);
                 if (file == null)
                 {
                     return false;
                 }
-                BinaryReader br = new BinaryReader(file);
+                using BinaryReader br = new BinaryReader(file);
                 int header = br.ReadInt32();
                 // Any other header value reads nothing further and still returns true.
                 if (header == 1)

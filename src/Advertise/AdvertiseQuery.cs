@@ -79,7 +79,7 @@ namespace cc.brirazo.evvetia.Advertise
 				{
 					try
 					{
-						var stream = request.EndGetRequestStream(ac);
+						using var stream = request.EndGetRequestStream(ac);
 						stream.Write(utf8Data, 0, utf8Data.Length);
 						stream.Flush();
 						stream.Close();
@@ -97,12 +97,12 @@ namespace cc.brirazo.evvetia.Advertise
 							{
 								// Most non-200 replies surface as a WebException from
 								// EndGetResponse and land in the catch below.
-								var response = (ar.AsyncState as HttpWebRequest).EndGetResponse(ar) as System.Net.HttpWebResponse;
+								using var response = (ar.AsyncState as HttpWebRequest).EndGetResponse(ar) as System.Net.HttpWebResponse;
 								if (response.StatusCode == HttpStatusCode.OK)
 								{
 									// Reader and response are closed before the handler runs, so
 									// the connection is not held while it works.
-									var reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
+									using var reader = new System.IO.StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
 									string json = reader.ReadToEnd();
 									reader.Close();
 									response.Close();
@@ -115,8 +115,9 @@ namespace cc.brirazo.evvetia.Advertise
 									am.OnGetAdvertiseResult(null);
 								}
 							}
-							catch (Exception)
+							catch (Exception e)
 							{
+								(e as WebException)?.Response?.Close();
 								am.OnGetAdvertiseResult(null);
 							}
 

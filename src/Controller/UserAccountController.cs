@@ -27,6 +27,27 @@ namespace cc.brirazo.evvetia.Controller
 
         #endregion
 
+        /// <summary>
+        /// The reply as a dictionary, or null when it is not a JSON object or its status is not a
+        /// number, so that the handlers report a failure instead of throwing.
+        /// </summary>
+        private static Dictionary<string, object> ParseReply(string result)
+        {
+            try
+            {
+                var tUserDic = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
+                if (tUserDic != null && tUserDic.ContainsKey("status"))
+                {
+                    Convert.ToInt32(tUserDic["status"]);
+                }
+                return tUserDic;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         #region user_account_function
 
         public void UpdatePassword(string oldPassword, string newPassword)
@@ -73,15 +94,14 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnRegisterFailure(null);
                 return;
             }
-            // Only a null result is turned into a failure callback. A reply that is not a JSON
-            // object makes this call throw out of the handler.
-            var tUserDic = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-            if (tUserDic.ContainsKey("status"))
+            // A reply that is not a JSON object, or whose status is not a number, is a failure
+            // like a null result.
+            var tUserDic = ParseReply(result);
+            if (tUserDic != null && tUserDic.ContainsKey("status"))
             {
                 var status = tUserDic["status"];
                 // JSON integers come back from Newtonsoft as Int64, so the status is narrowed to
-                // int before use. A reply of {"status":1} sends "1" to analytics, and a
-                // non-numeric status throws here.
+                // int before use. A reply of {"status":1} sends "1" to analytics.
                 string tStatus = Convert.ToInt32(status).ToString();
                 // Tracking runs before the outcome branch, so failures are reported as well as
                 // successes. A null reply or a reply without "status" is never tracked.
@@ -133,8 +153,8 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnRegisterFailure(null);
                 return;
             }
-            var tUserDic = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-            if (tUserDic.ContainsKey("status"))
+            var tUserDic = ParseReply(result);
+            if (tUserDic != null && tUserDic.ContainsKey("status"))
             {
                 var status = tUserDic["status"];
                 string tStatus = Convert.ToInt32(status).ToString();
@@ -190,8 +210,8 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnForgetPasswordFailure(null);
                 return;
             }
-            var tUserDic = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-            if (tUserDic.ContainsKey("status"))
+            var tUserDic = ParseReply(result);
+            if (tUserDic != null && tUserDic.ContainsKey("status"))
             {
                 var status = tUserDic["status"];
                 string tStatus = Convert.ToInt32(status).ToString();
@@ -246,8 +266,8 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnPasswordVerifyFailure(null);
                 return;
             }
-            var tUserDic = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-            if (tUserDic.ContainsKey("status"))
+            var tUserDic = ParseReply(result);
+            if (tUserDic != null && tUserDic.ContainsKey("status"))
             {
                 var status = tUserDic["status"];
                 string tStatus = Convert.ToInt32(status).ToString();
@@ -299,8 +319,8 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnChangePasswordFailure();
                 return;
             }
-            var tUserDic = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-            if (tUserDic.ContainsKey("status"))
+            var tUserDic = ParseReply(result);
+            if (tUserDic != null && tUserDic.ContainsKey("status"))
             {
                 var status = tUserDic["status"];
                 string tStatus = Convert.ToInt32(status).ToString();

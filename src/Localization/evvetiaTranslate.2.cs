@@ -97,8 +97,8 @@ namespace cc.brirazo.evvetia.Localization
             dt.Add("S_Label_Audio", new List<string>() { "zh-cn", "音乐", "zh-tw", "音樂", "en", "Music websites" });
             dt.Add("S_Label_AlreadySupportManyTargets", new List<string>() { "zh-cn", "目前已支持国内98%以上的网页", "zh-tw", "現時已支持國內98%以上的網頁", "en", "All the top sites in China alreay supported" });
             dt.Add("S_Label_TheAboveIconsAreClickable", new List<string>() { "zh-cn", "直接点击以上图标可以打开该网站并进行加速", "zh-tw", "直接點擊以上圖標可以打開該網站並進行加速", "en", "You can click these icons to try." });
-            dt.Add("S_Label_WfpTheAboveIconsAreClickable", new List<string>() { "zh-cn", "已完美支持以上应用（含原生UWP应用）及网页", "zh-tw", "已完美支持以上應用（含原生UWP應用）及網頁", "en", "All the top sites in China alreay supported" });
-            dt.Add("S_Label_WfpAlreadySupportManyTargets", new List<string>() { "zh-cn", "目前已支持国内98%以上的应用及网页", "zh-tw", "現時已支持國內98%以上的應用及網頁", "en", "You can click these icons to try." });
+            dt.Add("S_Label_WfpTheAboveIconsAreClickable", new List<string>() { "zh-cn", "已完美支持以上应用（含原生UWP应用）及网页", "zh-tw", "已完美支持以上應用（含原生UWP應用）及網頁", "en", "You can click these icons to try." });
+            dt.Add("S_Label_WfpAlreadySupportManyTargets", new List<string>() { "zh-cn", "目前已支持国内98%以上的应用及网页", "zh-tw", "現時已支持國內98%以上的應用及網頁", "en", "All the top sites in China alreay supported" });
 
 
 
@@ -290,7 +290,7 @@ namespace cc.brirazo.evvetia.Localization
 		    dt.Add("S_Label_DiscountCoupon", new List<string>() { "zh-cn", "优惠券", "zh-tw", "優惠券", "en", "Discount" });
 		    dt.Add("S_Label_WaitCouponList", new List<string>() { "zh-cn", "获取卡券中...", "zh-tw", "獲取卡券中…", "en", "Getting Coupons..." });
 		    dt.Add("S_Label_NoCouponTip", new List<string>() { "zh-cn", "客官，这里没有卡券哦。", "zh-tw", "客官，這裡沒有卡券哦。", "en", "No Coupon now" });
-		    dt.Add("S_Label_ExpireAfter", new List<string>() { "zh-cn", "有效期至：{0}", "zh-tw", "有效期至：", "en", "Expire On:" });
+		    dt.Add("S_Label_ExpireAfter", new List<string>() { "zh-cn", "有效期至：{0}", "zh-tw", "有效期至：{0}", "en", "Expire On:{0}" });
 		    dt.Add("S_Label_CouponDetail", new List<string>() { "zh-cn", "查看详情", "zh-tw", "查看詳情", "en", "Details" });
 		    dt.Add("S_Label_CouponGiveGift", new List<string>() { "zh-cn", "赠送好友", "zh-tw", "贈送好友", "en", "As Gift" });
 		    dt.Add("S_Label_CouponUseNow", new List<string>() { "zh-cn", "立刻使用", "zh-tw", "立刻使用", "en", "Use Now" });

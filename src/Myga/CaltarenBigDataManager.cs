@@ -210,7 +210,7 @@ namespace cc.brirazo.evvetia.Myga
                 {
                     try
                     {
-                        Stream stream = request.EndGetRequestStream(ar);
+                        using Stream stream = request.EndGetRequestStream(ar);
                         stream.Write(utf8Data, 0, utf8Data.Length);
                         stream.Flush();
                         stream.Close();
@@ -220,8 +220,9 @@ namespace cc.brirazo.evvetia.Myga
                     }
                     catch (Exception)
                     {
-                        // A failure while writing the body ends here without calling
-                        // OnEventResult, so only failures from the response stage are retried.
+                        // A failure while writing the body is retried like one from the response
+                        // stage.
+                        OnEventResult(json, retryCount);
                         return;
                     }
                     try
@@ -233,10 +234,10 @@ namespace cc.brirazo.evvetia.Myga
                                 // The request comes back through AsyncState because it is passed
                                 // as the state argument to BeginGetResponse below.
                                 HttpWebRequest ar2 = ar1.AsyncState as HttpWebRequest;
-                                HttpWebResponse response = ar2.EndGetResponse(ar1) as HttpWebResponse;
+                                using HttpWebResponse response = ar2.EndGetResponse(ar1) as HttpWebResponse;
                                 if (response.StatusCode == HttpStatusCode.OK)
                                 {
-                                    StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
+                                    using StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
                                     string responseData = streamReader.ReadToEnd();
                                     streamReader.Close();
                                     response.Close();

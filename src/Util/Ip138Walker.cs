@@ -21,6 +21,8 @@ namespace cc.brirazo.evvetia.Util
             {
                 try
                 {
+                    if (contentFirst == null)
+                        return;
                     var keyExp1 = "iframe src=";
                     var pos1 = contentFirst.IndexOf(keyExp1, StringComparison.Ordinal) + keyExp1.Length + 1;
                     var i = contentFirst.IndexOf("\"", pos1, StringComparison.Ordinal);
@@ -28,8 +30,6 @@ namespace cc.brirazo.evvetia.Util
 
                     var tag1 = "?tag=" + DateTime.Now.ToBinary();
                     url += tag1;
-                    if (contentFirst == null)
-                        return;
                     GetWebContent(url, delegate(string contentSecond)
                     {
                         if (contentSecond == null)
@@ -101,7 +101,7 @@ namespace cc.brirazo.evvetia.Util
                 {
                     try
                     {
-                        var response = (ar.AsyncState as HttpWebRequest).EndGetResponse(ar) as HttpWebResponse;
+                        using var response = (ar.AsyncState as HttpWebRequest).EndGetResponse(ar) as HttpWebResponse;
                         if (response.StatusCode == HttpStatusCode.OK)
                         {
                             var ms = new MemoryStream(); // <--- copy to here
@@ -142,14 +142,14 @@ namespace cc.brirazo.evvetia.Util
 
         private static async Task<string> GetWebContent_1(string url)
         {
-            var client = new WebClient();
+            using var client = new WebClient();
             client.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore);
             client.Proxy = new WebProxy
             {
                 Address = new Uri("http://127.0.0.1:" + MainViewController.Instance.GetProxyPort())
             };
 
-            var resFirst = await client.OpenReadTaskAsync(url);
+            using var resFirst = await client.OpenReadTaskAsync(url);
             var bufferFirst = new byte[1024*512];
             var pos = 0;
             while (resFirst.CanRead)

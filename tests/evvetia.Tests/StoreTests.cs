@@ -91,7 +91,7 @@ namespace evvetia.Tests
         {
             using var b = new Backend();
             var me = b.SignUp("buyer@mail.test", "pw").fields;
-            b.Manager.RootCategory("VIP", b.Replies);
+            b.Manager.RootCategory("BrirazoVIP", b.Replies);
             int root = b.Replies.Next<EvvetiaRootCategoryResponseTable>("OnRootCategory").fields.rootCategoryId;
             b.Manager.GoodsCategory(1, 10, root, b.Replies);
             var categories = b.Replies.Next<EvvetiaGoodsCategoryResponseTable>("OnGoodsCategoryResult").fields.categorys;

@@ -31,6 +31,7 @@ namespace evvetia.Tests
                 {
                     Assert.NotEqual("INVALID", evvetiaTranslate.GetString(key, lang));
                 }
+                Assert.EndsWith("2027.01.31", string.Format(evvetiaTranslate.GetString("S_Label_ExpireAfter", lang), "2027.01.31"));
             }
 
             var config = Backend.Config;

@@ -171,7 +171,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 {
                     try
                     {
-                        Stream reqStream = request.EndGetRequestStream(ac);
+                        using Stream reqStream = request.EndGetRequestStream(ac);
                         reqStream.Write(postBytes, 0, postBytes.Length);
                         reqStream.Flush();
                         reqStream.Close();
@@ -205,7 +205,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                             try
                             {
                                 // AsyncState is the request passed as state to BeginGetResponse.
-                                HttpWebResponse response = ((ar.AsyncState as HttpWebRequest)?.EndGetResponse(ar)) as HttpWebResponse;
+                                using HttpWebResponse response = ((ar.AsyncState as HttpWebRequest)?.EndGetResponse(ar)) as HttpWebResponse;
                                 IsQuerying = false;
 
                                 // HttpWebRequest raises a WebException for error statuses, which
@@ -213,7 +213,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                                 // success codes.
                                 if (response.StatusCode == HttpStatusCode.OK)
                                 {
-                                    StreamReader respStreamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
+                                    using StreamReader respStreamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
                                     String ss = respStreamReader.ReadToEnd();
                                     respStreamReader.Close();
                                     response.Close();
@@ -326,19 +326,19 @@ namespace cc.brirazo.evvetia.Controller.evvetia
 
                     if (queryResult != null && queryResult.status == 1)
                     {
-                        // Once set by either pass, this stays true until the next
-                        // QueryMessageForOnce.
-                        _queryResultReceived = true;
                         // 成功 更新窗口消息列表
                         foreach (EvvetiaMessageQueryResponseTable.Message message in queryResult.fields.list)
                         {
                             // Reformats in place to the display format. DateTime.Parse uses the
                             // current culture. An unparsable value throws into the catch below,
-                            // which skips UpdateMessages for this pass.
+                            // which skips UpdateMessages for this pass and leaves it unreceived.
                             message.createTime = DateTime.Parse(message.createTime).ToString("yyyy-MM-dd HH:mm");
                         }
 
                         MyMessageModel.Instance.UpdateMessages(_queryingMessageType, queryResult.fields.list);
+                        // Once set by either pass, this stays true until the next
+                        // QueryMessageForOnce.
+                        _queryResultReceived = true;
                     }
                     else if (queryResult != null && queryResult.status == -5)
                     {

@@ -119,10 +119,10 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 {
                     try
                     {
-                        HttpWebResponse response = ((ar.AsyncState as HttpWebRequest)?.EndGetResponse(ar)) as HttpWebResponse;
+                        using HttpWebResponse response = ((ar.AsyncState as HttpWebRequest)?.EndGetResponse(ar)) as HttpWebResponse;
                         if (response.StatusCode == HttpStatusCode.OK)
                         {
-                            StreamReader respStreamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8,
+                            using StreamReader respStreamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8,
                                 false);
                             String ss = respStreamReader.ReadToEnd();
                             respStreamReader.Close();
@@ -141,6 +141,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     }
                     catch (Exception e)
                     {
+                        (e as WebException)?.Response?.Close();
                         string ip = MainViewController.Instance.GetHttpDnsResult();
                         // Only exceptions trigger the single IP retry. A non-200 response is
                         // reported without retrying.

@@ -232,6 +232,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 }
                 catch (Exception)
                 {
+                    requestStream.Close();
                     IsQuerying = false;
                     if (forHttpDns)
                     {
@@ -338,7 +339,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     {
                         try
                         {
-                            Stream requestStream = request.EndGetRequestStream(ac);
+                            using Stream requestStream = request.EndGetRequestStream(ac);
                             requestStream.Write(utf8Data, 0, utf8Data.Length);
                             requestStream.Flush();
                             requestStream.Close();
@@ -1069,7 +1070,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
             {
                 {
                     "rootCategoryName",
-                    "BrirazoVIP"
+                    rootName
                 },
                 {
                     "lang",
