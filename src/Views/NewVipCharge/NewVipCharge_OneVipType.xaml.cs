@@ -20,9 +20,8 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-                // The tile style depends only on whether any type is selected, not on this tile's
-                // own index, so all tiles switch look together.
-                if (MyNewVipViewModel.Instance.SelectedType != null)
+                // Only the tile whose type is the selected one takes the selected look.
+                if (MyNewVipViewModel.Instance.TypeList.IndexOf(MyNewVipViewModel.Instance.SelectedType) == _typeIndex)
                 {
                     return new SolidColorBrush(Color.FromRgb(255, 247, 239));
                 }
@@ -37,7 +36,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-                if (MyNewVipViewModel.Instance.SelectedType != null)
+                if (MyNewVipViewModel.Instance.TypeList.IndexOf(MyNewVipViewModel.Instance.SelectedType) == _typeIndex)
                 {
                     return new SolidColorBrush(Color.FromRgb(255, 173, 17));
                 }
@@ -48,13 +47,14 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
             }
         }
         /// <summary>
-        /// Border width goes from 1 to 2 when a type is selected, matching the orange border brush.
+        /// Border width goes from 1 to 2 when this tile's type is selected, matching the orange border
+        /// brush.
         /// </summary>
         public double VipTypeBorderWidth
         {
             get
             {
-                if (MyNewVipViewModel.Instance.SelectedType != null)
+                if (MyNewVipViewModel.Instance.TypeList.IndexOf(MyNewVipViewModel.Instance.SelectedType) == _typeIndex)
                 {
                     return 2;
                 }
