@@ -79,6 +79,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
             MyNewVipViewModel.Instance.ShowCreditCardPaySuccessMask = false;
 
             GetBindingExpression(VisibilityProperty)?.UpdateTarget();
+            Grid_CreditCardPaySuccess.GetBindingExpression(VisibilityProperty)?.UpdateTarget();
         }
 
         private void BarcodePaySuccess_OnMouseDown(object sender, MouseButtonEventArgs e)
@@ -88,6 +89,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
             MyNewVipViewModel.Instance.ShowBarcodePaySuccessMask = false;
 
             GetBindingExpression(VisibilityProperty)?.UpdateTarget();
+            Grid_BarcodePaySuccess.GetBindingExpression(VisibilityProperty)?.UpdateTarget();
         }
     }
 }
