@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -126,6 +127,26 @@ namespace evvetia.Tests
             Assert.Equal(3, b.Replies.Next<EvvetiaPayExtraResponseTable>("OnExtraResult").fields.payMetadata.Count);
             b.Manager.QueryPayResource(me.userId, me.token, b.Replies);
             Assert.False(string.IsNullOrEmpty(b.Replies.Next<EvvetiaPayResourceResponseTable>("OnResourceResult").fields.publishKey));
+        }
+
+        /// <summary>
+        /// The monthly price that VipProductItem splits at its point reads the plan's price the
+        /// same under a culture whose decimal mark is a comma.
+        /// </summary>
+        [Fact]
+        public void MonthlyPriceIsTheSameInACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var good = new EvvetiaGoodsGoodsListResponseTable.Good { originalPrice = "10.5", monthFromTag = 4 };
+                Assert.Equal(2.6, good.GetOneMonthCost());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -61,8 +62,9 @@ namespace cc.brirazo.evvetia.Views.S2Vip
             {
                 var cost = _model.GetOneMonthCost();
                 // The ".00" format always gives two decimals and no leading zero, e.g. 12.5 gives
-                // "12.50", and the part from the point on is ".50".
-                var costPart = String.Format("{0:.00}", cost);
+                // "12.50", and the part from the point on is ".50". The invariant culture keeps
+                // the point in any culture.
+                var costPart = String.Format(CultureInfo.InvariantCulture, "{0:.00}", cost);
                 var pointIndex = costPart.IndexOf('.');
                 string decimalPart = costPart.Substring(pointIndex);   //小数部分
                 // A whole monthly cost shows no decimals, e.g. 30.00 gives "30" followed by the

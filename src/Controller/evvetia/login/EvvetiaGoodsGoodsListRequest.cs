@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 
 namespace cc.brirazo.evvetia.Controller.evvetia.login
@@ -85,12 +86,11 @@ namespace cc.brirazo.evvetia.Controller.evvetia.login
             }
 
             /// <summary>
-            /// Counts digits after '.' in the default ToString form; only '.' is taken as the
-            /// decimal mark.
+            /// Counts digits after '.' in the invariant ToString form, whose decimal mark is '.'.
             /// </summary>
             private int getDecimalCount(double value)
             {
-                var s = value.ToString() ?? "";
+                var s = value.ToString(CultureInfo.InvariantCulture) ?? "";
                 var index = s.IndexOf(".");
                 if (index < 0)
                 {
@@ -105,16 +105,16 @@ namespace cc.brirazo.evvetia.Controller.evvetia.login
                 if (monthFromTag > 0.0001)
                 {
                     // A null originalPrice converts to 0. Non-numeric text throws.
-                    var originPrice = Convert.ToDouble(this.originalPrice) / this.monthFromTag;
-                    var originPriceDecimalCount = getDecimalCount(Convert.ToDouble(this.originalPrice));
+                    var originPrice = Convert.ToDouble(this.originalPrice, CultureInfo.InvariantCulture) / this.monthFromTag;
+                    var originPriceDecimalCount = getDecimalCount(Convert.ToDouble(this.originalPrice, CultureInfo.InvariantCulture));
                     var perMonthPriceDecimalCount = getDecimalCount(originPrice);
                     // Extra decimals are cut, not rounded, down to the original price's count:
                     // "10.5" over 4 months is 2.625, which becomes 2.6.
                     if(perMonthPriceDecimalCount > originPriceDecimalCount) {
-                        var tempStr = (originPrice.ToString() ?? "");
+                        var tempStr = (originPrice.ToString(CultureInfo.InvariantCulture) ?? "");
                         tempStr = tempStr.Substring(0, tempStr.Length - (perMonthPriceDecimalCount - originPriceDecimalCount));
 
-                        originPrice = Convert.ToDouble(tempStr);
+                        originPrice = Convert.ToDouble(tempStr, CultureInfo.InvariantCulture);
                     }
 
                     return originPrice;
