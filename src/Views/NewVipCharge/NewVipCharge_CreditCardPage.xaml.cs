@@ -154,14 +154,14 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
             // price panel's, is refreshed by hand. Call this after any view-model change the page
             // shows.
             GetBindingExpression(VisibilityProperty)?.UpdateTarget();
-            Text_CardNumber.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
+            Text_CardNumber.GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
             Label_CardNumberTip.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
             Combo_Years.GetBindingExpression(ComboBox.TextProperty)?.UpdateTarget();
             Combo_Years.GetBindingExpression(ItemsControl.ItemsSourceProperty)?.UpdateTarget();
             Combo_Months.GetBindingExpression(ComboBox.TextProperty)?.UpdateTarget();
             Combo_Months.GetBindingExpression(ItemsControl.ItemsSourceProperty)?.UpdateTarget();
             Label_CardExpirationTip.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
-            Text_CardCVV.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
+            Text_CardCVV.GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
             Label_CardCVVTip.GetBindingExpression(TextBlock.TextProperty)?.UpdateTarget();
             Panel_Price.UpdateBindings();
             Button_ConfirmBuy.GetBindingExpression(ContentProperty)?.UpdateTarget();

@@ -26,7 +26,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
                 if(MyNewVipViewModel.Instance.TypeList.Count > 0 &&
                     MyNewVipViewModel.Instance.SelectedType != null &&
-                    !StringEx.IsNullOrEmpty(MyNewVipViewModel.Instance.SelectedType.desc.Trim()))
+                    !StringEx.IsNullOrEmpty(MyNewVipViewModel.Instance.SelectedType.desc?.Trim()))
                 {
                     localVisi = true;
                 }
