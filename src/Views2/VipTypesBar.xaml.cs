@@ -156,7 +156,7 @@ namespace cc.brirazo.evvetia.Views2
 
         private void Button_VipType_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Button_VipType_OnClick(object sender, RoutedEventArgs e)

@@ -50,7 +50,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
 
         private void Button_Back_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Button_Back_OnClick(object sender, RoutedEventArgs e)
@@ -94,7 +94,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
 
         private void SwitchButtonsLabel_MouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
         #endregion
         public void UseCoupon(IneCoupon coupon)

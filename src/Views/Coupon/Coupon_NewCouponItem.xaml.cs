@@ -56,14 +56,13 @@ namespace cc.brirazo.evvetia.Views.Coupon
 
         private void Button_UseNow_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            // OverrideCursor applies to the whole application, so the leave handler must restore
-            // the arrow.
+            // OverrideCursor applies to the whole application, so the leave handler must clear it.
             Mouse.OverrideCursor = Cursors.Hand;
         }
 
         private void Button_UseNow_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Button_UseNow_OnClick(object sender, RoutedEventArgs e)

@@ -130,7 +130,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
 
         private void Button_Close_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Button_Close_OnClick(object sender, RoutedEventArgs e)
@@ -147,7 +147,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
 
         private void Button_Ad_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Button_Ad_OnClick(object sender, RoutedEventArgs e)

@@ -175,7 +175,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         private void Button_Back_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Button_Back_OnClick(object sender, RoutedEventArgs e)

@@ -287,7 +287,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         private void title_close_button_MouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         /// <summary>

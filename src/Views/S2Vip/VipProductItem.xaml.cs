@@ -183,8 +183,8 @@ namespace cc.brirazo.evvetia.Views.S2Vip
 
         private void Button_Purchase_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            // 将鼠标光标恢复为箭头形状
-            Mouse.OverrideCursor = Cursors.Arrow;
+            // 清除全局光标，各控件恢复自己的光标
+            Mouse.OverrideCursor = null;
             Border_Frame.Visibility = Visibility.Hidden;
         }
 

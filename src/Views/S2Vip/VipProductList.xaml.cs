@@ -127,7 +127,7 @@ namespace cc.brirazo.evvetia.Views.S2Vip
 
         private void Button_SlideLeft_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Button_SlideLeft_OnClick(object sender, RoutedEventArgs e)

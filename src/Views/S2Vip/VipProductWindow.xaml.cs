@@ -309,7 +309,7 @@ namespace cc.brirazo.evvetia.Views.S2Vip
 
         private void Button_VipFrontTab_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         /// <summary>
