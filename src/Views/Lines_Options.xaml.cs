@@ -215,9 +215,12 @@ namespace cc.brirazo.evvetia.Views
             {
                 var _isFirstFree = false;
                 Bar_FreeTitle.Visibility = Visibility.Collapsed;
-                // This is cleared before refilling so mainland free servers are not added twice
-                // across calls.
-                MyMainViewModel.Instance.ChinaFreeServer.InternalSubLines.Clear();
+                // Only the mainland page fills the shared mainland free list, so only it clears it
+                // before refilling: no duplicates across calls, and the overseas page keeps them.
+                if (selectedTag.Equals("0"))
+                {
+                    MyMainViewModel.Instance.ChinaFreeServer.InternalSubLines.Clear();
+                }
 
                 foreach (var s in servers)
                 {
