@@ -12,6 +12,7 @@ namespace cc.brirazo.evvetia.Views.App
         /// <summary>
         /// Reads the dropped shell items and renders each one's thumbnail to PNG in memory. Only
         /// drops that carry the "Shell IDList Array" format are handled; otherwise 0 is returned.
+        /// Returns the number of items whose thumbnail was read, with maxIndex the last one's index.
         /// </summary>
         public static int OnDrop(object sender, DragEventArgs e, out int maxIndex)
         {
@@ -37,6 +38,9 @@ namespace cc.brirazo.evvetia.Views.App
                         // MemoryStream.ToArray still works after Close, so the encoded PNG bytes
                         // can be copied into a fresh stream for the GDI+ Bitmap.
                         Bitmap bm = new Bitmap(new MemoryStream(ms.ToArray()));
+                        bm.Dispose();
+                        count++;
+                        maxIndex++;
                     }
                     catch (Exception ex)
                     {

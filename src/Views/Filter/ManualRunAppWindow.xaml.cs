@@ -111,8 +111,8 @@ namespace cc.brirazo.evvetia.Views.Filter
         }
 
         /// <summary>
-        /// Scrolls AppsScrollView so the child at the given index sits at the top. The offset is
-        /// the summed height of the children before it.
+        /// Scrolls AppsScrollView so the App_OneBanner at the given index sits at the top. The
+        /// offset is the summed height of the children before it.
         /// </summary>
         public void ScrollToIndex(int index)
         {
@@ -122,13 +122,15 @@ namespace cc.brirazo.evvetia.Views.Filter
             {
                 UserControl userControl = item as UserControl;
                 App_OneBanner Banner = item as App_OneBanner;
-                // Only an App_OneBanner can stop the walk. Any other UserControl child still adds
-                // its height to the offset.
+                // Only an App_OneBanner can stop the walk, and only banners are counted toward the
+                // index. Any other UserControl child still adds its height to the offset.
                 if ((Banner != null) && cnt == index)
                 {
                     AppsScrollView.ScrollToVerticalOffset(height);
                     break;
                 }
+                if (Banner != null)
+                    cnt++;
                 // Each child passed adds its rendered height and vertical margins: 40 high with
                 // margins 5 and 5 adds 50. ActualHeight comes from the last layout pass, so a
                 // child not yet laid out adds only its margins.
