@@ -15,7 +15,7 @@ namespace cc.brirazo.evvetia.Views {
             get { return evvetiaTranslate.GetString("S_Label_GettingLines"); }
         }
 
-        private Visibility LinesConnectingVisibility {
+        public Visibility LinesConnectingVisibility {
             get {
                 // The controller singleton may not exist yet, and that case reads as hidden.
                 if (MainViewController.Instance != null && MainViewController.Instance.IsGettingLines()) {

@@ -143,8 +143,11 @@ namespace cc.brirazo.evvetia.Views.viewControl
                 }
 
                 // Check marks are recomputed each time the submenu opens, because the running
-                // server can change after the items are built.
-                _linksItem.SubmenuOpened += (object sender, RoutedEventArgs args) => {
+                // server can change after the items are built. The previous load's handler is
+                // removed first so handlers do not pile up across loads.
+                if (_linksOpened != null)
+                    _linksItem.SubmenuOpened -= _linksOpened;
+                _linksItem.SubmenuOpened += _linksOpened = (object sender, RoutedEventArgs args) => {
                     foreach (MenuItem menu in _linksItem.Items) {
                         if (menu.Tag == MyMainViewModel.Instance.RunningServer) {
                             menu.IsChecked = true;
@@ -195,9 +198,9 @@ namespace cc.brirazo.evvetia.Views.viewControl
             _contextMenu = new ContextMenu();
             _contextMenu.DataContext = this;
             _contextMenu.Items.Add(_enableItem = CreateMenuItem("EnableTunnelMenu", new EnableTunnelCommand(_controller)));
-            _smartModeItem = CreateMenuItem("SmartModeMenu",new EnablePACCommand(_controller));
+            _contextMenu.Items.Add(_smartModeItem = CreateMenuItem("SmartModeMenu",new EnablePACCommand(_controller)));
 
-            _vpnModeItem = CreateMenuItem("VpnModeMenu", null);
+            _contextMenu.Items.Add(_vpnModeItem = CreateMenuItem("VpnModeMenu", null));
             _vpnModeItem.Items.Add(_vpnModeRunAppItem = CreateMenuItem("VpnModeRunAppMenu", new VpnModeRunAppCommand(_controller)));
             _vpnModeItem.Items.Add(_vpnModeSockscapItem = CreateMenuItem("VpnModeSockscapMenu", new VpnModeSockscapCommand(_controller)));
             _vpnModeItem.Items.Add(_vpnModeBrowserSmartItem = CreateMenuItem("VpnModeBrowserSmartMenu", new VpnModeBrowserSmartCommand(_controller)));
@@ -260,6 +263,11 @@ namespace cc.brirazo.evvetia.Views.viewControl
         public void UpdateBindings(){
             _enableItem.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
             _smartModeItem?.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
+            _vpnModeItem?.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
+            _vpnModeRunAppItem?.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
+            _vpnModeSockscapItem?.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
+            _vpnModeBrowserSmartItem?.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
+            _vpnModeBrowserGlobalItem?.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
             _linksItem?.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
             _languageItem?.GetBindingExpression(MenuItem.HeaderProperty)?.UpdateTarget();
             
@@ -418,6 +426,7 @@ namespace cc.brirazo.evvetia.Views.viewControl
 
         private MainViewController _controller;
         private ContextMenu _contextMenu;
+        private RoutedEventHandler _linksOpened;
         private MenuItem       _enableItem,
                                _smartModeItem,_vpnModeItem,_vpnModeRunAppItem, _vpnModeSockscapItem, _vpnModeBrowserSmartItem,_vpnModeBrowserGlobalItem,
                                _linksItem,_languageItem,
