@@ -70,9 +70,9 @@ namespace cc.brirazo.evvetia.Views
 
         private void button_start_MouseLeave(object sender, MouseEventArgs e)
         {
-            // OverrideCursor applies to the whole application, so it has to be reset when the
+            // OverrideCursor applies to the whole application, so it has to be cleared when the
             // pointer leaves.
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Button_start_OnMouseMove(object sender, MouseEventArgs e)
@@ -84,7 +84,7 @@ namespace cc.brirazo.evvetia.Views
             }
             else
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
         }
 

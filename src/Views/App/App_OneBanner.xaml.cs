@@ -56,7 +56,7 @@ namespace cc.brirazo.evvetia.Views.App
 
         private void Toggle_Enable_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
     }
 }

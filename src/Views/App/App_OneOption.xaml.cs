@@ -26,7 +26,7 @@ namespace cc.brirazo.evvetia.Views.App
 
         private void ClickArea_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
             ClickArea.Background = Brushes.Transparent;
             // Releasing capture here means a press that leaves the tile no longer keeps routing
             // mouse input to it.

@@ -37,13 +37,13 @@ namespace cc.brirazo.evvetia.Views.App
 
         private void Button_Start_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            // The cursor override is application-wide. The leave handler restores the arrow.
+            // The cursor override is application-wide. The leave handler clears it again.
             Mouse.OverrideCursor = Cursors.Hand;
         }
 
         private void Button_Start_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
     }
 }
