@@ -87,10 +87,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia {
         private int GetFileIpRule(IPAddress ip, Model.Configuration config) {
             // Stays null when no domain was recorded for this address, so the rule file must match
             // on the address alone.
-            string host = null;
-            lock(_dictIpServerMapping) {
-                _dictIpServerMapping.TryGetValue(ip, out host);
-            }
+            string host = GetMappedServer(ip);
 
             int rule = ProxyRuleManager.RULE_UNKNOWN;
             lock(_lockRuleFile) {
@@ -108,11 +105,19 @@ namespace cc.brirazo.evvetia.Controller.evvetia {
             }
         }
 
-        private int GetFixedIpRule(IPAddress ip, Model.Configuration config) {
-            string host = null;
+        /// <summary>
+        /// The domain recorded for the address, or null. Read under the lock AddIpServerMapping
+        /// writes under.
+        /// </summary>
+        private string GetMappedServer(IPAddress ip) {
             lock(_dictIpServerMapping) {
-                _dictIpServerMapping.TryGetValue(ip, out host);
+                _dictIpServerMapping.TryGetValue(ip, out string server);
+                return server;
             }
+        }
+
+        private int GetFixedIpRule(IPAddress ip, Model.Configuration config) {
+            string host = GetMappedServer(ip);
             if(host != null) {
                 host = host.ToLower();
                 string[] arrHostSections = host.Split('.');
