@@ -10,7 +10,6 @@ using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views;
 using cc.brirazo.evvetia.Views.viewControl;
 using Microsoft.Win32;
-using Newtonsoft.Json;
 using BrirazoTutorDataSdk;
 using System;
 using System.Collections.Generic;
@@ -24,9 +23,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using ZXing.Common.ReedSolomon;
 
 namespace cc.brirazo.evvetia
 {

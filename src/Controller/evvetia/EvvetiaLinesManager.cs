@@ -1,5 +1,4 @@
 using cc.brirazo.evvetia.Localization;
-using cc.brirazo.evvetia.Model;
 using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views;
 using cc.brirazo.evvetia.Controller.evvetia.login;
@@ -9,12 +8,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Models;
-using System.Windows;
-using System.Net.Security;
 
 namespace cc.brirazo.evvetia.Controller.evvetia
 {

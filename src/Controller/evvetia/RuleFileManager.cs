@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Text.RegularExpressions;
 
 namespace cc.brirazo.evvetia.Controller.evvetia
 {

@@ -4,13 +4,8 @@ using cc.brirazo.evvetia.Views;
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Http;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using System.Threading;
 using System.Timers;
-using cc.brirazo.evvetia.Controller.evvetia.rules;
 
 namespace cc.brirazo.evvetia.Controller.evvetia
 {

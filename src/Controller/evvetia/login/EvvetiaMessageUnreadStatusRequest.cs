@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-
 namespace cc.brirazo.evvetia.Controller.evvetia.login
 {
     /// <summary>

@@ -1,8 +1,3 @@
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Security.Cryptography.X509Certificates;
-using System.Windows;
-
 namespace cc.brirazo.evvetia.Controller.evvetia.login {
     /// <summary>
     /// Reply to a pay-order request, bound from JSON by field name. Renaming a field leaves it at

@@ -1,6 +1,4 @@
 using System;
-using System.Net.Http;
-using System.Security.Cryptography.X509Certificates;
 
 namespace cc.brirazo.evvetia.Controller.evvetia.login {
     internal class EvvetiaPayVerifyConfigTable {

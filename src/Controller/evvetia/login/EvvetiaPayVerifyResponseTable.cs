@@ -1,6 +1,3 @@
-using System.Net.Http;
-using System.Security.Cryptography.X509Certificates;
-
 namespace cc.brirazo.evvetia.Controller.evvetia.login {
     /// <summary>
     /// The verify reply carries only status and message, with no fields object.

@@ -1,6 +1,3 @@
-using System.Net.Http;
-using System.Security.Cryptography.X509Certificates;
-
 namespace cc.brirazo.evvetia.Controller.evvetia.login {
     /// <summary>
     /// Registration request. time, lang and nonce form the trailer that each request here repeats.

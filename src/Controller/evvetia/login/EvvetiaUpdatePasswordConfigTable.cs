@@ -1,6 +1,3 @@
-using System.Net.Http;
-using System.Security.Cryptography.X509Certificates;
-
 namespace cc.brirazo.evvetia.Controller.evvetia.login {
     public class EvvetiaUpdatePasswordConfigTable {
         public long userId;

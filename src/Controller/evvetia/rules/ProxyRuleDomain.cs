@@ -1,5 +1,3 @@
-using System;
-
 namespace cc.brirazo.evvetia.Controller.evvetia.rules
 {
     class ProxyRuleDomain : IProxyRule

@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-
 namespace cc.brirazo.evvetia.Controller.evvetia.rules
 {
     class ProxyRuleDomainKeyword : IProxyRule
