@@ -13,7 +13,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
     class RuleFileManager
     {
 
-        private int default_rule = 1;
+        private int default_rule = ProxyRuleManager.RULE_PROXY;
         private List<IProxyRule> _listRules = new List<IProxyRule>();
 
 
@@ -29,7 +29,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
             using (StringReader reader = new StringReader(content))
             {
 
-                default_rule = 1;
+                default_rule = ProxyRuleManager.RULE_PROXY;
                 _listRules.Clear();
 
                 Boolean start = false;
@@ -94,19 +94,19 @@ namespace cc.brirazo.evvetia.Controller.evvetia
             switch (strOperation)
             {
                 case "direct":
-                    operation = 2;
+                    operation = ProxyRuleManager.RULE_DIRECT;
                     break;
 
                 case "proxy":
-                    operation = 1;
+                    operation = ProxyRuleManager.RULE_PROXY;
                     break;
 
                 case "reject":
-                    operation = 3;
+                    operation = ProxyRuleManager.RULE_REJECT;
                     break;
 
                 default:
-                    operation = 0;
+                    operation = ProxyRuleManager.RULE_UNKNOWN;
                     break;
             }
 
@@ -127,24 +127,24 @@ namespace cc.brirazo.evvetia.Controller.evvetia
             //if it is a final rule
             if (split.Length == 2)
             {
-                string keyword1 = split[0].Trim();
-                string opstr1 = split[1].Trim();
+                string keyword = split[0].Trim();
+                string opstr = split[1].Trim();
 
-                if ("final".Equals(keyword1))
+                if ("final".Equals(keyword))
                 {
-                    default_rule = TranslateOperation(opstr1);
+                    default_rule = TranslateOperation(opstr);
                 }
             }
             else if (split.Length >= 3)
             {
 
-                string keyword2 = split[0].Trim();
-                string pattern2 = split[1].Trim();
-                string opstr2 = split[2].Trim();
+                string keyword = split[0].Trim();
+                string pattern = split[1].Trim();
+                string opstr = split[2].Trim();
 
                 IProxyRule rule;
 
-                switch (keyword2)
+                switch (keyword)
                 {
                     case "domain-suffix":
                         rule = new ProxyRuleDomainSuffix();
@@ -170,7 +170,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
 
                 if (rule != null)
                 {
-                    rule.Load(pattern2, opstr2);
+                    rule.Load(pattern, opstr);
                     _listRules.Add(rule);
                 }
 
