@@ -180,9 +180,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia.uot
         /// </summary>
         private static ushort ReadNetworkInt16(BinaryReader br)
         {
-            byte low = br.ReadByte();
             byte high = br.ReadByte();
-            return (ushort)(low << 8 | high);
+            byte low = br.ReadByte();
+            return (ushort)(high << 8 | low);
         }
 
         private static void HandleRemotePackage(byte[] package, int length)
