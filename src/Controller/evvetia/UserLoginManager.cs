@@ -43,7 +43,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// Returns len characters drawn from baseString, or null when baseString is null or empty.
         /// Each call creates a fresh clock-seeded Random.
         /// </summary>
-        private string UIUtils_getRandomString(string baseString, int len)
+        private string GetRandomString(string baseString, int len)
         {
             string returnString = null;
             if (!StringEx.IsNullOrEmpty(baseString))
@@ -119,7 +119,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 // last character records the split point; a split of 14 gives letters[13], 'N'.
                 // randomPos must be 0..44 and the split point 1..64, or this throws. With the
                 // 17-character time, the split limit holds for a deviceId of up to 48 characters.
-                verify = string.Format("{0}{1}{2}{3}", baseString.Substring(0, randomPos), UIUtils_getRandomString(letters, 3), letters[length - 1], baseString.Substring(randomPos));
+                verify = string.Format("{0}{1}{2}{3}", baseString.Substring(0, randomPos), GetRandomString(letters, 3), letters[length - 1], baseString.Substring(randomPos));
                 string verifyData = verify.Remove(10, 4);
                 string decodedString = Encoding.UTF8.GetString(Convert.FromBase64String(verifyData));
             }
@@ -375,8 +375,8 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                                 {
                                     // The request comes back as the async state passed to
                                     // BeginGetResponse.
-                                    var result = ar.AsyncState as HttpWebRequest;
-                                    HttpWebResponse webResponse = result.EndGetResponse(ar) as HttpWebResponse;
+                                    var stateRequest = ar.AsyncState as HttpWebRequest;
+                                    HttpWebResponse webResponse = stateRequest.EndGetResponse(ar) as HttpWebResponse;
                                     IsQuerying = false;
                                     if (webResponse.StatusCode == HttpStatusCode.OK)
                                     {
@@ -384,8 +384,8 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                                         string str = readStream.ReadToEnd();
                                         readStream.Close();
                                         webResponse.Close();
-                                        string result2 = LoginKeyDecode.decode(str);
-                                        resultCallback(new UserActionData { pathAction = actionPath, msDelay = DateTime.Now.Subtract(dtStart).TotalMilliseconds}, result2);
+                                        string result = LoginKeyDecode.decode(str);
+                                        resultCallback(new UserActionData { pathAction = actionPath, msDelay = DateTime.Now.Subtract(dtStart).TotalMilliseconds}, result);
                                     }
                                     else
                                     {
@@ -421,7 +421,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// <summary>
         /// Uses a fixed nonce, unlike the calls that take Utils.GetNonceParam().
         /// </summary>
-        public void Register(string openId, string password, string smsCode, int loginType, UserManagerResultReceiver rrr)
+        public void Register(string openId, string password, string smsCode, int loginType, UserManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaRegisterConfigTable
             {
@@ -433,16 +433,16 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/user/regist.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/regist.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                rrr?.OnRegisterResult(delayMS, result);
+                receiver?.OnRegisterResult(userActionData, result);
             }, false, null, false);
         }
 
         /// <summary>
         /// oldAccount is sent as both openId and account.
         /// </summary>
-        public void BindEmail(string oldPassword, string newPassword, string oldAccount, string newAccount, int logintype, string token, long userId, UserManagerResultReceiver umrr)
+        public void BindEmail(string oldPassword, string newPassword, string oldAccount, string newAccount, int logintype, string token, long userId, UserManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaBindEmailConfigTable
             {
@@ -458,18 +458,18 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = Utils.GetNonceParam()
             });
-            UserAction("/v4/user/account/bindEmail.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/account/bindEmail.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                umrr?.OnBindEmailResult(delayMS, result);
+                receiver?.OnBindEmailResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void Login(string userId, string password, string mac, string uuid, GetAuthorityResultReceiver garr)
+        public void Login(string userId, string password, string mac, string uuid, GetAuthorityResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(GetQueryObject(userId, password, mac, uuid));
-            UserAction("/v4/user/login.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/login.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                garr?.OnLoginResult(delayMS, result);
+                receiver?.OnLoginResult(userActionData, result);
             }, false, null, false);
         }
         
@@ -478,7 +478,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// any port or path. Without "://", IndexOf returns -1 and the first two characters are
         /// dropped. It is sent with forHttpDns, so a failure returns -108 and is not retried.
         /// </summary>
-        public void HttpDns(HttpDnsManagerResultReceiver hdmrr)
+        public void HttpDns(HttpDnsManagerResultReceiver receiver)
         {
             string verifyServer = getVerifyServer();
             int index = verifyServer.IndexOf("://");
@@ -502,16 +502,16 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     DateTime.Now.ToString("yyyyMMddHHmmssfff")
                 }
             });
-            UserAction("/v4/utils/dns.do", objectString, delegate (UserActionData delayMS, string result)
+            UserAction("/v4/utils/dns.do", objectString, delegate (UserActionData userActionData, string result)
             {
-                hdmrr?.OnHttpDnsResult(delayMS, result);
+                receiver?.OnHttpDnsResult(userActionData, result);
             }, false, null, true);
         }
         
         /// <summary>
         /// The account is handed back to the receiver along with the reply.
         /// </summary>
-        public void ForgetPasswrod(string openId, UserManagerResultReceiver fprr)
+        public void ForgetPasswrod(string openId, UserManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -532,13 +532,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     DateTime.Now.ToString("yyyyMMddHHmmssfff")
                 }
             });
-            UserAction("/v4/user/forgetPassword.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/forgetPassword.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                fprr?.OnForgetPasswordResult(delayMS, openId, result);
+                receiver?.OnForgetPasswordResult(userActionData, openId, result);
             }, false, null, false);
         }
 
-        public void VerifyMail(string openId, string code, UserManagerResultReceiver vmrr)
+        public void VerifyMail(string openId, string code, UserManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -563,13 +563,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     Utils.GetNonceParam()
                 }
             });
-            UserAction("/v4/user/verificationMail.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/verificationMail.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                vmrr?.OnVerificationMailResult(delayMS, result);
+                receiver?.OnVerificationMailResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void ForgetUpdatePassword(string openId, string code, string newPassword, UserManagerResultReceiver fuprr)
+        public void ForgetUpdatePassword(string openId, string code, string newPassword, UserManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -598,9 +598,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     Utils.GetNonceParam()
                 }
             });
-            UserAction("/v4/user/forgetUpdatePassword.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/forgetUpdatePassword.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                fuprr?.OnForgetUpdatePasswordResult(delayMS, result);
+                receiver?.OnForgetUpdatePasswordResult(userActionData, result);
             }, false, null, false);
         }
        
@@ -608,7 +608,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// loginType is sent as a string here, while the register and bind tables take it as an
         /// int.
         /// </summary>
-        public void UpdatePassword(long userId, string password, string newPassword, string token, int loginType, UserManagerResultReceiver uprr)
+        public void UpdatePassword(long userId, string password, string newPassword, string token, int loginType, UserManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaUpdatePasswordConfigTable
             {
@@ -621,13 +621,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = Utils.GetNonceParam()
             });
-            UserAction("/v4/user/updatePassword.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/updatePassword.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                uprr?.OnUpdatePasswordResult(delayMS, result);
+                receiver?.OnUpdatePasswordResult(userActionData, result);
             }, false, null, false);
         }
         
-        public void Logout(string userId, string token, GetAuthorityResultReceiver lrr)
+        public void Logout(string userId, string token, GetAuthorityResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -652,9 +652,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     Utils.GetNonceParam()
                 }
             });
-            UserAction("/v4/user/logout.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/logout.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                lrr?.OnLogoutResult(delayMS, result);
+                receiver?.OnLogoutResult(userActionData, result);
             }, false, null, false);
         }
 
@@ -662,7 +662,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// The request body is the same either way. closeVipChargeWindow only chooses the receiver
         /// method, and bGetLinesAfterRefresh is passed through without being sent.
         /// </summary>
-        public void Refresh(string userId, string token, GetAuthorityResultReceiver rrr, bool closeVipChargeWindow, bool bGetLinesAfterRefresh)
+        public void Refresh(string userId, string token, GetAuthorityResultReceiver receiver, bool closeVipChargeWindow, bool bGetLinesAfterRefresh)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -689,22 +689,22 @@ namespace cc.brirazo.evvetia.Controller.evvetia
             });
             if (closeVipChargeWindow)
             {
-                UserAction("/v4/user/refresh.do", objectString, delegate(UserActionData delayMS, string result)
+                UserAction("/v4/user/refresh.do", objectString, delegate(UserActionData userActionData, string result)
                 {
-                    rrr?.OnRefreshResultMayCloseVipChargeWindow(delayMS, result, bGetLinesAfterRefresh);
+                    receiver?.OnRefreshResultMayCloseVipChargeWindow(userActionData, result, bGetLinesAfterRefresh);
                 }, false, null, false);
                 return;
             }
-            UserAction("/v4/user/refresh.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/refresh.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                rrr?.OnRefreshResult(delayMS, result, bGetLinesAfterRefresh);
+                receiver?.OnRefreshResult(userActionData, result, bGetLinesAfterRefresh);
             }, false, null, false);
         }
 
         /// <summary>
         /// loginType is fixed at 4, as in the login payload.
         /// </summary>
-        public void ChangeAccount(string openId, string password, string newAccount, string token, long userId, UserManagerResultReceiver carr)
+        public void ChangeAccount(string openId, string password, string newAccount, string token, long userId, UserManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaChangeAccountConfigTable
             {
@@ -718,9 +718,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 time = DateTime.Now.ToString("yyyyMMddHHmmssfff"),
                 nonce = Utils.GetNonceParam()
             }, Formatting.None);
-            UserAction("/v4/user/changeAccount.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/changeAccount.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                carr?.OnChangeAccountResult(delayMS, result);
+                receiver?.OnChangeAccountResult(userActionData, result);
             }, false, null, false);
         }
 
@@ -728,7 +728,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// Receiver form with a fixed nonce. The overload taking an Action posts to the same path
         /// with a generated nonce.
         /// </summary>
-        public void GetAuthority(string evvetiaToken, long userId, GetAuthorityResultReceiver garr)
+        public void GetAuthority(string evvetiaToken, long userId, GetAuthorityResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new AuthorityQueryTable
             {
@@ -738,13 +738,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 time = DateTime.Now.ToString("yyyyMMddHHmmssfff"),
                 nonce = "07531556"
             });
-            UserAction("/v4/evvetia/getAuthority.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/evvetia/getAuthority.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                garr?.OnGetAuthorityResult(delayMS, result);
+                receiver?.OnGetAuthorityResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void Checkin(long userId, string token, CheckinManagerResultReceiver crr)
+        public void Checkin(long userId, string token, CheckinManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaCheckinConfigTable
             {
@@ -754,13 +754,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 time = DateTime.Now.ToString("yyyyMMddHHmmssfff"),
                 nonce = "07531556"
             });
-            UserAction("/v4/user/checkin.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/checkin.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                crr?.OnCheckinResult(delayMS, result);
+                receiver?.OnCheckinResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void CheckinHistory(long userId, string token, int monthAgo, CheckinManagerResultReceiver chrr)
+        public void CheckinHistory(long userId, string token, int monthAgo, CheckinManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaCheckinHistoryConfigTable
             {
@@ -771,9 +771,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 time = DateTime.Now.ToString("yyyyMMddHHmmssfff"),
                 nonce = "07531556"
             });
-            UserAction("/v4/user/checkin/history.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/checkin/history.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                chrr?.OnCheckinHistoryResult(delayMS, result);
+                receiver?.OnCheckinHistoryResult(userActionData, result);
             }, false, null, false);
         }
 
@@ -781,7 +781,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// nPenddingAction is not sent. It and couponType are handed back to the receiver with the
         /// reply.
         /// </summary>
-        public void CouponList(long userId, string token, int couponStatus, int couponType, int pageSize, long lastId, int nPenddingAction, CouponManagerResultReceiver clrr)
+        public void CouponList(long userId, string token, int couponStatus, int couponType, int pageSize, long lastId, int nPenddingAction, CouponManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaCouponListConfigTable
             {
@@ -796,13 +796,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 time = DateTime.Now.ToString("yyyyMMddHHmmssfff"),
                 nonce = Utils.GetNonceParam()
             });
-            UserAction("/v4/coupon/list.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/coupon/list.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                clrr?.OnCouponListResult(delayMS, result, nPenddingAction, couponType);
+                receiver?.OnCouponListResult(userActionData, result, nPenddingAction, couponType);
             }, false, null, false);
         }
 
-        public void CouponConsume(long userId, string token, int couponId, CouponManagerResultReceiver ccrr)
+        public void CouponConsume(long userId, string token, int couponId, CouponManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaCouponConsumeConfigTable
             {
@@ -813,13 +813,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 time = DateTime.Now.ToString("yyyyMMddHHmmssfff"),
                 nonce = Utils.GetNonceParam()
             });
-            UserAction("/v4/coupon/consume.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/coupon/consume.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                ccrr?.OnCouponConsumeResult(delayMS, result);
+                receiver?.OnCouponConsumeResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void CouponGift(long userId, string token, int couponId, string give, int loginType, CouponManagerResultReceiver cmrr)
+        public void CouponGift(long userId, string token, int couponId, string give, int loginType, CouponManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaCouponGiftConfigTable
             {
@@ -832,13 +832,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 time = DateTime.Now.ToString("yyyyMMddHHmmssfff"),
                 nonce = Utils.GetNonceParam()
             });
-            UserAction("/v4/coupon/gift.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/coupon/gift.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                cmrr?.OnCouponGiftResult(delayMS, result);
+                receiver?.OnCouponGiftResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void ActivityConvert(long userId, string token, string activeSn, ActivityManagerResultReceiver amrr)
+        public void ActivityConvert(long userId, string token, string activeSn, ActivityManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaActivityConvertConfigTable
             {
@@ -851,13 +851,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 nonce = "07531556"
             });
 
-            UserAction("/v4/active/convert.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/active/convert.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                amrr?.OnActivityConvertResult(delayMS, result);
+                receiver?.OnActivityConvertResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void MessageQuery(string token, long userId, int type, int page, int pageSize, MessageManagerResultReceiver mmrr)
+        public void MessageQuery(string token, long userId, int type, int page, int pageSize, MessageManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaMessageQueryConfigTable
             {
@@ -871,13 +871,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = Utils.GetNonceParam()
             });
-            UserAction("/v4/message/query.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/message/query.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                mmrr?.OnMessageQueryResult(delayMS, result);
+                receiver?.OnMessageQueryResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void MessageUnread(string token, long userId, MessageManagerResultReceiver mmrr)
+        public void MessageUnread(string token, long userId, MessageManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaMessageUnreadConfigTable
             {
@@ -887,13 +887,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/message/countUnread.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/message/countUnread.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                mmrr?.OnMessageCountUnreadResult(delayMS, result);
+                receiver?.OnMessageCountUnreadResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void MessageRead(string token, long userId, long messageId, MessageManagerResultReceiver mmrr)
+        public void MessageRead(string token, long userId, long messageId, MessageManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaMessageReadConfigTable
             {
@@ -904,13 +904,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/message/read.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/message/read.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                mmrr?.OnMessageReadResult(delayMS, result);
+                receiver?.OnMessageReadResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void MessageUpdateStatus(string token, long userId, List<long> ids, MessageManagerResultReceiver mmrr)
+        public void MessageUpdateStatus(string token, long userId, List<long> ids, MessageManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaMessageUpdateStatusTable
             {
@@ -922,13 +922,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = Utils.GetNonceParam()
             });
-            UserAction("/v4/message/updateStatus.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/message/updateStatus.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                mmrr?.OnMessageUpdateStatusResult(delayMS, result);
+                receiver?.OnMessageUpdateStatusResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void ShareShare(string token, long userId, int channel, ShareManagerResultReceiver smrr)
+        public void ShareShare(string token, long userId, int channel, ShareManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaShareShareConfigTable
             {
@@ -939,13 +939,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/share/share.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/share/share.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                smrr?.OnShareShareResult(delayMS, result);
+                receiver?.OnShareShareResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void ShareShareMsg(string token, long userId, ShareManagerResultReceiver smrr)
+        public void ShareShareMsg(string token, long userId, ShareManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaShareShareMsgConfigTable
             {
@@ -955,13 +955,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/share/shareMsg.do", objectString, delegate (UserActionData delayMS, string result)
+            UserAction("/v4/share/shareMsg.do", objectString, delegate (UserActionData userActionData, string result)
             {
-                smrr?.OnShareShareMsgResult(delayMS, result);
+                receiver?.OnShareShareMsgResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void ClientModuleCheck(string promoPlatformCode, string clientVersion, int os, ClientManagerResultReceiver cmrr)
+        public void ClientModuleCheck(string promoPlatformCode, string clientVersion, int os, ClientManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaClientModuleCheckConfigTable
             {
@@ -972,13 +972,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/client/moduleCheck.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/client/moduleCheck.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                cmrr?.OnClientModuleCheckResult(delayMS, result);
+                receiver?.OnClientModuleCheckResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void AppflatList(string token, int position, long userId, int page, int pageSize, AppflatManagerResultReceiver amrr)
+        public void AppflatList(string token, int position, long userId, int page, int pageSize, AppflatManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaAppflatListConfigTable
             {
@@ -991,13 +991,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/appflat/list.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/appflat/list.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                amrr?.OnAppflatListResult(delayMS, result);
+                receiver?.OnAppflatListResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void AppflatNotifySelf(string token, long userId, string appId, AppflatManagerResultReceiver amrr)
+        public void AppflatNotifySelf(string token, long userId, string appId, AppflatManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaAppflatNotifySelfConfigTable
             {
@@ -1008,13 +1008,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/appflat/notifySelf.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/appflat/notifySelf.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                amrr?.OnAppflatNotifySelfResult(delayMS, result);
+                receiver?.OnAppflatNotifySelfResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void AppflatNotifyCallback(string sn, string appId, AppflatManagerResultReceiver amrr)
+        public void AppflatNotifyCallback(string sn, string appId, AppflatManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -1039,13 +1039,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     Utils.GetNonceParam()
                 }
             });
-            UserAction("/v4/appflat/notifyCallback.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/appflat/notifyCallback.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                amrr?.OnAppflatNotifyCallbackResult(delayMS, result);
+                receiver?.OnAppflatNotifyCallbackResult(userActionData, result);
             }, false, null, false);
         }
         
-        public void ClientVersionCheck(string clientVersion, int os, ClientManagerResultReceiver cmrr)
+        public void ClientVersionCheck(string clientVersion, int os, ClientManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaClientVersionCheckConfigTable
             {
@@ -1056,13 +1056,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             }, Formatting.None);
-            UserAction("/v4/client/versionCheck.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/client/versionCheck.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                cmrr?.OnClientVersionCheckResult(delayMS, result);
+                receiver?.OnClientVersionCheckResult(userActionData, result);
             }, false, null, false);
         }
         
-        public void RootCategory(string rootName, GoodsManagerResultReceiver gmrr)
+        public void RootCategory(string rootName, GoodsManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -1079,13 +1079,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     "07531556"
                 }
             });
-            UserAction("/v4/goods/rootCategory.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/goods/rootCategory.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                gmrr?.OnRootCategory(delayMS, result);
+                receiver?.OnRootCategory(userActionData, result);
             }, false, null, false);
         }
 
-        public void GoodsCategory(int page, int pageSize, int parentCategoryId, GoodsManagerResultReceiver gmrr)
+        public void GoodsCategory(int page, int pageSize, int parentCategoryId, GoodsManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaGoodsCategoryConfigTable
             {
@@ -1096,13 +1096,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/mall/goodsCategory/list.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/mall/goodsCategory/list.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                gmrr?.OnGoodsCategoryResult(delayMS, result);
+                receiver?.OnGoodsCategoryResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void GoodsGoodsList(int page, int pageSize, long categoryId, GoodsManagerResultReceiver gmrr)
+        public void GoodsGoodsList(int page, int pageSize, long categoryId, GoodsManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaGoodsGoodsListConfigTable
             {
@@ -1115,13 +1115,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/mall/goods/list.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/mall/goods/list.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                gmrr?.OnGoodsGoodsListResult(delayMS, result);
+                receiver?.OnGoodsGoodsListResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void GoodsBuy(long userId, string token, int availablePoint, List<GoodsTable> goods, GoodsManagerResultReceiver gmrr)
+        public void GoodsBuy(long userId, string token, int availablePoint, List<GoodsTable> goods, GoodsManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaGoodsBuyConfigTable
             {
@@ -1133,13 +1133,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/goods/buy.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/goods/buy.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                gmrr?.OnGoodsBuyResult(delayMS, result);
+                receiver?.OnGoodsBuyResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void GoodsOrderList(long userId, string token, int page, int pageSize, GoodsManagerResultReceiver gmrr)
+        public void GoodsOrderList(long userId, string token, int page, int pageSize, GoodsManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaGoodsOrderListConfigTable
             {
@@ -1152,13 +1152,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/goods/order/orderList.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/goods/order/orderList.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                gmrr?.OnGoodsOrderListResult(delayMS, result);
+                receiver?.OnGoodsOrderListResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void GoodsOrderDetail(long userId, string token, long orderId, GoodsManagerResultReceiver gmrr)
+        public void GoodsOrderDetail(long userId, string token, long orderId, GoodsManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaGoodsOrderDetailConfigTable
             {
@@ -1170,13 +1170,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/mall/order/detail.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/mall/order/detail.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                gmrr?.OnGoodsOrderDetailResult(delayMS, result);
+                receiver?.OnGoodsOrderDetailResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void GoodsOrderCancel(long userId, string token, long orderId, GoodsManagerResultReceiver gmrr)
+        public void GoodsOrderCancel(long userId, string token, long orderId, GoodsManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaGoodsOrderCancelConfigTable
             {
@@ -1187,9 +1187,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/mall/order/cancel.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/mall/order/cancel.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                gmrr?.OnGoodsOrderCancelResult(delayMS, result);
+                receiver?.OnGoodsOrderCancelResult(userActionData, result);
             }, false, null, false);
         }
 
@@ -1219,7 +1219,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// Orders exactly one unit of one good. The property ids are sent both as a list and as the
         /// pipe-joined propIds string.
         /// </summary>
-        public void Order(long userId, string token, long rootCategoryId, bool salesPromotion, long couponId, long goodsId, long goodCategoryId, List<long> goodPropertyIds, List<Dictionary<string, object>> goodProperties, string targetPayPlatform, PayManagerResultReceiver pmrr)
+        public void Order(long userId, string token, long rootCategoryId, bool salesPromotion, long couponId, long goodsId, long goodCategoryId, List<long> goodPropertyIds, List<Dictionary<string, object>> goodProperties, string targetPayPlatform, PayManagerResultReceiver receiver)
         {
             var orderObj = new EvvetiaOrderConfigTabel
             {
@@ -1249,9 +1249,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia
             orderObj.goods = new List<EvvetiaOrderConfigTabel.Good>();
             orderObj.goods.Add(good);
             string objectString = JsonConvert.SerializeObject(orderObj);
-            UserAction("/v4/mall/order.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/mall/order.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                pmrr?.OnOrderResult(delayMS, result, targetPayPlatform);
+                receiver?.OnOrderResult(userActionData, result, targetPayPlatform);
             }, false, null, false);
         }
 
@@ -1259,7 +1259,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// The receiver gets subject with "*1" appended, e.g. "VIP*1", plus the platform and order
         /// code.
         /// </summary>
-        public void PayOrder(long userId, string token, string orderCode, long orderId, string subject, string payPlatform, PayManagerResultReceiver pmrr)
+        public void PayOrder(long userId, string token, string orderCode, long orderId, string subject, string payPlatform, PayManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaPayOrderConfigTable
             {
@@ -1274,9 +1274,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/pay/payOrder.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/pay/payOrder.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                pmrr?.OnPayOrderResult(delayMS, result, subject + "*1", payPlatform, orderCode);
+                receiver?.OnPayOrderResult(userActionData, result, subject + "*1", payPlatform, orderCode);
             }, false, null, false);
         }
 
@@ -1284,7 +1284,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// salePrice and currencyName are not sent; they only go back to the receiver. The Stripe
         /// token travels inside verifyData.
         /// </summary>
-        public void PayVerify(long userId, string token, string orderId, string orderCode, string payPlatform, string stripeToken, string desc, string salePrice, string currencyName, string account, PayManagerResultReceiver pmrr)
+        public void PayVerify(long userId, string token, string orderId, string orderCode, string payPlatform, string stripeToken, string desc, string salePrice, string currencyName, string account, PayManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new EvvetiaPayVerifyConfigTable
             {
@@ -1304,13 +1304,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                 lang = LanguageManager.getActiveServerLang(),
                 nonce = "07531556"
             });
-            UserAction("/v4/pay/payVerify.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/pay/payVerify.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                pmrr?.OnPayVerifyResult(delayMS, result, orderId, desc, salePrice, currencyName, orderCode);
+                receiver?.OnPayVerifyResult(userActionData, result, orderId, desc, salePrice, currencyName, orderCode);
             }, false, null, false);
         }
 
-        public void QueryCreditCardExtra(CreditCardManagerResultReceiver ccmrr)
+        public void QueryCreditCardExtra(CreditCardManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, object>
             {
@@ -1336,13 +1336,13 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     "07531556"
                 }
             });
-            UserAction("/v4/pay/currency.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/pay/currency.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                ccmrr?.OnExtraResult(delayMS, result);
+                receiver?.OnExtraResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void QueryPayResource(long userId, string token, CreditCardManagerResultReceiver ccmrr)
+        public void QueryPayResource(long userId, string token, CreditCardManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, object>
             {
@@ -1367,9 +1367,9 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     "07531556"
                 }
             });
-            UserAction("/v4/pay/resource.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/pay/resource.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                ccmrr?.OnResourceResult(delayMS, result);
+                receiver?.OnResourceResult(userActionData, result);
             }, false, null, false);
         }
 
@@ -1378,20 +1378,20 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// nested as a JSON string under "data", so that part is encoded twice. "${tag}" is a plain
         /// string here, not C# interpolation, and is sent as written.
         /// </summary>
-        public void GetLoginBarcode(string mac, string uuid, LoginBarcodeManagerResultReceiver lbmrr)
+        public void GetLoginBarcode(string mac, string uuid, LoginBarcodeManagerResultReceiver receiver)
         {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
             EvvetiaLoginConfigTable queryObject = GetQueryObject("", "", mac, uuid);
             dictionary.Add("data", JsonConvert.SerializeObject(queryObject));
             dictionary.Add("source", "https://www.service.example/download.html?tag=${tag}");
             string objectString = JsonConvert.SerializeObject(dictionary);
-            UserAction("/v4/utils/qrcode.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/utils/qrcode.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                lbmrr?.OnLoginBarcodeResult(delayMS, result);
+                receiver?.OnLoginBarcodeResult(userActionData, result);
             }, false, null, false);
         }
 
-        public void QueryBarcodeLoginResult(string tag, LoginBarcodeManagerResultReceiver lbmrr)
+        public void QueryBarcodeLoginResult(string tag, LoginBarcodeManagerResultReceiver receiver)
         {
             string objectString = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -1400,17 +1400,17 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     tag
                 }
             });
-            UserAction("/v4/user/userIdLoginResult.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/user/userIdLoginResult.do", objectString, delegate(UserActionData userActionData, string result)
             {
-                // This receiver is called without a null check, so lbmrr must not be null.
-                lbmrr.OnBarcodeLoginResult(delayMS, result);
+                // This receiver is called without a null check, so receiver must not be null.
+                receiver.OnBarcodeLoginResult(userActionData, result);
             }, false, null, false);
         }
 
         public void QueryIp(Action<string> callback)
         {
             // An empty body still goes through LoginKeyDecode.encode.
-            UserAction("/v4/utils/ip/query.do", "", delegate(UserActionData delayMS, string result)
+            UserAction("/v4/utils/ip/query.do", "", delegate(UserActionData userActionData, string result)
             {
                 callback(result);
             }, false, null, false);
@@ -1441,7 +1441,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                     Utils.GetNonceParam()
                 }
             });
-            UserAction("/v4/evvetia/getAuthority.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/evvetia/getAuthority.do", objectString, delegate(UserActionData userActionData, string result)
             {
                 callback(result);
             }, false, null, false);
@@ -1471,7 +1471,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
             dictionary.Add("lang", LanguageManager.getActiveServerLang());
             dictionary.Add("nonce", Utils.GetNonceParam());
             string objectString = JsonConvert.SerializeObject(dictionary);
-            UserAction("/v4/evvetia/getFreeAuthority.do", objectString, delegate(UserActionData delayMS, string result)
+            UserAction("/v4/evvetia/getFreeAuthority.do", objectString, delegate(UserActionData userActionData, string result)
             {
                 callback(result);
             }, false, null, false);
