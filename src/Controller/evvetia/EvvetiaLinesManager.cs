@@ -106,24 +106,23 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// </summary>
         private Dictionary<string, object> GetQueryObject()
         {
-            DateTime d = DateTime.Now;
-            string s = d.ToString("yyyyMMddHHmmssfff");
+            string time = DateTime.Now.ToString("yyyyMMddHHmmssfff");
 
-            Dictionary<string, object> o = new Dictionary<string, object>();
+            Dictionary<string, object> query = new Dictionary<string, object>();
             if (IneVpnLoginTable.isLogin(MyMainViewModel.Instance.VpnLoginTable))
             {
-                o.Add("userId", MyMainViewModel.Instance.VpnLoginTable.userId);
-                o.Add("token", MyMainViewModel.Instance.VpnLoginTable.evvetiaToken);
+                query.Add("userId", MyMainViewModel.Instance.VpnLoginTable.userId);
+                query.Add("token", MyMainViewModel.Instance.VpnLoginTable.evvetiaToken);
             }
 
-            o.Add("os", "WINDOWS");
-            o.Add("time", s);
-            o.Add("clientVersion", UpdateChecker.Version);
-            o.Add("edition", "INTERNATIONAL");
-            o.Add("lang", LanguageManager.getActiveServerLang());
-            o.Add("nonce", Utils.GetNonceParam());
+            query.Add("os", "WINDOWS");
+            query.Add("time", time);
+            query.Add("clientVersion", UpdateChecker.Version);
+            query.Add("edition", "INTERNATIONAL");
+            query.Add("lang", LanguageManager.getActiveServerLang());
+            query.Add("nonce", Utils.GetNonceParam());
 
-            return o;
+            return query;
         }
 
         /// <summary>
@@ -132,7 +131,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         /// </summary>
         public bool IsQuerying { get; set; }
 
-        public void QueryLines(LineResultReceiver wrr, bool useIpRetry = false, string ipTarget = null)
+        public void QueryLines(LineResultReceiver receiver, bool useIpRetry = false, string ipTarget = null)
         {
             // A call made while a query is running is dropped, and its receiver is never called.
             if (IsQuerying)
@@ -185,12 +184,12 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                             string ip = MainViewController.Instance.GetHttpDnsResult();
                             if (ip != null)
                             {
-                                QueryLines(wrr, true, ip);
+                                QueryLines(receiver, true, ip);
                                 return;
                             }
                         }
 
-                        wrr?.OnGetLineResult(null);
+                        receiver?.OnGetLineResult(null);
                         return;
                     }
 
@@ -210,38 +209,38 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                                 if (response.StatusCode == HttpStatusCode.OK)
                                 {
                                     using StreamReader respStreamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
-                                    String ss = respStreamReader.ReadToEnd();
+                                    String content = respStreamReader.ReadToEnd();
                                     respStreamReader.Close();
                                     response.Close();
 
                                     // Runs on the async callback thread, not necessarily the UI
                                     // thread. A null result means any failure.
-                                    wrr?.OnGetLineResult(ss);
+                                    receiver?.OnGetLineResult(content);
                                 }
                                 else
                                 {
                                     response.Close();
-                                    wrr?.OnGetLineResult(null);
+                                    receiver?.OnGetLineResult(null);
                                 }
                             }
                             catch (Exception e)
                             {
                                 IsQuerying = false;
-                                wrr?.OnGetLineResult(null);
+                                receiver?.OnGetLineResult(null);
                             }
                         }, request);
                     }
                     catch (Exception e)
                     {
                         IsQuerying = false;
-                        wrr?.OnGetLineResult(null);
+                        receiver?.OnGetLineResult(null);
                     }
                 }, request);
             }
             catch (Exception e)
             {
                 IsQuerying = false;
-                wrr?.OnGetLineResult(null); ;
+                receiver?.OnGetLineResult(null);
             }
         }
     }

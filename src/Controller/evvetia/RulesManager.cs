@@ -80,7 +80,7 @@ namespace cc.brirazo.evvetia.Controller.evvetia
         }
         #endregion 规则文件查询
 
-        public void QueryRules(IRuleResultReceiver rrr, bool useIpRetry = false, string ipTarget = null)
+        public void QueryRules(IRuleResultReceiver receiver, bool useIpRetry = false, string ipTarget = null)
         {
             string domain = MainViewController.Instance.GetWsDomain();
             string originalDomain = domain;
@@ -119,18 +119,18 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                         {
                             using StreamReader respStreamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8,
                                 false);
-                            String ss = respStreamReader.ReadToEnd();
+                            String content = respStreamReader.ReadToEnd();
                             respStreamReader.Close();
                             response.Close();
 
                             // Code "0" means success. On failure, content is null and the code is
                             // the status name or the exception message.
-                            rrr?.OnGetRuleResult(ss, "0");
+                            receiver?.OnGetRuleResult(content, "0");
                         }
                         else
                         {
                             response.Close();
-                            rrr?.OnGetRuleResult(null, response.StatusCode.ToString());
+                            receiver?.OnGetRuleResult(null, response.StatusCode.ToString());
                         }
 
                     }
@@ -142,18 +142,18 @@ namespace cc.brirazo.evvetia.Controller.evvetia
                         // reported without retrying.
                         if (!useIpRetry && ip != null)
                         {
-                            QueryRules(rrr, true, ip);
+                            QueryRules(receiver, true, ip);
                         }
                         else
                         {
-                            rrr?.OnGetRuleResult(null, e.Message);
+                            receiver?.OnGetRuleResult(null, e.Message);
                         }
                     }
                 }, request);
             }
             catch (Exception e)
             {
-                rrr?.OnGetRuleResult(null, e.Message);
+                receiver?.OnGetRuleResult(null, e.Message);
             }
         }
 
@@ -207,8 +207,8 @@ namespace cc.brirazo.evvetia.Controller.evvetia
             public Configuration config;
 
 
-            public CheckRuleTimer(int p)
-                : base(p)
+            public CheckRuleTimer(int interval)
+                : base(interval)
             {
             }
 
