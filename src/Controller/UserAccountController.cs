@@ -35,12 +35,12 @@ namespace cc.brirazo.evvetia.Controller
         {
             try
             {
-                var tUserDic = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-                if (tUserDic != null && tUserDic.ContainsKey("status"))
+                var reply = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
+                if (reply != null && reply.ContainsKey("status"))
                 {
-                    Convert.ToInt32(tUserDic["status"]);
+                    Convert.ToInt32(reply["status"]);
                 }
-                return tUserDic;
+                return reply;
             }
             catch (Exception)
             {
@@ -96,33 +96,33 @@ namespace cc.brirazo.evvetia.Controller
             }
             // A reply that is not a JSON object, or whose status is not a number, is a failure
             // like a null result.
-            var tUserDic = ParseReply(result);
-            if (tUserDic != null && tUserDic.ContainsKey("status"))
+            var reply = ParseReply(result);
+            if (reply != null && reply.ContainsKey("status"))
             {
-                var status = tUserDic["status"];
+                var status = reply["status"];
                 // JSON integers come back from Newtonsoft as Int64, so the status is narrowed to
                 // int before use. A reply of {"status":1} sends "1" to analytics.
-                string tStatus = Convert.ToInt32(status).ToString();
+                string statusText = Convert.ToInt32(status).ToString();
                 // Tracking runs before the outcome branch, so failures are reported as well as
                 // successes. A null reply or a reply without "status" is never tracked.
                 TDSClient.Instance.trackApiRequest("ApiRequest", userActionData.pathAction,
-                    tStatus, result, Convert.ToInt64(userActionData.msDelay),
+                    statusText, result, Convert.ToInt64(userActionData.msDelay),
                     MainViewController.Instance.IsFirstTime());
                 if (Convert.ToInt32(status) == 1)
                 {
                     // The server's message is shown before the success callback runs, so the alert
                     // appears ahead of any view change that callback makes.
-                    if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                    if (reply.ContainsKey("msg") && reply["msg"] != null)
                     {
-                        MainViewController.Instance.SendEvent_AlertWords(tUserDic["msg"].ToString());
+                        MainViewController.Instance.SendEvent_AlertWords(reply["msg"].ToString());
                     }
                     MainViewController.Instance.OnRegisterSuccess();
                 }
                 else
                 {
-                    if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                    if (reply.ContainsKey("msg") && reply["msg"] != null)
                     {
-                        var msg = tUserDic["msg"];
+                        var msg = reply["msg"];
                         if (msg != null)
                         {
                             var content = msg.ToString();
@@ -153,29 +153,29 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnRegisterFailure(null);
                 return;
             }
-            var tUserDic = ParseReply(result);
-            if (tUserDic != null && tUserDic.ContainsKey("status"))
+            var reply = ParseReply(result);
+            if (reply != null && reply.ContainsKey("status"))
             {
-                var status = tUserDic["status"];
-                string tStatus = Convert.ToInt32(status).ToString();
+                var status = reply["status"];
+                string statusText = Convert.ToInt32(status).ToString();
                 TDSClient.Instance.trackApiRequest("ApiRequest", userActionData.pathAction,
-                    tStatus, result, Convert.ToInt64(userActionData.msDelay),
+                    statusText, result, Convert.ToInt64(userActionData.msDelay),
                     MainViewController.Instance.IsFirstTime());
                 // Success here calls OnBindEmailSuccess, but every failure path below reports
                 // through OnRegisterFailure, the same callback OnRegisterResult uses.
                 if (Convert.ToInt32(status) == 1)
                 {
-                    if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                    if (reply.ContainsKey("msg") && reply["msg"] != null)
                     {
-                        MainViewController.Instance.SendEvent_AlertWords(tUserDic["msg"].ToString());
+                        MainViewController.Instance.SendEvent_AlertWords(reply["msg"].ToString());
                     }
                     MainViewController.Instance.OnBindEmailSuccess();
                 }
                 else
                 {
-                    if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                    if (reply.ContainsKey("msg") && reply["msg"] != null)
                     {
-                        var msg = tUserDic["msg"];
+                        var msg = reply["msg"];
                         if (msg != null)
                         {
                             var content = msg.ToString();
@@ -210,27 +210,27 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnForgetPasswordFailure(null);
                 return;
             }
-            var tUserDic = ParseReply(result);
-            if (tUserDic != null && tUserDic.ContainsKey("status"))
+            var reply = ParseReply(result);
+            if (reply != null && reply.ContainsKey("status"))
             {
-                var status = tUserDic["status"];
-                string tStatus = Convert.ToInt32(status).ToString();
+                var status = reply["status"];
+                string statusText = Convert.ToInt32(status).ToString();
                 TDSClient.Instance.trackApiRequest("ApiRequest", userActionData.pathAction,
-                    tStatus, result, Convert.ToInt64(userActionData.msDelay),
+                    statusText, result, Convert.ToInt64(userActionData.msDelay),
                     MainViewController.Instance.IsFirstTime());
                 if (Convert.ToInt32(status) == 1)
                 {
-                    if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                    if (reply.ContainsKey("msg") && reply["msg"] != null)
                     {
-                        MainViewController.Instance.SendEvent_AlertWords(tUserDic["msg"].ToString());
+                        MainViewController.Instance.SendEvent_AlertWords(reply["msg"].ToString());
                     }
                     MainViewController.Instance.OnForgetPasswordSuccess(openId);
                 }
                 else
                 {
-                    if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                    if (reply.ContainsKey("msg") && reply["msg"] != null)
                     {
-                        var msg = tUserDic["msg"];
+                        var msg = reply["msg"];
                         if (msg != null)
                         {
                             var content = msg.ToString();
@@ -266,27 +266,27 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnPasswordVerifyFailure(null);
                 return;
             }
-            var tUserDic = ParseReply(result);
-            if (tUserDic != null && tUserDic.ContainsKey("status"))
+            var reply = ParseReply(result);
+            if (reply != null && reply.ContainsKey("status"))
             {
-                var status = tUserDic["status"];
-                string tStatus = Convert.ToInt32(status).ToString();
+                var status = reply["status"];
+                string statusText = Convert.ToInt32(status).ToString();
                 TDSClient.Instance.trackApiRequest("ApiRequest", userActionData.pathAction,
-                    tStatus, result, Convert.ToInt64(userActionData.msDelay),
+                    statusText, result, Convert.ToInt64(userActionData.msDelay),
                     MainViewController.Instance.IsFirstTime());
                 if (Convert.ToInt32(status) == 1)
                 {
-                    if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                    if (reply.ContainsKey("msg") && reply["msg"] != null)
                     {
-                        MainViewController.Instance.SendEvent_AlertWords(tUserDic["msg"].ToString());
+                        MainViewController.Instance.SendEvent_AlertWords(reply["msg"].ToString());
                     }
                     MainViewController.Instance.OnPasswordVerifySuccess();
                 }
                 else
                 {
-                    if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                    if (reply.ContainsKey("msg") && reply["msg"] != null)
                     {
-                        var msg = tUserDic["msg"];
+                        var msg = reply["msg"];
                         if (msg != null)
                         {
                             var content = msg.ToString();
@@ -319,20 +319,20 @@ namespace cc.brirazo.evvetia.Controller
                 MainViewController.Instance.OnChangePasswordFailure();
                 return;
             }
-            var tUserDic = ParseReply(result);
-            if (tUserDic != null && tUserDic.ContainsKey("status"))
+            var reply = ParseReply(result);
+            if (reply != null && reply.ContainsKey("status"))
             {
-                var status = tUserDic["status"];
-                string tStatus = Convert.ToInt32(status).ToString();
+                var status = reply["status"];
+                string statusText = Convert.ToInt32(status).ToString();
                 TDSClient.Instance.trackApiRequest("ApiRequest", userActionData.pathAction,
-                    tStatus, result, Convert.ToInt64(userActionData.msDelay),
+                    statusText, result, Convert.ToInt64(userActionData.msDelay),
                     MainViewController.Instance.IsFirstTime());
                 // The alert is raised for every outcome here, not only on success.
                 // OnChangePasswordFailure takes no text, so this alert is the only way the
                 // server's reason reaches the user.
-                if (tUserDic.ContainsKey("msg") && tUserDic["msg"] != null)
+                if (reply.ContainsKey("msg") && reply["msg"] != null)
                 {
-                    MainViewController.Instance.SendEvent_AlertWords(tUserDic["msg"].ToString());
+                    MainViewController.Instance.SendEvent_AlertWords(reply["msg"].ToString());
                 }
                 if (Convert.ToInt32(status) == 1)
                 {
