@@ -351,8 +351,7 @@ namespace cc.brirazo.evvetia
         {
             List<IneServer> result = new List<IneServer>();
 
-            IneServer fastest = null;
-            fastest =
+            IneServer fastest =
                 this.ActiveServers.OrderByDescending(s => s.PingDelay)
                     .ToList()
                     .LastOrDefault();
@@ -402,7 +401,7 @@ namespace cc.brirazo.evvetia
 
             foreach (var s in this.ActiveServers)
             {
-                bool isSiverServer = s.Vip == "1";
+                bool isVipServer = s.Vip == "1";
                 if (s.AllowAuto == 0)
                 {
                     continue;
@@ -413,7 +412,7 @@ namespace cc.brirazo.evvetia
                     continue;
                 }
 
-                if (isSiverServer != isVip)
+                if (isVipServer != isVip)
                 {
                     continue;
                 }
@@ -1176,9 +1175,8 @@ namespace cc.brirazo.evvetia
             if (DriverManager.DriverStart(System.Diagnostics.Process.GetCurrentProcess().Id, MainViewController.Instance.GetWfpProxyPort()) == false)
             {
                 MainViewController.Instance.StopTunnel(true, false);
-                var mapV = VersionAndIpLabelText;
 
-                CaltarenBigDataManager.Instance.Event("DriverLoadFailed", mapV);
+                CaltarenBigDataManager.Instance.Event("DriverLoadFailed", VersionAndIpLabelText);
 
                 Dictionary<string, object> map = new Dictionary<string, object>();
                 map.Add("VersionInfo", VersionAndIpLabelText);
@@ -1990,19 +1988,19 @@ namespace cc.brirazo.evvetia
         public void UpdateServers(EvvetiaLinesConfigTable ilct)
         {
             // 程序升级后线路界面不显示问题
-            bool bHasLineSelected = false;
+            bool bNoLineSelected = false;
             // True when no target is selected. The first line with Vip "0" then makes
             // ChinaFreeServer the target, and this happens only once.
             if (MyMainViewModel.Instance.SelectedLineTarget.TargetType == IneLineTarget.TargetTypeEnum.None)
             {
-                bHasLineSelected = true;
+                bNoLineSelected = true;
             }
 
             var oldList = this.ActiveServers;
             this.ActiveServers = new List<IneServer>();
 
             var bOldSelectedFound = false;
-            var bHasVipLine = false;
+            var bHasNonVipLine = false;
             foreach (var l in ilct.fields.lines)
             {
                 IneServer ise = new IneServer();
@@ -2038,7 +2036,7 @@ namespace cc.brirazo.evvetia
                 else
                 {
                     ise.EvvetiaIconImage = null;
-                    bHasVipLine = true;
+                    bHasNonVipLine = true;
                 }
 
                 if (this.SyncOldServerInformation(ise, oldList))
@@ -2054,11 +2052,11 @@ namespace cc.brirazo.evvetia
                     }
                 }
 
-                if (bHasLineSelected && ise.Vip == "0")
+                if (bNoLineSelected && ise.Vip == "0")
                 {
                     this.ChinaFreeServer.IsInUse = true;
                     MyMainViewModel.Instance.SelectedLineTarget.UsingServer = this.SelectedLineTarget.OneServer = this.ChinaFreeServer;
-                    bHasLineSelected = false;
+                    bNoLineSelected = false;
                 }
 
                 this.ActiveServers.Add(ise);
@@ -2079,7 +2077,7 @@ namespace cc.brirazo.evvetia
                     MainViewController.Instance.SetAutoLine(true);
                     MyMainViewModel.Instance.SelectedLineTarget.UsingServer = this.AutoServer;
                 }
-                else if (bHasVipLine)
+                else if (bHasNonVipLine)
                 {
                     this.ChinaFreeServer.IsInUse = true;
                     MainViewController.Instance.SetAutoLine(false);
