@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Windows;
 
 namespace cc.brirazo.evvetia.Localization
 {

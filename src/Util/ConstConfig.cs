@@ -1,5 +1,3 @@
-using System.Media;
-
 namespace cc.brirazo.evvetia.Util
 {
     public class ConstConfig

@@ -1,4 +1,3 @@
-using System;
 using cc.brirazo.evvetia.Views;
 
 namespace cc.brirazo.evvetia.Util
