@@ -220,14 +220,14 @@ namespace cc.brirazo.evvetia.Myga
                     }
                     try
                     {
-                        request.BeginGetResponse((ar1) =>
+                        request.BeginGetResponse((responseResult) =>
                         {
                             try
                             {
                                 // The request comes back through AsyncState because it is passed
                                 // as the state argument to BeginGetResponse below.
-                                HttpWebRequest ar2 = ar1.AsyncState as HttpWebRequest;
-                                using HttpWebResponse response = ar2.EndGetResponse(ar1) as HttpWebResponse;
+                                HttpWebRequest req = responseResult.AsyncState as HttpWebRequest;
+                                using HttpWebResponse response = req.EndGetResponse(responseResult) as HttpWebResponse;
                                 if (response.StatusCode == HttpStatusCode.OK)
                                 {
                                     using StreamReader streamReader = new StreamReader(response.GetResponseStream(), Encoding.UTF8, false);
@@ -265,7 +265,7 @@ namespace cc.brirazo.evvetia.Myga
         /// This overload fills an EventJson with the same fields as the dictionary overload below,
         /// so the two need to be changed together.
         /// </summary>
-        private void InitEventProperties(EventJson ej, string name, string param)
+        private void InitEventProperties(EventJson eventJson, string name, string param)
         {
 
             switch (name)
@@ -277,53 +277,53 @@ namespace cc.brirazo.evvetia.Myga
                     properties.model = Model;
                     properties.ip = IP;
                     properties.promo_platform_code = "";
-                    ej.properties = properties;
+                    eventJson.properties = properties;
                     break;
                 case "StartConnectVPN":
                 case "DriverLoadFailed":
-                    Event_StartConnectVPN e = new Event_StartConnectVPN();
-                    e.smart_mode = MyMainViewModel.Instance.EnableSmartMode ? 1 : 0;
-                    e.OperatorName = "";
-                    e.mcc = "";
-                    e.mnc = "";
-                    e.line = MyMainViewModel.Instance.RunningServer?.Address;
-                    e.port = (MyMainViewModel.Instance.RunningServer?.Port).ToString();
-                    e.line_name = MyMainViewModel.Instance.RunningServer?.GetLineDisplayName_Zh();
+                    Event_StartConnectVPN startConnect = new Event_StartConnectVPN();
+                    startConnect.smart_mode = MyMainViewModel.Instance.EnableSmartMode ? 1 : 0;
+                    startConnect.OperatorName = "";
+                    startConnect.mcc = "";
+                    startConnect.mnc = "";
+                    startConnect.line = MyMainViewModel.Instance.RunningServer?.Address;
+                    startConnect.port = (MyMainViewModel.Instance.RunningServer?.Port).ToString();
+                    startConnect.line_name = MyMainViewModel.Instance.RunningServer?.GetLineDisplayName_Zh();
                     if (param == null)
                     {
-                        e.status = 1;
-                        e.msg = "";
+                        startConnect.status = 1;
+                        startConnect.msg = "";
                     }
                     else
                     {
-                        e.status = 0;
-                        e.msg = param;
+                        startConnect.status = 0;
+                        startConnect.msg = param;
                     }
-                    ej.properties = e;
+                    eventJson.properties = startConnect;
                     break;
                 case "CheckNetwork":
-                    Event_CheckNetwork e2 = new Event_CheckNetwork();
-                    e2.smart_mode = MyMainViewModel.Instance.EnableSmartMode ? 1 : 0;
-                    e2.ping_result = (param != null);
-                    e2.telephony = "";
-                    e2.line = MyMainViewModel.Instance.RunningServer?.Address;
-                    e2.port = (MyMainViewModel.Instance.RunningServer?.Port).ToString();
-                    e2.line_name = MyMainViewModel.Instance.RunningServer?.GetLineDisplayName_Zh();
-                    ej.properties = e2;
+                    Event_CheckNetwork checkNetwork = new Event_CheckNetwork();
+                    checkNetwork.smart_mode = MyMainViewModel.Instance.EnableSmartMode ? 1 : 0;
+                    checkNetwork.ping_result = (param != null);
+                    checkNetwork.telephony = "";
+                    checkNetwork.line = MyMainViewModel.Instance.RunningServer?.Address;
+                    checkNetwork.port = (MyMainViewModel.Instance.RunningServer?.Port).ToString();
+                    checkNetwork.line_name = MyMainViewModel.Instance.RunningServer?.GetLineDisplayName_Zh();
+                    eventJson.properties = checkNetwork;
                     break;
                 case "EndConnectVPN":
-                    Event_EndConnectVPN e3 = new Event_EndConnectVPN();
-                    e3.smart_mode = MyMainViewModel.Instance.EnableSmartMode ? 1 : 0;
-                    e3.code = (param == null? "" : param);
-                    e3.OperatorName = "";
-                    e3.mcc = "";
-                    e3.mnc = "";
-                    e3.line = MyMainViewModel.Instance.RunningServer?.Address;
-                    e3.port = (MyMainViewModel.Instance.RunningServer?.Port).ToString();
-                    e3.line_name = MyMainViewModel.Instance.RunningServer?.GetLineDisplayName_Zh();
-                    e3.status = 1;
-                    e3.msg = (param == null ? "主动断开" : param);
-                    ej.properties = e3;
+                    Event_EndConnectVPN endConnect = new Event_EndConnectVPN();
+                    endConnect.smart_mode = MyMainViewModel.Instance.EnableSmartMode ? 1 : 0;
+                    endConnect.code = (param == null? "" : param);
+                    endConnect.OperatorName = "";
+                    endConnect.mcc = "";
+                    endConnect.mnc = "";
+                    endConnect.line = MyMainViewModel.Instance.RunningServer?.Address;
+                    endConnect.port = (MyMainViewModel.Instance.RunningServer?.Port).ToString();
+                    endConnect.line_name = MyMainViewModel.Instance.RunningServer?.GetLineDisplayName_Zh();
+                    endConnect.status = 1;
+                    endConnect.msg = (param == null ? "主动断开" : param);
+                    eventJson.properties = endConnect;
                     break;
             }
         }
