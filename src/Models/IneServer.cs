@@ -334,7 +334,6 @@ namespace cc.brirazo.evvetia.Models
         /// </summary>
         public async void DetectDelayForFirst(Action<IneServer> callback)
         {
-            var server = this;
             if (Address == null)
             {
                 return;
@@ -348,7 +347,7 @@ namespace cc.brirazo.evvetia.Models
                 var pingReply = await ping.SendPingAsync(ipAddress);
                 if (pingReply.Status == IPStatus.Success)
                 {
-                    callback.Invoke(server);
+                    callback.Invoke(this);
                     return;
                 }
 
@@ -372,7 +371,6 @@ namespace cc.brirazo.evvetia.Models
             }
 
             // A failed probe is always recorded as 500 ms, shown as "500ms".
-            var endTime = DateTime.Now.Ticks / 10000;
             var duration = 500;
 
 
@@ -419,10 +417,9 @@ namespace cc.brirazo.evvetia.Models
         /// </summary>
         public async void DetectDelay(DelayManager dm)
         {
-            var server = this;
             if (Address == null)
             {
-                OnDetectFailed(server, dm);
+                OnDetectFailed(this, dm);
                 return;
             }
 
@@ -439,26 +436,26 @@ namespace cc.brirazo.evvetia.Models
                 var pingReply = await ping.SendPingAsync(ipAddress);
                 if (pingReply.Status == IPStatus.Success)
                 {
-                    OnDetectSucceed(server, dm);
+                    OnDetectSucceed(this, dm);
                     return;
                 }
 
-                OnDetectFailed(server, dm);
+                OnDetectFailed(this, dm);
 
             }
             catch (Exception e)
             {
-                OnDetectFailed(server, dm);
+                OnDetectFailed(this, dm);
             }
         }
 
-        public delegate void OnRuleCallback(string a);
+        public delegate void OnRuleCallback(string content);
 
         /// <summary>
-        /// Returns without calling orc when url is empty; otherwise orc runs once, on a thread-pool
-        /// thread, with the body on HTTP 200 or null on any other status or error.
+        /// Returns without calling callback when url is empty; otherwise callback runs once, on a
+        /// thread-pool thread, with the body on HTTP 200 or null on any other status or error.
         /// </summary>
-        public static void GetLineRule(string url, OnRuleCallback orc)
+        public static void GetLineRule(string url, OnRuleCallback callback)
         {
             if (String.IsNullOrEmpty(url))
             {
@@ -485,17 +482,17 @@ namespace cc.brirazo.evvetia.Models
                             stream.Close();
                             resp.Close();
 
-                            orc(result);
+                            callback(result);
                         }
                         else
                         {
                             resp.Close();
-                            orc(null);
+                            callback(null);
                         }
                     }
                     catch (Exception e)
                     {
-                        orc(null);
+                        callback(null);
                     }
 
                 }, req);
@@ -503,7 +500,7 @@ namespace cc.brirazo.evvetia.Models
             }
             catch (Exception e)
             {
-                orc(null);
+                callback(null);
             }
         }
 
@@ -590,7 +587,6 @@ namespace cc.brirazo.evvetia.Models
 
         public async void DetectDelayForFirst_Tcp(Action<IneServer> callback)
         {
-            var server = this;
             if (Address == null)
             {
                 return;
@@ -604,7 +600,7 @@ namespace cc.brirazo.evvetia.Models
                 await tcpClient.ConnectAsync(Address, 61002);
                 if (tcpClient.Connected)
                 {
-                    callback.Invoke(server);
+                    callback.Invoke(this);
                 }
 
                 tcpClient.Close();
@@ -716,9 +712,7 @@ namespace cc.brirazo.evvetia.Models
                 strContentList.Add(lineIter.name);
             }
 
-            var lineName = evvetiaTranslate.GetString(strContentList);
-
-            return lineName;
+            return evvetiaTranslate.GetString(strContentList);
         }
 
         /// <summary>
@@ -741,9 +735,7 @@ namespace cc.brirazo.evvetia.Models
                     strContentList.Add(lineIter.name);
                 }
 
-                var lineName = evvetiaTranslate.GetString(strContentList, "zh-cn");
-
-                return lineName;
+                return evvetiaTranslate.GetString(strContentList, "zh-cn");
             }
             else
             {
@@ -758,32 +750,32 @@ namespace cc.brirazo.evvetia.Models
 
         public int CompareTo(object obj)
         {
-            IneServer a = obj as IneServer;
+            IneServer other = obj as IneServer;
             
             if (this.Auto)
             {
-                return a.Auto ? 0 : -1;
+                return other.Auto ? 0 : -1;
             }
 
-            if (a.Auto)
+            if (other.Auto)
             {
                 return 1;
             }
 
-            if (this.OnTop == true && a.OnTop == false)
+            if (this.OnTop == true && other.OnTop == false)
             {
                 return -1;
             }
-            if (this.OnTop == false && a.OnTop == true)
+            if (this.OnTop == false && other.OnTop == true)
             {
                 return 1;
             }
 
-            if (this.DefaultIndex < a.DefaultIndex)
+            if (this.DefaultIndex < other.DefaultIndex)
             {
                 return -1;
             }
-            if (this.DefaultIndex > a.DefaultIndex)
+            if (this.DefaultIndex > other.DefaultIndex)
             {
                 return 1;
             }
