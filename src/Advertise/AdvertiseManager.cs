@@ -401,7 +401,7 @@ namespace cc.brirazo.evvetia.Advertise
         private void LoadConfig_Version_1(BinaryReader br)
         {
             PositionAdvertise pos = new PositionAdvertise();
-            pos.positionId = "1900";
+            pos.positionId = ConstConfig.HomeAdPositionId;
             List<AdvertiseTarget> targets = new List<AdvertiseTarget>();
             int apps = br.ReadInt32();
             for (int indexApp = 0; indexApp < apps; indexApp++)

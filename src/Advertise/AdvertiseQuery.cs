@@ -41,13 +41,14 @@ namespace cc.brirazo.evvetia.Advertise
 
 		public void QueryServerPopAdvertis(AdvertiseManager am)
 		{
-			List<string> targets = new List<string>() { "2100" };
+			List<string> targets = new List<string>() { ConstConfig.ServerPopPositionId };
 			QueryAds( am, targets);
 		}
 
 		public void QueryAllAds(AdvertiseManager am)
 		{
-			List<string> targets = new List<string>() { "1900", "1700", "900", "2000", "2200", "2300" };
+			List<string> targets = new List<string>() { ConstConfig.HomeAdPositionId, ConstConfig.NoLoginAdPositionId, ConstConfig.NoVipAdPositionId,
+				ConstConfig.UserPagePositionId, ConstConfig.NewUserCouponPositionId, ConstConfig.NewObtainCouponPositionId };
 			QueryAds(am, targets);
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views;
 
 namespace cc.brirazo.evvetia.Automation
@@ -12,7 +13,7 @@ namespace cc.brirazo.evvetia.Automation
 				return;
 			}
 			if (url.Equals("brirazo://home")) {
-				MainViewController.Instance.SetWindowPageIndex(0);
+				MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MAIN);
 				return;
 			} else if (url.Equals("brirazo://myMessage")) {
 				MainViewController.Instance.ShowNotificationWindow();
@@ -22,27 +23,27 @@ namespace cc.brirazo.evvetia.Automation
 				return;
 			} else if (url.Equals("brirazo://lines")) {
 				// The page index is set first, then the sub page is entered.
-				MainViewController.Instance.SetWindowPageIndex(0);
+				MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MAIN);
 				MainViewController.Instance.EnterLinesPage();
 				return;
 			} else if (url.Equals("brirazo://proxyMode")) {
-				MainViewController.Instance.SetWindowPageIndex(0);
+				MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MAIN);
 				MainViewController.Instance.EnterFilterPage();
 				return;
 			} else if (url.Equals("brirazo://myVip?page=vip", StringComparison.CurrentCultureIgnoreCase)) {
-				MainViewController.Instance.ShowLoginOrVipWindow(2, fromLinePage);
+				MainViewController.Instance.ShowLoginOrVipWindow(ConstConfig.USER_LEVEL_VIP, fromLinePage);
 				return;
 			} else if (url.Equals("brirazo://myVip?page=svip", StringComparison.CurrentCultureIgnoreCase)) {
-				MainViewController.Instance.ShowLoginOrVipWindow(3, fromLinePage);
+				MainViewController.Instance.ShowLoginOrVipWindow(ConstConfig.USER_LEVEL_SVIP, fromLinePage);
 				return;
 			} else if (url.Equals("brirazo://payVipType", StringComparison.CurrentCultureIgnoreCase)) {
 				MainViewController.Instance.ShowVipPayPanel();
 				return;
 			} else if (url.Equals("brirazo://mine")) {
-				MainViewController.Instance.SetWindowPageIndex(2);
+				MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MY);
 				return;
 			} else if (url.Equals("brirazo://myCoupons")) {
-				MainViewController.Instance.SetWindowPageIndex(2);
+				MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MY);
 				MainViewController.Instance.OnMyCouponCommand();
 				return;
 			} else if (url.Equals("brirazo://login")) {
@@ -55,7 +56,7 @@ namespace cc.brirazo.evvetia.Automation
 			else if (url.Equals("brirazo://Invite"))
 			{
 				// Matched with a capital I, exactly as written.
-				MainViewController.Instance.SetWindowPageIndex(2);
+				MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MY);
 				MainViewController.Instance.ShowInviteFriendWindow();
 				return;
 			}
