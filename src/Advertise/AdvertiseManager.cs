@@ -328,7 +328,7 @@ namespace cc.brirazo.evvetia.Advertise
                 // image count. Each image has a string URL, an int byte length (0 when absent) and
                 // then the bytes. The target ends with its int current image index. BinaryWriter
                 // length-prefixes each string.
-                bw.Write((int)2);
+                bw.Write(2);
                 bw.Write(m_dictPositionsAds.Count);
                 foreach (PositionAdvertise pos in m_dictPositionsAds.Values)
                 {
@@ -345,7 +345,7 @@ namespace cc.brirazo.evvetia.Advertise
                             // back as null.
                             if (target.ImageRaw[imageindex] == null)
                             {
-                                bw.Write((int)0);
+                                bw.Write(0);
                             }
                             else
                             {

@@ -25,7 +25,7 @@ namespace cc.brirazo.evvetia.Util
 
             byte[] keyBytes = null;
 
-            keyBytes = password.GetBytes(Convert.ToInt32((keysize / 8)));
+            keyBytes = password.GetBytes(keysize / 8);
 
             RijndaelManaged symmetricKey = new RijndaelManaged();
 
@@ -73,7 +73,7 @@ namespace cc.brirazo.evvetia.Util
 
             byte[] keyBytes = null;
 
-            keyBytes = password.GetBytes(Convert.ToInt32((keySize / 8)));
+            keyBytes = password.GetBytes(keySize / 8);
 
 
             RijndaelManaged symmetricKey = new RijndaelManaged();
