@@ -9,34 +9,22 @@ namespace cc.brirazo.evvetia.Util
     {
         public string Encrypt( string passtext, string passPhrase, string saltV, string hashstring, int Iterations, string initVect, int keysize)
         {
-            byte[] initVectorBytes = null;
+            byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVect);
+            byte[] saltValueBytes = Encoding.ASCII.GetBytes(saltV);
 
-            initVectorBytes = Encoding.ASCII.GetBytes(initVect);
-            byte[] saltValueBytes = null;
-
-            saltValueBytes = Encoding.ASCII.GetBytes(saltV);
-
-            byte[] plainTextBytes = null;
-
-            plainTextBytes = Encoding.UTF8.GetBytes(passtext);
+            byte[] plainTextBytes = Encoding.UTF8.GetBytes(passtext);
 
 
             PasswordDeriveBytes password = new PasswordDeriveBytes(passPhrase, saltValueBytes, hashstring, Iterations);
 
-            byte[] keyBytes = null;
-
-            keyBytes = password.GetBytes(keysize / 8);
+            byte[] keyBytes = password.GetBytes(keysize / 8);
 
             RijndaelManaged symmetricKey = new RijndaelManaged();
 
             symmetricKey.Mode = CipherMode.CBC;
 
-            ICryptoTransform encryptor = null;
-
-            encryptor = symmetricKey.CreateEncryptor(keyBytes, initVectorBytes);
-            MemoryStream memStream = null;
-
-            memStream = new MemoryStream();
+            ICryptoTransform encryptor = symmetricKey.CreateEncryptor(keyBytes, initVectorBytes);
+            MemoryStream memStream = new MemoryStream();
 
             CryptoStream cryptoStream = new CryptoStream(memStream, encryptor, CryptoStreamMode.Write);
 
@@ -44,9 +32,7 @@ namespace cc.brirazo.evvetia.Util
 
             cryptoStream.FlushFinalBlock();
 
-            byte[] cipherTextBytes = null;
-
-            cipherTextBytes = memStream.ToArray();
+            byte[] cipherTextBytes = memStream.ToArray();
 
             memStream.Close();
 
@@ -57,47 +43,32 @@ namespace cc.brirazo.evvetia.Util
         }
         public string Decrypt(string cipherText, string passPhrase, string saltValue, string hashAlgorithm, int passwordIterations, string initVector, int keySize)
         {
-            byte[] initVectorBytes = null;
+            byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVector);
+            byte[] saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
 
-            initVectorBytes = Encoding.ASCII.GetBytes(initVector);
-            byte[] saltValueBytes = null;
-
-            saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
-
-            byte[] cipherTextBytes = null;
-            cipherTextBytes = Convert.FromBase64String(cipherText);
+            byte[] cipherTextBytes = Convert.FromBase64String(cipherText);
 
 
 
             PasswordDeriveBytes password = new PasswordDeriveBytes(passPhrase, saltValueBytes, hashAlgorithm, passwordIterations);
 
-            byte[] keyBytes = null;
-
-            keyBytes = password.GetBytes(keySize / 8);
+            byte[] keyBytes = password.GetBytes(keySize / 8);
 
 
             RijndaelManaged symmetricKey = new RijndaelManaged();
 
             symmetricKey.Mode = CipherMode.CBC;
 
-            ICryptoTransform decryptor = null;
+            ICryptoTransform decryptor = symmetricKey.CreateDecryptor(keyBytes, initVectorBytes);
 
-            decryptor = symmetricKey.CreateDecryptor(keyBytes, initVectorBytes);
-
-            MemoryStream memStream = null;
-
-            memStream = new MemoryStream(cipherTextBytes);
+            MemoryStream memStream = new MemoryStream(cipherTextBytes);
 
 
             CryptoStream cryptoStream = new CryptoStream(memStream, decryptor, CryptoStreamMode.Read);
 
-            byte[] plainTextBytes = null;
+            byte[] plainTextBytes = new byte[((cipherTextBytes.Length + 128)) - 1 + 1];
 
-            plainTextBytes = new byte[((cipherTextBytes.Length + 128)) - 1 + 1];
-
-            int decryptedByteCount = 0;
-
-            decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
             memStream.Close();
 
             cryptoStream.Close();

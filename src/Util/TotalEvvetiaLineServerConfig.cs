@@ -21,9 +21,7 @@ namespace cc.brirazo.evvetia.Util
 
         public static string getServerAddress(bool useIpRetry, string ipTarget)
         {
-            string ret = null;
-
-            ret = MainViewController.Instance.GetWsDomain();
+            string ret = MainViewController.Instance.GetWsDomain();
 
             if (useIpRetry)
             {
