@@ -1031,7 +1031,7 @@ namespace cc.brirazo.evvetia
         public async void StartDetectIp()
         {
             MyMainViewModel.Instance.DetectedNation = null;
-            var myIp = await Ip138Walker.DetectIp_1();
+            var myIp = await Ip138Walker.DetectIpAsync();
             OnDetectIpResult(myIp);
         }
 

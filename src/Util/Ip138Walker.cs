@@ -56,11 +56,11 @@ namespace cc.brirazo.evvetia.Util
             });
         }
 
-        public static async Task<string> DetectIp_1()
+        public static async Task<string> DetectIpAsync()
         {
             try
             {
-                var contentFirst = await GetWebContent_1("http://ip138.com");
+                var contentFirst = await GetWebContentAsync("http://ip138.com");
 
                 var keyExp1 = "iframe src=";
                 var pos1 = contentFirst.IndexOf(keyExp1) + keyExp1.Length + 1;
@@ -69,7 +69,7 @@ namespace cc.brirazo.evvetia.Util
 
                 var tag1 = "?tag=" + DateTime.Now.ToBinary();
 
-                var contentSecond = await GetWebContent_1(url + tag1);
+                var contentSecond = await GetWebContentAsync(url + tag1);
                 var keyExp2 = "[";
                 var pos2 = contentSecond.IndexOf(keyExp2) + 1;
                 var j = contentSecond.IndexOf("]");
@@ -140,7 +140,7 @@ namespace cc.brirazo.evvetia.Util
             }
         }
 
-        private static async Task<string> GetWebContent_1(string url)
+        private static async Task<string> GetWebContentAsync(string url)
         {
             using var client = new WebClient();
             client.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore);
