@@ -1,6 +1,5 @@
 using cc.brirazo.evvetia.Models;
 using System;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

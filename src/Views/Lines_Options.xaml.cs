@@ -4,12 +4,10 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Collections.Generic;
 using cc.brirazo.evvetia.Models;
-using MahApps.Metro.Controls;
 using cc.brirazo.evvetia.Views.Lines;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Advertise;
 using System.Windows.Media.Imaging;
-using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views2;
 
 namespace cc.brirazo.evvetia.Views

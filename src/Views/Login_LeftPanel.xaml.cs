@@ -1,7 +1,5 @@
 using System.Windows;
-using System.Windows.Controls;
 using cc.brirazo.evvetia.Views.viewControl;
-using Resource1 = cc.brirazo.evvetia.Resource1;
 
 namespace cc.brirazo.evvetia.Views
 {

@@ -32,19 +32,15 @@ using cc.brirazo.evvetia.Views.NewVipCharge;
 using cc.brirazo.evvetia.Views.Update;
 using cc.brirazo.evvetia.Views.VipCharge;
 using cc.brirazo.evvetia.Views.viewControl;
-using cc.brirazo.evvetia.Views.viewControl.commands;
 
 using MahApps.Metro;
 using MahApps.Metro.Controls;
 
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
 
 using ZXing;
 using ZXing.Common;
-
-using BrirazoTutorDataSdk;
 
 namespace cc.brirazo.evvetia.Views
 {

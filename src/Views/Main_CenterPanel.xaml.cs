@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using cc.brirazo.evvetia.Properties;
 using WpfAnimatedGif;
 
 namespace cc.brirazo.evvetia.Views

@@ -1,13 +1,11 @@
 using System;
 using System.Reflection;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Localization;
-using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Views.common;
-using System.Windows.Controls.Primitives;
 
 namespace cc.brirazo.evvetia.Views
 {

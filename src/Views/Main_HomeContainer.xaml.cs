@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Threading;
 using cc.brirazo.evvetia.Advertise;
 using cc.brirazo.evvetia.Localization;
-using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views
 {

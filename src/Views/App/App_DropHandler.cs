@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices.ComTypes;
 using System.Windows;
 using Microsoft.WindowsAPICodePack.Shell;
 

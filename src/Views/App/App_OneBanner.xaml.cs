@@ -1,12 +1,8 @@
-using System.Net.Mime;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Views.common;
-using MessageBox = cc.brirazo.evvetia.Views.evvetiaMessageBox;
-using UserControl = System.Windows.Controls.UserControl;
 
 namespace cc.brirazo.evvetia.Views.App
 {

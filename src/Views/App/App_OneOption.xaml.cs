@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using cc.brirazo.evvetia.Views;
 
 namespace cc.brirazo.evvetia.Views.App
 {

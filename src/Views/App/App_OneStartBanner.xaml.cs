@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Button = System.Windows.Controls.Button;
-using UserControl = System.Windows.Controls.UserControl;
 
 namespace cc.brirazo.evvetia.Views.App
 {

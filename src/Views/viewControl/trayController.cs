@@ -1,18 +1,14 @@
 using System;
-using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using cc.brirazo.evvetia.Controller;
-using cc.brirazo.evvetia;
 using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Properties;
 using cc.brirazo.evvetia.Model;
 using cc.brirazo.evvetia.Models;
-using Microsoft.Win32;
 using WpfAnimatedGif;
 using Bitmap = System.Drawing.Bitmap;
 

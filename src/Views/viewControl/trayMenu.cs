@@ -1,13 +1,10 @@
 using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using System.Xml.Serialization;
 using cc.brirazo.evvetia.Controller;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Properties;
 using cc.brirazo.evvetia.Views.viewControl.commands;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Util;
