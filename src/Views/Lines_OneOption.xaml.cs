@@ -63,8 +63,7 @@ namespace cc.brirazo.evvetia.Views
         {
             get {
                 IValueConverter converter = new DelayToIconImageConverter();
-                BitmapImage delayImage = (BitmapImage)converter.Convert(_ineServer.DelayStatus, null, null, null);
-                return delayImage;
+                return (BitmapImage)converter.Convert(_ineServer.DelayStatus, null, null, null);
             }
         }
 

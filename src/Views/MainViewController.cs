@@ -1055,15 +1055,14 @@ namespace cc.brirazo.evvetia.Views
                 return;
             }
             GaManager.Instance.Action("OnVipCommand");
-            var vipWindow = _vipWindow;
-            if (vipWindow.IsVisible)
+            if (_vipWindow.IsVisible)
             {
-                vipWindow.BringIntoView();
+                _vipWindow.BringIntoView();
             }
             else
             {
                 Instance.RefreshUserLogin(false, false);
-                ShowModalWindow(vipWindow);
+                ShowModalWindow(_vipWindow);
             }
         }
 

@@ -113,7 +113,7 @@ namespace cc.brirazo.evvetia.Views
             }
             if (_controller.CurrentFrame >= 0)
             {
-                MyMainViewModel.Instance.OnStatusAnimatinFrameChanged((int)_controller.CurrentFrame);
+                MyMainViewModel.Instance.OnStatusAnimatinFrameChanged(_controller.CurrentFrame);
                 // The view model may settle on a different frame than the one just reported. The
                 // image is moved to that frame so the two stay in step.
                 if (_controller.CurrentFrame != MyMainViewModel.Instance.StatusAnimationCurrentFrame)

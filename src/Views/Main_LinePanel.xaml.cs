@@ -79,11 +79,10 @@ namespace cc.brirazo.evvetia.Views
                 return evvetiaTranslate.GetString("S_Label_PleaseChoose");
             }
 
-            // Casting to object compares references, so only the same instance as AutoServer
-            // matches, whatever equality its type defines. This branch also clears
+            // Only the same instance as AutoServer matches. This branch also clears
             // SelectedLineTarget.UsingServer, so reading the label changes state, and LineNameIcon
             // returns null afterwards.
-            if ((object)MyMainViewModel.Instance.RunningServer == (object)MyMainViewModel.Instance.AutoServer)
+            if (MyMainViewModel.Instance.RunningServer == MyMainViewModel.Instance.AutoServer)
             {
                 MyMainViewModel.Instance.SelectedLineTarget.UsingServer = null;
                 return evvetiaTranslate.GetString("S_Label_PleaseChoose");
