@@ -81,15 +81,15 @@ namespace cc.brirazo.evvetia.Views
         {
             String vip = (String)value;
             String imgFileName = "";
-            if (vip == "99")
+            if (vip == MyMainViewModel.AutoServerVipString)
             {
                 imgFileName = "icon_auto.png";
             }
-            else if (vip == "98")
+            else if (vip == MyMainViewModel.FreeServerVipString)
             {
                 imgFileName = "line_icon_free.png";
             }
-            else if (vip == "1")
+            else if (vip == MyMainViewModel.ServerVipString)
             {
                 imgFileName = "CurrentLine_Icon_VIP.png";
             }

@@ -230,7 +230,7 @@ namespace cc.brirazo.evvetia.Views
                         // even if only B is free.
                         s.DefaultIndex = index;
                         index++;
-                        if (s.Vip.Equals("0"))
+                        if (s.Vip.Equals(MyMainViewModel.ServerFreeString))
                         {
                             if (!_isFirstFree)
                             {
@@ -303,7 +303,7 @@ namespace cc.brirazo.evvetia.Views
                         has_subs = true;
                         // Groups with parentId 3 go to the SVip list and all others to the regular
                         // list. ShowLinePageAsNeed uses the same test of 3 to pick the page.
-                        if (g.parentId == 3)
+                        if (g.parentId == IneServer.INESERVER_SVIP)
                         {
                             AddOneGroupToOneList(gb, Lines_SVipOptionsList);
                         }
@@ -348,7 +348,7 @@ namespace cc.brirazo.evvetia.Views
             foreach (var s in groupBar.GroupData.evvetiaSubLines)
             {
                 var op = new Lines_OneOption(s);
-                if (op.ServerData.Vip != "0")
+                if (op.ServerData.Vip != MyMainViewModel.ServerFreeString)
                 {
                     groupBar.AddChildBar(op);
                     list.Children.Add(op);
@@ -366,7 +366,7 @@ namespace cc.brirazo.evvetia.Views
             if (MyMainViewModel.Instance.SelectedLineTarget.TargetType == IneLineTarget.TargetTypeEnum.Server
                     && MyMainViewModel.Instance.SelectedLineTarget.OneServer != null)
             {
-                if ((MyMainViewModel.Instance.SelectedLineTarget.OneServer).GroupParentId == 3)
+                if ((MyMainViewModel.Instance.SelectedLineTarget.OneServer).GroupParentId == IneServer.INESERVER_SVIP)
                 {
                     MyLineModel.Instance.PageIndex = 1;
                 }
@@ -378,7 +378,7 @@ namespace cc.brirazo.evvetia.Views
             if (MyMainViewModel.Instance.SelectedLineTarget.TargetType == IneLineTarget.TargetTypeEnum.Group
                    && MyMainViewModel.Instance.SelectedLineTarget.OneGroup != null)
             {
-                if (MyMainViewModel.Instance.SelectedLineTarget.OneGroup.parentId == 3)
+                if (MyMainViewModel.Instance.SelectedLineTarget.OneGroup.parentId == IneServer.INESERVER_SVIP)
                 {
                     MyLineModel.Instance.PageIndex = 1;
                 }

@@ -481,7 +481,7 @@ namespace cc.brirazo.evvetia.Views
             
             if (MyMainViewModel.Instance.SelectedLineTarget != null && !MyMainViewModel.Instance.EnableSmartMode && MyMainViewModel.Instance.RunningServer != null && string.IsNullOrEmpty(MyMainViewModel.Instance.GetSmartRule(MyMainViewModel.Instance.RunningServer.RuleUrl)))
             {
-                SetVpnMode(2);
+                SetVpnMode(VpnMode.BrowserGlobal);
                 evvetiaMessageBox.Show(evvetiaTranslate.GetString("S_Label_NeedSmartModeRule"), evvetiaTranslate.GetString("S_Title_OperationFailure"), MessageBoxButton.OK);
                 return;
             }
@@ -637,7 +637,7 @@ namespace cc.brirazo.evvetia.Views
             MyLineModel.Instance.PageIndex = 0;
             HideOverlayWindows();
             HideRightSideWindows(1);
-            SetWindowPageIndex(0);
+            SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MAIN);
             Instance.OnCloseVipChargeWindow();
             MyNewVipViewModel.Instance.ClearCoupons();
             MyMainViewModel.Instance.ClearCoupons();
@@ -1157,7 +1157,7 @@ namespace cc.brirazo.evvetia.Views
         {
             if (!fromServerList)
             {
-                if (Instance.GetVpnMode() == 3)
+                if (Instance.GetVpnMode() == VpnMode.Sockscap)
                 {
                     if (MyMainViewModel.Instance.CurrentStatus != ClientStatus.EConnected)
                     {
@@ -1190,12 +1190,12 @@ namespace cc.brirazo.evvetia.Views
                 {
                     if (fromServerList)
                     {
-                        SetVpnMode(2);
+                        SetVpnMode(VpnMode.BrowserGlobal);
                         evvetiaMessageBox.Show(evvetiaTranslate.GetString("S_Label_SmartModeShuttedDown"), evvetiaTranslate.GetString("S_Title_Note"), MessageBoxButton.OK);
                         return false;
                     }
 
-                    SetVpnMode(2);
+                    SetVpnMode(VpnMode.BrowserGlobal);
                     evvetiaMessageBox.Show(evvetiaTranslate.GetString("S_Label_NeedSmartModeRule"), evvetiaTranslate.GetString("S_Title_OperationFailure"), MessageBoxButton.OK);
                     return false;
                 }
@@ -1366,7 +1366,7 @@ namespace cc.brirazo.evvetia.Views
         {
             HideOverlayWindows();
             MyMainViewModel.Instance.CurrentPageIndex = index;
-            if (index == 1)
+            if (index == MyMainViewModel.PAGE_INDEX_VIP)
             {
                 CheckVipProduct(true, true);
                 RefreshUserLogin(false, false);
@@ -2715,9 +2715,9 @@ namespace cc.brirazo.evvetia.Views
                 {
                     MyMainViewModel.Instance.EnableSmartMode = false;
                     _controller.ToggleGlobal(true);
-                    if (Instance.GetVpnMode() == 1)
+                    if (Instance.GetVpnMode() == VpnMode.BrowserSmart)
                     {
-                        Instance.SetVpnMode(2);
+                        Instance.SetVpnMode(VpnMode.BrowserGlobal);
                     }
                     _mainWindow.UpdateBindings();
                 }
@@ -2762,7 +2762,7 @@ namespace cc.brirazo.evvetia.Views
         {
             Dictionary<String, object> pairs = new Dictionary<string, object>();
             pairs.Add("mac", GaManager.Instance.UsingMac);
-            pairs.Add("smart_mode", (Instance.GetVpnMode() == 1) ? 1 : 0);
+            pairs.Add("smart_mode", (Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0);
             pairs.Add("double_access", 0);
             if (MyMainViewModel.Instance.SelectedLineTarget.UsingServer != null)
             {
@@ -2825,7 +2825,7 @@ namespace cc.brirazo.evvetia.Views
             CaltarenBigDataManager.Instance.Event("EndConnectVPN", null);
             Dictionary<String, object> pairs = new Dictionary<string, object>();
             pairs.Add("mac", GaManager.Instance.UsingMac);
-            pairs.Add("smart_mode", (Instance.GetVpnMode() == 1) ? 1 : 0);
+            pairs.Add("smart_mode", (Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0);
             if (MyMainViewModel.Instance.SelectedLineTarget.UsingServer != null)
             {
                 pairs.Add("line", MyMainViewModel.Instance.SelectedLineTarget.UsingServer.Address);
@@ -2854,7 +2854,7 @@ namespace cc.brirazo.evvetia.Views
         {
             Dictionary<String, object> pairs = new Dictionary<string, object>();
             pairs.Add("mac", GaManager.Instance.UsingMac);
-            pairs.Add("smart_mode", (Instance.GetVpnMode() == 1) ? 1 : 0);
+            pairs.Add("smart_mode", (Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0);
             BrirazoTutorDataSdk.TDSClient.Instance.track("AutomaticDetectionNetwork", "track", pairs, _controller.GetCurrentConfiguration().evvetia_isFirstTime);
         }
 
@@ -3134,7 +3134,7 @@ namespace cc.brirazo.evvetia.Views
             if (strResult == null)
             {
                 GaManager.Instance.Action("GetLinesFailed-1");
-                SendEvent_FailRequestLine((Instance.GetVpnMode() == 1) ? 1 : 0, 0, "");
+                SendEvent_FailRequestLine((Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0, 0, "");
 
                 StartProbeBaiduAndBrirazo("GetLines");
 
@@ -3174,7 +3174,7 @@ namespace cc.brirazo.evvetia.Views
                 else
                 {
                     GaManager.Instance.Action("GetLinesFailed-2");
-                    SendEvent_FailRequestLine((Instance.GetVpnMode() == 1) ? 1 : 0, ilct.status, "");
+                    SendEvent_FailRequestLine((Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0, ilct.status, "");
                     CaltarenBigDataManager.Instance.ProbeEvent("GetLines", ilct.status.ToString() ?? "", ilcts);
                     UIOnServerLinesFailed();
 
@@ -3841,7 +3841,7 @@ namespace cc.brirazo.evvetia.Views
                 MyNewVipViewModel.Instance.ProductTabIndex = 1;
             }
 
-            Instance.SetWindowPageIndex(1);
+            Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_VIP);
         }
 
         public void ShowOldVipChargeWindow()
@@ -3916,7 +3916,7 @@ namespace cc.brirazo.evvetia.Views
             {
                 return false;
             }
-            if (mode == 1)
+            if (mode == VpnMode.BrowserSmart)
             {
                 if (MyMainViewModel.Instance.BrowserSmartAllowd == false)
                 {
@@ -3929,7 +3929,7 @@ namespace cc.brirazo.evvetia.Views
                 DriverManager.DriverSetMode(mode);
                 if (MyMainViewModel.Instance.CurrentStatus == ClientStatus.EConnected)
                 {
-                    if(mode == 3)
+                    if(mode == VpnMode.Sockscap)
                     {
                         DriverManager.DriverStop();
                     }
@@ -3950,18 +3950,18 @@ namespace cc.brirazo.evvetia.Views
         {
             switch(mode)
             {
-                case 0:
-                case 3:
+                case VpnMode.RunApp:
+                case VpnMode.Sockscap:
                     MyMainViewModel.Instance.EnableSmartMode = false;
                     _controller.ToggleGlobal(true);
                     SystemProxy.Update(_controller.GetCurrentConfiguration(), true);
                     break;
-                case 1:
+                case VpnMode.BrowserSmart:
                     MyMainViewModel.Instance.EnableSmartMode = true;
                     _controller.ToggleGlobal(false);
                     SystemProxy.Update(_controller.GetCurrentConfiguration(), false);
                     break;
-                case 2:
+                case VpnMode.BrowserGlobal:
                     MyMainViewModel.Instance.EnableSmartMode = false;
                     _controller.ToggleGlobal(true);
                     SystemProxy.Update(_controller.GetCurrentConfiguration(), false);
@@ -4248,14 +4248,14 @@ namespace cc.brirazo.evvetia.Views
                 _mainWindow.Page_Character.Page_AboutUs.Visibility = Visibility.Collapsed;
                 switch (couponType)
                 {
-                    case 2:
+                    case IneCoupon.COUPON_TYPE_REDUCE_PRICE:
                         _mainWindow.Page_Character.Page_Coupon.DiscountCouponButton_Click(null, null);
                         break;
                     case 3:
                         _mainWindow.Page_Character.Page_Coupon.RedeemCouponButton_Click(null, null);
                         break;
                 }
-                SetWindowPageIndex(2);
+                SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MY);
                 ShowMyCouponWindow();
             }
             else
