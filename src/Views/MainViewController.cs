@@ -374,7 +374,7 @@ namespace cc.brirazo.evvetia.Views
                 _connectionWatchTimer = null;
             }
 
-            DateTime nnn = DateTime.Now;
+            DateTime startTime = DateTime.Now;
 
             _connectionWatchTimer = new DispatcherTimer();
             _connectionWatchTimer.Tick += new EventHandler(delegate (object sender, EventArgs args)
@@ -382,8 +382,8 @@ namespace cc.brirazo.evvetia.Views
                 _connectionWatchTimer.Stop();
                 if (MyMainViewModel.Instance.SelectedLineTarget.UsingServer != null)//可能在尝试连接过程中点击了左上角的选择新线路
                 {
-                    DateTime eee = DateTime.Now;
-                    TimeSpan fff = eee.Subtract(nnn);
+                    DateTime now = DateTime.Now;
+                    TimeSpan elapsed = now.Subtract(startTime);
                     if (MyMainViewModel.Instance.CurrentStatus == ClientStatus.EConnecting)
                     {
                         if (MyMainViewModel.Instance.ActuallyConnected == false)
@@ -506,12 +506,12 @@ namespace cc.brirazo.evvetia.Views
             {
                 return;
             }
-            bool _enableAutoStart = !MyMainViewModel.Instance.EnableAutoStart;
+            bool enableAutoStart = !MyMainViewModel.Instance.EnableAutoStart;
 
-            GaManager.Instance.Action("OnAutoStartCommand-" + _enableAutoStart);
-            if (AutoStartup.Set(_enableAutoStart))
+            GaManager.Instance.Action("OnAutoStartCommand-" + enableAutoStart);
+            if (AutoStartup.Set(enableAutoStart))
             {
-                MyMainViewModel.Instance.EnableAutoStart = _enableAutoStart;
+                MyMainViewModel.Instance.EnableAutoStart = enableAutoStart;
             }
             else
             {
@@ -1668,32 +1668,32 @@ namespace cc.brirazo.evvetia.Views
 
             Util.Utils.ShowDebugDialog("startup step 8.6");
             Util.Utils.ShowDebugDialog("startup step 8.7");
-            DateTime tim = DateTime.Now;
+            DateTime startTime = DateTime.Now;
             CheckTrayIcon();
-            Util.Utils.ShowDebugDialog("startup step 8.8 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.8 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.8 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.8 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckRule();
-            Util.Utils.ShowDebugDialog("startup step 8.8.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.8.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.8.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.8.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             if (!IneVpnLoginTable.CheckVisitor(MyMainViewModel.Instance.VpnLoginTable))
             {
                 CheckMessage();
             }
 
-            Util.Utils.ShowDebugDialog("startup step 8.9 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.9 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            Util.Utils.ShowDebugDialog("startup step 8.10 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.10 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.9 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.9 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.10 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.10 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckPayExtraAndResource();
-            Util.Utils.ShowDebugDialog("startup step 8.11 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.11 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.11 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.11 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckVipProduct(false, false);
-            Util.Utils.ShowDebugDialog("startup step 8.11.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.11.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.11.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.11.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
-            Util.Utils.ShowDebugDialog("startup step 8.12 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.12 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.12 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.12 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             // 更新收集到的类型
             if (IneVpnLoginTable.isLogin(MyMainViewModel.Instance.VpnLoginTable))
@@ -1701,27 +1701,27 @@ namespace cc.brirazo.evvetia.Views
                 BrirazoTutorDataSdk.TDSClient.Instance.LoginId = MyMainViewModel.Instance.VpnLoginTable.userId.ToString() ?? "";
             }
 
-            Util.Utils.ShowDebugDialog("startup step 8.13 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.13 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.13 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.13 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             _userManagerController.GetServerHttpDns();
-            Util.Utils.ShowDebugDialog("startup step 8.14 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.14 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.14 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.14 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             SyncVpnMode();
 
-            Util.Utils.ShowDebugDialog("startup step 8.15 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.15 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.15 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.15 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckVisitorLogin();
-            AddDebugLog("startup step 8.15.3 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            AddDebugLog("startup step 8.15.3 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckFreeAuthority();
             CheckVipAuthority();
-            AddDebugLog("startup step 8.15.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            Util.Utils.ShowDebugDialog("startup step 8.16 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.16 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            AddDebugLog("startup step 8.15.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.16 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.16 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             CheckWindow();
-            Util.Utils.ShowDebugDialog("startup step 8.17 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.17 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.17 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.17 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             LoadPresetLines();
 
@@ -2021,18 +2021,18 @@ namespace cc.brirazo.evvetia.Views
         private void TryToSendFastestLines()
         {
             //这个数目，在Setting_Lines.xaml.cs中的 GetPingLogs 获取server Delay时所用的数值相同
-            int _Count = 8;
+            int count = 8;
             List<IneServer> sortedList = new List<IneServer>(MyMainViewModel.Instance.ActiveServers);
             sortedList.Sort(delegate (IneServer server1, IneServer server2)
                     {
                         return server1.PingTime.CompareTo(server2.PingTime);
                     });
-            if (_Count > sortedList.Count)
+            if (count > sortedList.Count)
             {
-                _Count = sortedList.Count;
+                count = sortedList.Count;
             }
             List<PingCacheLog> plogs = new List<PingCacheLog>();
-            for (int i = 0; i < _Count; ++i)
+            for (int i = 0; i < count; ++i)
             {
                 IneServer server = sortedList[i];
                 PingCacheLog plog = new PingCacheLog()
@@ -2044,9 +2044,9 @@ namespace cc.brirazo.evvetia.Views
                 plogs.Add(plog);
             }
             string json = JsonConvert.SerializeObject(plogs, Formatting.None);
-            Dictionary<String, object> pairs1 = new Dictionary<string, object>();
-            pairs1.Add("result", json);
-            BrirazoTutorDataSdk.TDSClient.Instance.track("LinePingCache", "track", pairs1, true);
+            Dictionary<String, object> pairs = new Dictionary<string, object>();
+            pairs.Add("result", json);
+            BrirazoTutorDataSdk.TDSClient.Instance.track("LinePingCache", "track", pairs, true);
             BrirazoTutorDataSdk.TDSClient.Instance.Flush();
         }
         private class PingCacheLog
@@ -3160,7 +3160,7 @@ namespace cc.brirazo.evvetia.Views
                                          ShowServerLinesResultPage();//不更新serverlist 暂用寄存器解决
                                      }));
                         }
-                        catch (Exception e1)
+                        catch (Exception e)
                         {
 
                         }
@@ -3282,8 +3282,8 @@ namespace cc.brirazo.evvetia.Views
             darkMenu = Application.Current.FindResource("RefreshLinesContextMenu") as System.Windows.Controls.ContextMenu;
             if (darkMenu != null)
             {
-                RefreshLinesMenuDataContext umdc = new RefreshLinesMenuDataContext();
-                darkMenu.DataContext = umdc;
+                RefreshLinesMenuDataContext rlmdc = new RefreshLinesMenuDataContext();
+                darkMenu.DataContext = rlmdc;
                 darkMenu.PlacementTarget = _mainWindow.Page_Lines;
                 darkMenu.IsOpen = true;
             }
@@ -4002,16 +4002,16 @@ namespace cc.brirazo.evvetia.Views
         {
             try
             {
-                HttpClient client = new HttpClient();
+                HttpClient baiduClient = new HttpClient();
 
-                String url = "http://www.baidu.com/?=" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                var response = await client.GetAsync(url);
-                CaltarenBigDataManager.Instance.ProbeEvent("baidu", response.StatusCode.ToString() ?? "", tag);
+                String baiduUrl = "http://www.baidu.com/?=" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                var baiduResponse = await baiduClient.GetAsync(baiduUrl);
+                CaltarenBigDataManager.Instance.ProbeEvent("baidu", baiduResponse.StatusCode.ToString() ?? "", tag);
 
-                HttpClient client2 = new HttpClient();
-                String url2 = "http://www.vendor.example/?=" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                var response2 = await client2.GetAsync(url2);
-                CaltarenBigDataManager.Instance.ProbeEvent("brirazo", response2.StatusCode.ToString() ?? "", tag);
+                HttpClient brirazoClient = new HttpClient();
+                String brirazoUrl = "http://www.vendor.example/?=" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                var brirazoResponse = await brirazoClient.GetAsync(brirazoUrl);
+                CaltarenBigDataManager.Instance.ProbeEvent("brirazo", brirazoResponse.StatusCode.ToString() ?? "", tag);
             }
             catch (Exception e)
             {
@@ -4836,7 +4836,7 @@ namespace cc.brirazo.evvetia.Views
         }
         #endregion
 
-        private void jx()
+        private void UpdateDebugLogWindowBindings()
         {
             _debugLogWindow.UpdateBindings();
         }
