@@ -206,12 +206,12 @@ namespace cc.brirazo.evvetia.Views
 
             var selectedTag = Tag as string;
             List<IneServer> servers = MyMainViewModel.Instance.ActiveServers;
-            Lines_ServerGroupBar chinaFreeGroupBar = null;
+            Lines_ServerGroupBar overseasFreeGroupBar = null;
 
             int index = 0;
             if (servers != null)
             {
-                var _isFirstFree = false;
+                var isFirstFree = false;
                 Bar_FreeTitle.Visibility = Visibility.Collapsed;
                 // Only the mainland page fills the shared mainland free list, so only it clears it
                 // before refilling: no duplicates across calls, and the overseas page keeps them.
@@ -232,11 +232,11 @@ namespace cc.brirazo.evvetia.Views
                         index++;
                         if (s.Vip.Equals(MyMainViewModel.ServerFreeString))
                         {
-                            if (!_isFirstFree)
+                            if (!isFirstFree)
                             {
                                 Bar_FreeTitle.Visibility = Visibility.Visible;
                                 // first item of list
-                                _isFirstFree = true;
+                                isFirstFree = true;
                             }
                             // Mainland free servers get no row here; they are only gathered under
                             // ChinaFreeServer. Overseas free servers get their own rows in the
@@ -249,13 +249,13 @@ namespace cc.brirazo.evvetia.Views
                             {
                                 // One bar built from OverseasFreeGroup collects the overseas free
                                 // rows as its children. The bar itself is not added to any list.
-                                if (chinaFreeGroupBar == null)
+                                if (overseasFreeGroupBar == null)
                                 {
-                                     chinaFreeGroupBar = new Lines_ServerGroupBar(MyMainViewModel.Instance.OverseasFreeGroup);
+                                     overseasFreeGroupBar = new Lines_ServerGroupBar(MyMainViewModel.Instance.OverseasFreeGroup);
                                 }
                                 Lines_OneOption op = new Lines_OneOption(s);
                                 Lines_OptionsList.Children.Add(op);
-                                chinaFreeGroupBar.AddChildBar(op);
+                                overseasFreeGroupBar.AddChildBar(op);
                             }
                         }
                     }

@@ -37,15 +37,15 @@ namespace cc.brirazo.evvetia.Views
             // fails and the point counts as outside.
             if ((pos.X >= 0) && (pos.X <= circle.Width) && (pos.Y >= 0) && (pos.Y <= circle.Height))
             {
-                var nRadius1 = circle.Width / 2;
-                var nRadius2 = circle.Height / 2;
-                double dDeltaX = pos.X - nRadius1;
+                var radiusX = circle.Width / 2;
+                var radiusY = circle.Height / 2;
+                double dDeltaX = pos.X - radiusX;
 
-                double dDeltaY = pos.Y - nRadius2;
+                double dDeltaY = pos.Y - radiusY;
                 // Compares the squared distance from the centre with the product of the
                 // half-sizes. For a 100x100 border, (85,85) gives 35² + 35² = 2450 ≤ 2500, so it
                 // counts as inside.
-                if (dDeltaX * dDeltaX + dDeltaY * dDeltaY <= nRadius1 * nRadius2)
+                if (dDeltaX * dDeltaX + dDeltaY * dDeltaY <= radiusX * radiusY)
                     return true;
             }
             return false;

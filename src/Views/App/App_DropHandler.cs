@@ -19,11 +19,11 @@ namespace cc.brirazo.evvetia.Views.App
             maxIndex = -1;
             if (o != null)
             {
-                ShellObjectCollection scoll = ShellObjectCollection.FromDataObject((System.Runtime.InteropServices.ComTypes.IDataObject)e.Data);
+                ShellObjectCollection shellObjects = ShellObjectCollection.FromDataObject((System.Runtime.InteropServices.ComTypes.IDataObject)e.Data);
                 int count = 0;
-                foreach (Object oo in scoll)
+                foreach (Object item in shellObjects)
                 {
-                    ShellObject shellObj = oo as ShellObject;
+                    ShellObject shellObj = item as ShellObject;
                     // A failure for one item is swallowed so the remaining items are still
                     // processed.
                     try
@@ -63,11 +63,11 @@ namespace cc.brirazo.evvetia.Views.App
                 System.Object o = e.Data.GetData("Shell IDList Array");
                 if (o != null)
                 {
-                    ShellObjectCollection scoll = ShellObjectCollection.FromDataObject((System.Runtime.InteropServices.ComTypes.IDataObject)e.Data);
+                    ShellObjectCollection shellObjects = ShellObjectCollection.FromDataObject((System.Runtime.InteropServices.ComTypes.IDataObject)e.Data);
                     // bValid is never reset, so one accepted item makes the whole drag acceptable.
-                    foreach (Object oo in scoll)
+                    foreach (Object item in shellObjects)
                     {
-                        ShellObject shellObj = oo as ShellObject;
+                        ShellObject shellObj = item as ShellObject;
                         if (shellObj.IsFileSystemObject && shellObj.IsLink)
                         {
                             string parsingName = shellObj.ParsingName;

@@ -30,17 +30,17 @@ namespace cc.brirazo.evvetia.Views.App
         /// </summary>
         public void UpdateBindings()
         {
-            BindingExpression bindingExpression =
+            BindingExpression iconBinding =
                 Image_Icon.GetBindingExpression(System.Windows.Controls.Image.SourceProperty);
-            bindingExpression?.UpdateTarget();
+            iconBinding?.UpdateTarget();
 
-            BindingExpression bindingExpression1 =
+            BindingExpression titleBinding =
                 Label_Title.GetBindingExpression(TextBlock.TextProperty);
-            bindingExpression1?.UpdateTarget();
+            titleBinding?.UpdateTarget();
 
-            BindingExpression bindingExpression2 =
+            BindingExpression toggleBinding =
                 Toggle_Enable.GetBindingExpression(RoundToggleButton.IsCheckedProperty);
-            bindingExpression2?.UpdateTarget();
+            toggleBinding?.UpdateTarget();
         }
 
         private void Toggle_Enable_OnMouseEnter(object sender, MouseEventArgs e)

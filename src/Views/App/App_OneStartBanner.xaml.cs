@@ -24,9 +24,9 @@ namespace cc.brirazo.evvetia.Views.App
         /// </summary>
         public void UpdateBindings()
         {
-            BindingExpression bindingExpression2 =
+            BindingExpression startLabelBinding =
                 Label_Start.GetBindingExpression(TextBlock.TextProperty);
-            bindingExpression2?.UpdateTarget();
+            startLabelBinding?.UpdateTarget();
         }
 
         private void Button_Start_OnClick(object sender, RoutedEventArgs e)

@@ -45,7 +45,7 @@ namespace cc.brirazo.evvetia.Views.App
                 return Visibility.Hidden;
             }
         }
-        public static int AppSorting(object a1, object a2)
+        public static int AppSorting(object x, object y)
         {
             return 0;
         }
