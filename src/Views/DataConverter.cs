@@ -2,10 +2,8 @@ using System;
 using System.Windows.Data;
 using System.Globalization;
 using cc.brirazo.evvetia.Util;
-using System.Windows;
 using cc.brirazo.evvetia.Advertise;
 using System.Windows.Media.Imaging;
-using cc.brirazo.evvetia.Localization;
 using System.Reflection;
 using cc.brirazo.evvetia.Controller.evvetia;
 using cc.brirazo.evvetia.Models;
@@ -83,15 +81,15 @@ namespace cc.brirazo.evvetia.Views
         {
             String vip = (String)value;
             String imgFileName = "";
-            if (vip == "99")
+            if (vip == MyMainViewModel.AutoServerVipString)
             {
                 imgFileName = "icon_auto.png";
             }
-            else if (vip == "98")
+            else if (vip == MyMainViewModel.FreeServerVipString)
             {
                 imgFileName = "line_icon_free.png";
             }
-            else if (vip == "1")
+            else if (vip == MyMainViewModel.ServerVipString)
             {
                 imgFileName = "CurrentLine_Icon_VIP.png";
             }

@@ -1,6 +1,5 @@
 using cc.brirazo.evvetia.Models;
 using System;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -64,8 +63,7 @@ namespace cc.brirazo.evvetia.Views
         {
             get {
                 IValueConverter converter = new DelayToIconImageConverter();
-                BitmapImage delayImage = (BitmapImage)converter.Convert(_ineServer.DelayStatus, null, null, null);
-                return delayImage;
+                return (BitmapImage)converter.Convert(_ineServer.DelayStatus, null, null, null);
             }
         }
 

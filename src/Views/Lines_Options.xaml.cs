@@ -4,12 +4,10 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Collections.Generic;
 using cc.brirazo.evvetia.Models;
-using MahApps.Metro.Controls;
 using cc.brirazo.evvetia.Views.Lines;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Advertise;
 using System.Windows.Media.Imaging;
-using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views2;
 
 namespace cc.brirazo.evvetia.Views
@@ -208,12 +206,12 @@ namespace cc.brirazo.evvetia.Views
 
             var selectedTag = Tag as string;
             List<IneServer> servers = MyMainViewModel.Instance.ActiveServers;
-            Lines_ServerGroupBar chinaFreeGroupBar = null;
+            Lines_ServerGroupBar overseasFreeGroupBar = null;
 
             int index = 0;
             if (servers != null)
             {
-                var _isFirstFree = false;
+                var isFirstFree = false;
                 Bar_FreeTitle.Visibility = Visibility.Collapsed;
                 // Only the mainland page fills the shared mainland free list, so only it clears it
                 // before refilling: no duplicates across calls, and the overseas page keeps them.
@@ -232,13 +230,13 @@ namespace cc.brirazo.evvetia.Views
                         // even if only B is free.
                         s.DefaultIndex = index;
                         index++;
-                        if (s.Vip.Equals("0"))
+                        if (s.Vip.Equals(MyMainViewModel.ServerFreeString))
                         {
-                            if (!_isFirstFree)
+                            if (!isFirstFree)
                             {
                                 Bar_FreeTitle.Visibility = Visibility.Visible;
                                 // first item of list
-                                _isFirstFree = true;
+                                isFirstFree = true;
                             }
                             // Mainland free servers get no row here; they are only gathered under
                             // ChinaFreeServer. Overseas free servers get their own rows in the
@@ -251,13 +249,13 @@ namespace cc.brirazo.evvetia.Views
                             {
                                 // One bar built from OverseasFreeGroup collects the overseas free
                                 // rows as its children. The bar itself is not added to any list.
-                                if (chinaFreeGroupBar == null)
+                                if (overseasFreeGroupBar == null)
                                 {
-                                     chinaFreeGroupBar = new Lines_ServerGroupBar(MyMainViewModel.Instance.OverseasFreeGroup);
+                                     overseasFreeGroupBar = new Lines_ServerGroupBar(MyMainViewModel.Instance.OverseasFreeGroup);
                                 }
                                 Lines_OneOption op = new Lines_OneOption(s);
                                 Lines_OptionsList.Children.Add(op);
-                                chinaFreeGroupBar.AddChildBar(op);
+                                overseasFreeGroupBar.AddChildBar(op);
                             }
                         }
                     }
@@ -305,7 +303,7 @@ namespace cc.brirazo.evvetia.Views
                         has_subs = true;
                         // Groups with parentId 3 go to the SVip list and all others to the regular
                         // list. ShowLinePageAsNeed uses the same test of 3 to pick the page.
-                        if (g.parentId == 3)
+                        if (g.parentId == IneServer.INESERVER_SVIP)
                         {
                             AddOneGroupToOneList(gb, Lines_SVipOptionsList);
                         }
@@ -350,7 +348,7 @@ namespace cc.brirazo.evvetia.Views
             foreach (var s in groupBar.GroupData.evvetiaSubLines)
             {
                 var op = new Lines_OneOption(s);
-                if (op.ServerData.Vip != "0")
+                if (op.ServerData.Vip != MyMainViewModel.ServerFreeString)
                 {
                     groupBar.AddChildBar(op);
                     list.Children.Add(op);
@@ -368,7 +366,7 @@ namespace cc.brirazo.evvetia.Views
             if (MyMainViewModel.Instance.SelectedLineTarget.TargetType == IneLineTarget.TargetTypeEnum.Server
                     && MyMainViewModel.Instance.SelectedLineTarget.OneServer != null)
             {
-                if ((MyMainViewModel.Instance.SelectedLineTarget.OneServer).GroupParentId == 3)
+                if ((MyMainViewModel.Instance.SelectedLineTarget.OneServer).GroupParentId == IneServer.INESERVER_SVIP)
                 {
                     MyLineModel.Instance.PageIndex = 1;
                 }
@@ -380,7 +378,7 @@ namespace cc.brirazo.evvetia.Views
             if (MyMainViewModel.Instance.SelectedLineTarget.TargetType == IneLineTarget.TargetTypeEnum.Group
                    && MyMainViewModel.Instance.SelectedLineTarget.OneGroup != null)
             {
-                if (MyMainViewModel.Instance.SelectedLineTarget.OneGroup.parentId == 3)
+                if (MyMainViewModel.Instance.SelectedLineTarget.OneGroup.parentId == IneServer.INESERVER_SVIP)
                 {
                     MyLineModel.Instance.PageIndex = 1;
                 }

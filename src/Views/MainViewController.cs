@@ -32,19 +32,15 @@ using cc.brirazo.evvetia.Views.NewVipCharge;
 using cc.brirazo.evvetia.Views.Update;
 using cc.brirazo.evvetia.Views.VipCharge;
 using cc.brirazo.evvetia.Views.viewControl;
-using cc.brirazo.evvetia.Views.viewControl.commands;
 
 using MahApps.Metro;
 using MahApps.Metro.Controls;
 
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
 
 using ZXing;
 using ZXing.Common;
-
-using BrirazoTutorDataSdk;
 
 namespace cc.brirazo.evvetia.Views
 {
@@ -378,7 +374,7 @@ namespace cc.brirazo.evvetia.Views
                 _connectionWatchTimer = null;
             }
 
-            DateTime nnn = DateTime.Now;
+            DateTime startTime = DateTime.Now;
 
             _connectionWatchTimer = new DispatcherTimer();
             _connectionWatchTimer.Tick += new EventHandler(delegate (object sender, EventArgs args)
@@ -386,8 +382,8 @@ namespace cc.brirazo.evvetia.Views
                 _connectionWatchTimer.Stop();
                 if (MyMainViewModel.Instance.SelectedLineTarget.UsingServer != null)//可能在尝试连接过程中点击了左上角的选择新线路
                 {
-                    DateTime eee = DateTime.Now;
-                    TimeSpan fff = eee.Subtract(nnn);
+                    DateTime now = DateTime.Now;
+                    TimeSpan elapsed = now.Subtract(startTime);
                     if (MyMainViewModel.Instance.CurrentStatus == ClientStatus.EConnecting)
                     {
                         if (MyMainViewModel.Instance.ActuallyConnected == false)
@@ -485,7 +481,7 @@ namespace cc.brirazo.evvetia.Views
             
             if (MyMainViewModel.Instance.SelectedLineTarget != null && !MyMainViewModel.Instance.EnableSmartMode && MyMainViewModel.Instance.RunningServer != null && string.IsNullOrEmpty(MyMainViewModel.Instance.GetSmartRule(MyMainViewModel.Instance.RunningServer.RuleUrl)))
             {
-                SetVpnMode(2);
+                SetVpnMode(VpnMode.BrowserGlobal);
                 evvetiaMessageBox.Show(evvetiaTranslate.GetString("S_Label_NeedSmartModeRule"), evvetiaTranslate.GetString("S_Title_OperationFailure"), MessageBoxButton.OK);
                 return;
             }
@@ -510,12 +506,12 @@ namespace cc.brirazo.evvetia.Views
             {
                 return;
             }
-            bool _enableAutoStart = !MyMainViewModel.Instance.EnableAutoStart;
+            bool enableAutoStart = !MyMainViewModel.Instance.EnableAutoStart;
 
-            GaManager.Instance.Action("OnAutoStartCommand-" + _enableAutoStart);
-            if (AutoStartup.Set(_enableAutoStart))
+            GaManager.Instance.Action("OnAutoStartCommand-" + enableAutoStart);
+            if (AutoStartup.Set(enableAutoStart))
             {
-                MyMainViewModel.Instance.EnableAutoStart = _enableAutoStart;
+                MyMainViewModel.Instance.EnableAutoStart = enableAutoStart;
             }
             else
             {
@@ -641,7 +637,7 @@ namespace cc.brirazo.evvetia.Views
             MyLineModel.Instance.PageIndex = 0;
             HideOverlayWindows();
             HideRightSideWindows(1);
-            SetWindowPageIndex(0);
+            SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MAIN);
             Instance.OnCloseVipChargeWindow();
             MyNewVipViewModel.Instance.ClearCoupons();
             MyMainViewModel.Instance.ClearCoupons();
@@ -1059,15 +1055,14 @@ namespace cc.brirazo.evvetia.Views
                 return;
             }
             GaManager.Instance.Action("OnVipCommand");
-            var vipWindow = _vipWindow;
-            if (vipWindow.IsVisible)
+            if (_vipWindow.IsVisible)
             {
-                vipWindow.BringIntoView();
+                _vipWindow.BringIntoView();
             }
             else
             {
                 Instance.RefreshUserLogin(false, false);
-                ShowModalWindow(vipWindow);
+                ShowModalWindow(_vipWindow);
             }
         }
 
@@ -1162,7 +1157,7 @@ namespace cc.brirazo.evvetia.Views
         {
             if (!fromServerList)
             {
-                if (Instance.GetVpnMode() == 3)
+                if (Instance.GetVpnMode() == VpnMode.Sockscap)
                 {
                     if (MyMainViewModel.Instance.CurrentStatus != ClientStatus.EConnected)
                     {
@@ -1195,12 +1190,12 @@ namespace cc.brirazo.evvetia.Views
                 {
                     if (fromServerList)
                     {
-                        SetVpnMode(2);
+                        SetVpnMode(VpnMode.BrowserGlobal);
                         evvetiaMessageBox.Show(evvetiaTranslate.GetString("S_Label_SmartModeShuttedDown"), evvetiaTranslate.GetString("S_Title_Note"), MessageBoxButton.OK);
                         return false;
                     }
 
-                    SetVpnMode(2);
+                    SetVpnMode(VpnMode.BrowserGlobal);
                     evvetiaMessageBox.Show(evvetiaTranslate.GetString("S_Label_NeedSmartModeRule"), evvetiaTranslate.GetString("S_Title_OperationFailure"), MessageBoxButton.OK);
                     return false;
                 }
@@ -1371,7 +1366,7 @@ namespace cc.brirazo.evvetia.Views
         {
             HideOverlayWindows();
             MyMainViewModel.Instance.CurrentPageIndex = index;
-            if (index == 1)
+            if (index == MyMainViewModel.PAGE_INDEX_VIP)
             {
                 CheckVipProduct(true, true);
                 RefreshUserLogin(false, false);
@@ -1673,32 +1668,32 @@ namespace cc.brirazo.evvetia.Views
 
             Util.Utils.ShowDebugDialog("startup step 8.6");
             Util.Utils.ShowDebugDialog("startup step 8.7");
-            DateTime tim = DateTime.Now;
+            DateTime startTime = DateTime.Now;
             CheckTrayIcon();
-            Util.Utils.ShowDebugDialog("startup step 8.8 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.8 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.8 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.8 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckRule();
-            Util.Utils.ShowDebugDialog("startup step 8.8.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.8.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.8.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.8.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             if (!IneVpnLoginTable.CheckVisitor(MyMainViewModel.Instance.VpnLoginTable))
             {
                 CheckMessage();
             }
 
-            Util.Utils.ShowDebugDialog("startup step 8.9 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.9 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            Util.Utils.ShowDebugDialog("startup step 8.10 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.10 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.9 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.9 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.10 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.10 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckPayExtraAndResource();
-            Util.Utils.ShowDebugDialog("startup step 8.11 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.11 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.11 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.11 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckVipProduct(false, false);
-            Util.Utils.ShowDebugDialog("startup step 8.11.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.11.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.11.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.11.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
-            Util.Utils.ShowDebugDialog("startup step 8.12 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.12 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.12 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.12 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             // 更新收集到的类型
             if (IneVpnLoginTable.isLogin(MyMainViewModel.Instance.VpnLoginTable))
@@ -1706,27 +1701,27 @@ namespace cc.brirazo.evvetia.Views
                 BrirazoTutorDataSdk.TDSClient.Instance.LoginId = MyMainViewModel.Instance.VpnLoginTable.userId.ToString() ?? "";
             }
 
-            Util.Utils.ShowDebugDialog("startup step 8.13 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.13 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.13 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.13 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             _userManagerController.GetServerHttpDns();
-            Util.Utils.ShowDebugDialog("startup step 8.14 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.14 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.14 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.14 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             SyncVpnMode();
 
-            Util.Utils.ShowDebugDialog("startup step 8.15 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.15 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.15 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.15 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckVisitorLogin();
-            AddDebugLog("startup step 8.15.3 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            AddDebugLog("startup step 8.15.3 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
             CheckFreeAuthority();
             CheckVipAuthority();
-            AddDebugLog("startup step 8.15.5 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            Util.Utils.ShowDebugDialog("startup step 8.16 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.16 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            AddDebugLog("startup step 8.15.5 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.16 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.16 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             CheckWindow();
-            Util.Utils.ShowDebugDialog("startup step 8.17 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
-            AddDebugLog("startup step 8.17 " + (DateTime.Now.Subtract(tim).TotalMilliseconds));
+            Util.Utils.ShowDebugDialog("startup step 8.17 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
+            AddDebugLog("startup step 8.17 " + (DateTime.Now.Subtract(startTime).TotalMilliseconds));
 
             LoadPresetLines();
 
@@ -2026,18 +2021,18 @@ namespace cc.brirazo.evvetia.Views
         private void TryToSendFastestLines()
         {
             //这个数目，在Setting_Lines.xaml.cs中的 GetPingLogs 获取server Delay时所用的数值相同
-            int _Count = 8;
+            int count = 8;
             List<IneServer> sortedList = new List<IneServer>(MyMainViewModel.Instance.ActiveServers);
             sortedList.Sort(delegate (IneServer server1, IneServer server2)
                     {
                         return server1.PingTime.CompareTo(server2.PingTime);
                     });
-            if (_Count > sortedList.Count)
+            if (count > sortedList.Count)
             {
-                _Count = sortedList.Count;
+                count = sortedList.Count;
             }
             List<PingCacheLog> plogs = new List<PingCacheLog>();
-            for (int i = 0; i < _Count; ++i)
+            for (int i = 0; i < count; ++i)
             {
                 IneServer server = sortedList[i];
                 PingCacheLog plog = new PingCacheLog()
@@ -2049,9 +2044,9 @@ namespace cc.brirazo.evvetia.Views
                 plogs.Add(plog);
             }
             string json = JsonConvert.SerializeObject(plogs, Formatting.None);
-            Dictionary<String, object> pairs1 = new Dictionary<string, object>();
-            pairs1.Add("result", json);
-            BrirazoTutorDataSdk.TDSClient.Instance.track("LinePingCache", "track", pairs1, true);
+            Dictionary<String, object> pairs = new Dictionary<string, object>();
+            pairs.Add("result", json);
+            BrirazoTutorDataSdk.TDSClient.Instance.track("LinePingCache", "track", pairs, true);
             BrirazoTutorDataSdk.TDSClient.Instance.Flush();
         }
         private class PingCacheLog
@@ -2720,9 +2715,9 @@ namespace cc.brirazo.evvetia.Views
                 {
                     MyMainViewModel.Instance.EnableSmartMode = false;
                     _controller.ToggleGlobal(true);
-                    if (Instance.GetVpnMode() == 1)
+                    if (Instance.GetVpnMode() == VpnMode.BrowserSmart)
                     {
-                        Instance.SetVpnMode(2);
+                        Instance.SetVpnMode(VpnMode.BrowserGlobal);
                     }
                     _mainWindow.UpdateBindings();
                 }
@@ -2767,7 +2762,7 @@ namespace cc.brirazo.evvetia.Views
         {
             Dictionary<String, object> pairs = new Dictionary<string, object>();
             pairs.Add("mac", GaManager.Instance.UsingMac);
-            pairs.Add("smart_mode", (Instance.GetVpnMode() == 1) ? 1 : 0);
+            pairs.Add("smart_mode", (Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0);
             pairs.Add("double_access", 0);
             if (MyMainViewModel.Instance.SelectedLineTarget.UsingServer != null)
             {
@@ -2830,7 +2825,7 @@ namespace cc.brirazo.evvetia.Views
             CaltarenBigDataManager.Instance.Event("EndConnectVPN", null);
             Dictionary<String, object> pairs = new Dictionary<string, object>();
             pairs.Add("mac", GaManager.Instance.UsingMac);
-            pairs.Add("smart_mode", (Instance.GetVpnMode() == 1) ? 1 : 0);
+            pairs.Add("smart_mode", (Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0);
             if (MyMainViewModel.Instance.SelectedLineTarget.UsingServer != null)
             {
                 pairs.Add("line", MyMainViewModel.Instance.SelectedLineTarget.UsingServer.Address);
@@ -2859,7 +2854,7 @@ namespace cc.brirazo.evvetia.Views
         {
             Dictionary<String, object> pairs = new Dictionary<string, object>();
             pairs.Add("mac", GaManager.Instance.UsingMac);
-            pairs.Add("smart_mode", (Instance.GetVpnMode() == 1) ? 1 : 0);
+            pairs.Add("smart_mode", (Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0);
             BrirazoTutorDataSdk.TDSClient.Instance.track("AutomaticDetectionNetwork", "track", pairs, _controller.GetCurrentConfiguration().evvetia_isFirstTime);
         }
 
@@ -3139,7 +3134,7 @@ namespace cc.brirazo.evvetia.Views
             if (strResult == null)
             {
                 GaManager.Instance.Action("GetLinesFailed-1");
-                SendEvent_FailRequestLine((Instance.GetVpnMode() == 1) ? 1 : 0, 0, "");
+                SendEvent_FailRequestLine((Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0, 0, "");
 
                 StartProbeBaiduAndBrirazo("GetLines");
 
@@ -3165,7 +3160,7 @@ namespace cc.brirazo.evvetia.Views
                                          ShowServerLinesResultPage();//不更新serverlist 暂用寄存器解决
                                      }));
                         }
-                        catch (Exception e1)
+                        catch (Exception e)
                         {
 
                         }
@@ -3179,7 +3174,7 @@ namespace cc.brirazo.evvetia.Views
                 else
                 {
                     GaManager.Instance.Action("GetLinesFailed-2");
-                    SendEvent_FailRequestLine((Instance.GetVpnMode() == 1) ? 1 : 0, ilct.status, "");
+                    SendEvent_FailRequestLine((Instance.GetVpnMode() == VpnMode.BrowserSmart) ? 1 : 0, ilct.status, "");
                     CaltarenBigDataManager.Instance.ProbeEvent("GetLines", ilct.status.ToString() ?? "", ilcts);
                     UIOnServerLinesFailed();
 
@@ -3287,8 +3282,8 @@ namespace cc.brirazo.evvetia.Views
             darkMenu = Application.Current.FindResource("RefreshLinesContextMenu") as System.Windows.Controls.ContextMenu;
             if (darkMenu != null)
             {
-                RefreshLinesMenuDataContext umdc = new RefreshLinesMenuDataContext();
-                darkMenu.DataContext = umdc;
+                RefreshLinesMenuDataContext rlmdc = new RefreshLinesMenuDataContext();
+                darkMenu.DataContext = rlmdc;
                 darkMenu.PlacementTarget = _mainWindow.Page_Lines;
                 darkMenu.IsOpen = true;
             }
@@ -3846,7 +3841,7 @@ namespace cc.brirazo.evvetia.Views
                 MyNewVipViewModel.Instance.ProductTabIndex = 1;
             }
 
-            Instance.SetWindowPageIndex(1);
+            Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_VIP);
         }
 
         public void ShowOldVipChargeWindow()
@@ -3921,7 +3916,7 @@ namespace cc.brirazo.evvetia.Views
             {
                 return false;
             }
-            if (mode == 1)
+            if (mode == VpnMode.BrowserSmart)
             {
                 if (MyMainViewModel.Instance.BrowserSmartAllowd == false)
                 {
@@ -3934,7 +3929,7 @@ namespace cc.brirazo.evvetia.Views
                 DriverManager.DriverSetMode(mode);
                 if (MyMainViewModel.Instance.CurrentStatus == ClientStatus.EConnected)
                 {
-                    if(mode == 3)
+                    if(mode == VpnMode.Sockscap)
                     {
                         DriverManager.DriverStop();
                     }
@@ -3955,18 +3950,18 @@ namespace cc.brirazo.evvetia.Views
         {
             switch(mode)
             {
-                case 0:
-                case 3:
+                case VpnMode.RunApp:
+                case VpnMode.Sockscap:
                     MyMainViewModel.Instance.EnableSmartMode = false;
                     _controller.ToggleGlobal(true);
                     SystemProxy.Update(_controller.GetCurrentConfiguration(), true);
                     break;
-                case 1:
+                case VpnMode.BrowserSmart:
                     MyMainViewModel.Instance.EnableSmartMode = true;
                     _controller.ToggleGlobal(false);
                     SystemProxy.Update(_controller.GetCurrentConfiguration(), false);
                     break;
-                case 2:
+                case VpnMode.BrowserGlobal:
                     MyMainViewModel.Instance.EnableSmartMode = false;
                     _controller.ToggleGlobal(true);
                     SystemProxy.Update(_controller.GetCurrentConfiguration(), false);
@@ -4007,16 +4002,16 @@ namespace cc.brirazo.evvetia.Views
         {
             try
             {
-                HttpClient client = new HttpClient();
+                HttpClient baiduClient = new HttpClient();
 
-                String url = "http://www.baidu.com/?=" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                var response = await client.GetAsync(url);
-                CaltarenBigDataManager.Instance.ProbeEvent("baidu", response.StatusCode.ToString() ?? "", tag);
+                String baiduUrl = "http://www.baidu.com/?=" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                var baiduResponse = await baiduClient.GetAsync(baiduUrl);
+                CaltarenBigDataManager.Instance.ProbeEvent("baidu", baiduResponse.StatusCode.ToString() ?? "", tag);
 
-                HttpClient client2 = new HttpClient();
-                String url2 = "http://www.vendor.example/?=" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
-                var response2 = await client2.GetAsync(url2);
-                CaltarenBigDataManager.Instance.ProbeEvent("brirazo", response2.StatusCode.ToString() ?? "", tag);
+                HttpClient brirazoClient = new HttpClient();
+                String brirazoUrl = "http://www.vendor.example/?=" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                var brirazoResponse = await brirazoClient.GetAsync(brirazoUrl);
+                CaltarenBigDataManager.Instance.ProbeEvent("brirazo", brirazoResponse.StatusCode.ToString() ?? "", tag);
             }
             catch (Exception e)
             {
@@ -4253,14 +4248,14 @@ namespace cc.brirazo.evvetia.Views
                 _mainWindow.Page_Character.Page_AboutUs.Visibility = Visibility.Collapsed;
                 switch (couponType)
                 {
-                    case 2:
+                    case IneCoupon.COUPON_TYPE_REDUCE_PRICE:
                         _mainWindow.Page_Character.Page_Coupon.DiscountCouponButton_Click(null, null);
                         break;
                     case 3:
                         _mainWindow.Page_Character.Page_Coupon.RedeemCouponButton_Click(null, null);
                         break;
                 }
-                SetWindowPageIndex(2);
+                SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MY);
                 ShowMyCouponWindow();
             }
             else
@@ -4841,7 +4836,7 @@ namespace cc.brirazo.evvetia.Views
         }
         #endregion
 
-        private void jx()
+        private void UpdateDebugLogWindowBindings()
         {
             _debugLogWindow.UpdateBindings();
         }

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using cc.brirazo.evvetia.Properties;
 using WpfAnimatedGif;
 
 namespace cc.brirazo.evvetia.Views
@@ -38,15 +37,15 @@ namespace cc.brirazo.evvetia.Views
             // fails and the point counts as outside.
             if ((pos.X >= 0) && (pos.X <= circle.Width) && (pos.Y >= 0) && (pos.Y <= circle.Height))
             {
-                var nRadius1 = circle.Width / 2;
-                var nRadius2 = circle.Height / 2;
-                double dDeltaX = pos.X - nRadius1;
+                var radiusX = circle.Width / 2;
+                var radiusY = circle.Height / 2;
+                double dDeltaX = pos.X - radiusX;
 
-                double dDeltaY = pos.Y - nRadius2;
+                double dDeltaY = pos.Y - radiusY;
                 // Compares the squared distance from the centre with the product of the
                 // half-sizes. For a 100x100 border, (85,85) gives 35² + 35² = 2450 ≤ 2500, so it
                 // counts as inside.
-                if (dDeltaX * dDeltaX + dDeltaY * dDeltaY <= nRadius1 * nRadius2)
+                if (dDeltaX * dDeltaX + dDeltaY * dDeltaY <= radiusX * radiusY)
                     return true;
             }
             return false;
@@ -114,7 +113,7 @@ namespace cc.brirazo.evvetia.Views
             }
             if (_controller.CurrentFrame >= 0)
             {
-                MyMainViewModel.Instance.OnStatusAnimatinFrameChanged((int)_controller.CurrentFrame);
+                MyMainViewModel.Instance.OnStatusAnimatinFrameChanged(_controller.CurrentFrame);
                 // The view model may settle on a different frame than the one just reported. The
                 // image is moved to that frame so the two stay in step.
                 if (_controller.CurrentFrame != MyMainViewModel.Instance.StatusAnimationCurrentFrame)

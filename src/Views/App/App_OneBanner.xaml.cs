@@ -1,12 +1,8 @@
-using System.Net.Mime;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Views.common;
-using MessageBox = cc.brirazo.evvetia.Views.evvetiaMessageBox;
-using UserControl = System.Windows.Controls.UserControl;
 
 namespace cc.brirazo.evvetia.Views.App
 {
@@ -34,17 +30,17 @@ namespace cc.brirazo.evvetia.Views.App
         /// </summary>
         public void UpdateBindings()
         {
-            BindingExpression bindingExpression =
+            BindingExpression iconBinding =
                 Image_Icon.GetBindingExpression(System.Windows.Controls.Image.SourceProperty);
-            bindingExpression?.UpdateTarget();
+            iconBinding?.UpdateTarget();
 
-            BindingExpression bindingExpression1 =
+            BindingExpression titleBinding =
                 Label_Title.GetBindingExpression(TextBlock.TextProperty);
-            bindingExpression1?.UpdateTarget();
+            titleBinding?.UpdateTarget();
 
-            BindingExpression bindingExpression2 =
+            BindingExpression toggleBinding =
                 Toggle_Enable.GetBindingExpression(RoundToggleButton.IsCheckedProperty);
-            bindingExpression2?.UpdateTarget();
+            toggleBinding?.UpdateTarget();
         }
 
         private void Toggle_Enable_OnMouseEnter(object sender, MouseEventArgs e)

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Button = System.Windows.Controls.Button;
-using UserControl = System.Windows.Controls.UserControl;
 
 namespace cc.brirazo.evvetia.Views.App
 {
@@ -26,9 +24,9 @@ namespace cc.brirazo.evvetia.Views.App
         /// </summary>
         public void UpdateBindings()
         {
-            BindingExpression bindingExpression2 =
+            BindingExpression startLabelBinding =
                 Label_Start.GetBindingExpression(TextBlock.TextProperty);
-            bindingExpression2?.UpdateTarget();
+            startLabelBinding?.UpdateTarget();
         }
 
         private void Button_Start_OnClick(object sender, RoutedEventArgs e)
