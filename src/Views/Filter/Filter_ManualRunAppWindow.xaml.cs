@@ -10,7 +10,7 @@ using cc.brirazo.evvetia.Util;
 namespace cc.brirazo.evvetia.Views.Filter
 {
     /// <summary>
-    /// Interaction logic for Filter_ManualRunApp.xaml
+    /// Interaction logic for Filter_ManualRunAppWindow.xaml
     /// </summary>
     public partial class Filter_ManualRunAppWindow : UserControl
     {
