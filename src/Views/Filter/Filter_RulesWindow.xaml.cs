@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using cc.brirazo.evvetia.Localization;
 using MahApps.Metro.Controls;
-using Newtonsoft.Json;
 
 namespace cc.brirazo.evvetia.Views.Filter
 {

@@ -1,14 +1,10 @@
 using System;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using cc.brirazo.evvetia.Localization;
-using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Util;
-using cc.brirazo.evvetia.Views;
 using cc.brirazo.evvetia.Advertise;
-using cc.brirazo.evvetia.Controller.evvetia.login;
 using System.Windows.Media.Imaging;
 
 namespace cc.brirazo.evvetia.Views.My

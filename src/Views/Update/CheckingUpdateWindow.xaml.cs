@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Windows;
 using System.Windows.Controls;
 using cc.brirazo.evvetia.Localization;
 using MahApps.Metro.Controls;
