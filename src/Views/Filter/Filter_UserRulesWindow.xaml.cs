@@ -143,7 +143,7 @@ namespace cc.brirazo.evvetia.Views.Filter
             }
         }
 
-        private void AddRuleButton_Click_1(object sender, RoutedEventArgs e)
+        private void AddRuleButton_Click(object sender, RoutedEventArgs e)
         {
             // The text is checked again at click time, not taken from the button's enabled state.
             if (NewRuleText.Text.Length > 0 && LooksLikeDomainName(NewRuleText.Text))
