@@ -115,21 +115,21 @@ namespace cc.brirazo.evvetia.Views.Filter
         /// </summary>
         public void ScrollToIndex(int index)
         {
-            int cnt = 0;
+            int bannerIndex = 0;
             double height = 0;
             foreach (object item in AppStackPanel.Children)
             {
                 UserControl userControl = item as UserControl;
-                App_OneBanner Banner = item as App_OneBanner;
+                App_OneBanner banner = item as App_OneBanner;
                 // Only an App_OneBanner can stop the walk, and only banners are counted toward the
                 // index. Any other UserControl child still adds its height to the offset.
-                if ((Banner != null) && cnt == index)
+                if ((banner != null) && bannerIndex == index)
                 {
                     AppsScrollView.ScrollToVerticalOffset(height);
                     break;
                 }
-                if (Banner != null)
-                    cnt++;
+                if (banner != null)
+                    bannerIndex++;
                 // Each child passed adds its rendered height and vertical margins: 40 high with
                 // margins 5 and 5 adds 50. ActualHeight comes from the last layout pass, so a
                 // child not yet laid out adds only its margins.
@@ -145,8 +145,8 @@ namespace cc.brirazo.evvetia.Views.Filter
         private void AppContainer_OnDrop(object sender, DragEventArgs e)
         {
             int id = -1;
-            int r = App_DropHandler.OnDrop(sender, e, out id);
-            if (r > 0)
+            int droppedCount = App_DropHandler.OnDrop(sender, e, out id);
+            if (droppedCount > 0)
             {
                 UpdateBindings();
                 ScrollToIndex(id);

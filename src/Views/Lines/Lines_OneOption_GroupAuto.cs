@@ -10,9 +10,9 @@ namespace cc.brirazo.evvetia.Views.Lines
     /// </summary>
     public class Lines_OneOption_GroupAuto : Lines_OneOption, EvvetiaUpdatable
     {
-        public Lines_OneOption_GroupAuto(IneServerGroupAuto s) : base(s)
+        public Lines_OneOption_GroupAuto(IneServerGroupAuto server) : base(server)
         {
-            s.DisplayName = evvetiaTranslate.GetString("S2_Label_AutoInLineGroup");
+            server.DisplayName = evvetiaTranslate.GetString("S2_Label_AutoInLineGroup");
         }
 
         public new void UpdateBindings()
