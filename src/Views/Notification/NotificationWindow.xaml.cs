@@ -66,22 +66,21 @@ namespace cc.brirazo.evvetia.Views.Notification
             Stack_Messages.Children.Clear();
             foreach (EvvetiaMessageQueryResponseTable.Message message in CurrentMessages)
             {
-                var msg = message;
                 var row = new StackPanel() { Background = System.Windows.Media.Brushes.Transparent, Cursor = Cursors.Hand };
                 row.Children.Add(new TextBlock()
                 {
-                    Text = msg.title,
-                    FontWeight = msg.read == 0 ? FontWeights.Bold : FontWeights.Normal,
+                    Text = message.title,
+                    FontWeight = message.read == 0 ? FontWeights.Bold : FontWeights.Normal,
                     TextTrimming = TextTrimming.CharacterEllipsis
                 });
-                row.Children.Add(new TextBlock() { Text = msg.createTime });
+                row.Children.Add(new TextBlock() { Text = message.createTime });
                 row.MouseLeftButtonDown += (object sender, MouseButtonEventArgs e) =>
                 {
                     e.Handled = true;
                 };
                 row.MouseLeftButtonUp += (object sender, MouseButtonEventArgs e) =>
                 {
-                    MainViewController.Instance.ReadMessage(msg);
+                    MainViewController.Instance.ReadMessage(message);
                     UpdateMessageList();
                 };
                 Stack_Messages.Children.Add(row);
