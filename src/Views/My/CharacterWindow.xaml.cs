@@ -313,7 +313,7 @@ namespace cc.brirazo.evvetia.Views.My
         #region 【用户广告】
         private void Button_UserAd_OnClick(Object sender, RoutedEventArgs e)
         {
-            AdvertiseManager.Instance.OnAdvertiseClick("2000");
+            AdvertiseManager.Instance.OnAdvertiseClick(ConstConfig.UserPagePositionId);
         }
 
         private void Button_UserAd_OnMouseEnter(Object sender, System.Windows.Input.MouseEventArgs e)
