@@ -1,12 +1,9 @@
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Views;
-using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Views.common;
 
 

@@ -1,13 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Advertise;
-using cc.brirazo.evvetia.Localization;
-using cc.brirazo.evvetia.Views;
-using cc.brirazo.evvetia.Util;
-using cc.brirazo.evvetia.Controller;
 
 
 namespace cc.brirazo.evvetia.Views2

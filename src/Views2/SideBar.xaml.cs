@@ -1,9 +1,6 @@
-using System;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Controller;
 using cc.brirazo.evvetia.Localization;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views.Coupon
 {

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using cc.brirazo.evvetia.Controller.evvetia.login;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {

@@ -1,8 +1,6 @@
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Interop;
 using System.Windows.Media;
 using cc.brirazo.evvetia.Coupon;
 using cc.brirazo.evvetia.Localization;

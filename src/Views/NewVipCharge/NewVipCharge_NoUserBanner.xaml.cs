@@ -1,11 +1,9 @@
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {

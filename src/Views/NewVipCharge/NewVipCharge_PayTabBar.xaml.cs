@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {

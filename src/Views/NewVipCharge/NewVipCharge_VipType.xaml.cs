@@ -1,9 +1,5 @@
-using System.Windows;
 using System.Windows.Controls;
-using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Util;
-using cc.brirazo.evvetia.Views;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {

@@ -1,10 +1,5 @@
-using System;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using ZXing;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Localization;
 

@@ -1,18 +1,12 @@
 using System;
-using System.Linq;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using ZXing;
 using System.Windows.Media.Imaging;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Localization;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {

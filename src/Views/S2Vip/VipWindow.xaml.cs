@@ -1,8 +1,4 @@
-using System.Windows;
 using System.Windows.Controls;
-using cc.brirazo.evvetia.Controller.evvetia.login;
-using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views.S2Vip
 {
