@@ -6,7 +6,7 @@ using cc.brirazo.evvetia.Localization;
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {
     /// <summary>
-    /// newvipcharge_allvipcoupons.xaml 的交互逻辑
+    /// NewVipCharge_AllVipCoupons.xaml 的交互逻辑
     /// </summary>
     public partial class NewVipCharge_AllVipCoupons : UserControl
     {

@@ -11,7 +11,7 @@ using System.Windows.Input;
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {
     /// <summary>
-    /// newvipcharge_barcodepage.xaml 的交互逻辑
+    /// NewVipCharge_BarcodePage.xaml 的交互逻辑
     /// </summary>
     public partial class NewVipCharge_BarcodePage : UserControl
     {
