@@ -18,9 +18,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-#pragma warning disable CS0618 // Type or member is obsolete
                 if (MyNewVipViewModel.Instance.ShowAllCoupons)
-#pragma warning restore CS0618 // Type or member is obsolete
                 {
                     return Visibility.Visible;
                 }

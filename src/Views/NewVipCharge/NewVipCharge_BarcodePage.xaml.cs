@@ -318,9 +318,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         public void Button_WechatPay_OnClick(object sender, RoutedEventArgs e)
         {
-#pragma warning disable CS0618 // Type or member is obsolete
             MyNewVipViewModel.Instance.SelectedBarcodePayIndex = 0;
-#pragma warning restore CS0618 // Type or member is obsolete
             // Bindings are refreshed first so the new wallet is highlighted at once. The loading
             // flags are set afterwards.
             this.UpdateBindings();
@@ -329,9 +327,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         private void Button_Alipay_OnClick(object sender, RoutedEventArgs e)
         {
-#pragma warning disable CS0618 // Type or member is obsolete
             MyNewVipViewModel.Instance.SelectedBarcodePayIndex = 1;
-#pragma warning restore CS0618 // Type or member is obsolete
             this.UpdateBindings();
             this.StartLoadingPayBarcode();
         }
@@ -368,14 +364,12 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         private void StartLoadingPayBarcode()
         {
-#pragma warning disable CS0618 // Type or member is obsolete
             // These flags are reset before the request: the failure is cleared, the old code is
             // hidden, the spinner is shown and the order is marked not done.
             MyNewVipViewModel.Instance.OrderFailed = false;
             MyNewVipViewModel.Instance.ShowPayBarcode = false;
             MyNewVipViewModel.Instance.ShowLoadingBarcode = true;
             MyNewVipViewModel.Instance.BarcodePayOrderDone = false;
-#pragma warning restore CS0618 // Type or member is obsolete
             MainViewController.Instance.RefreshVipCouponListThenLoadBarcode();
         }
 
