@@ -29,7 +29,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
             public string DurationText => Coupon.startTime.ToString("yyyy.MM.dd") + "-" + Coupon.expireTime.ToString("yyyy.MM.dd");
             public string DiscountText => Coupon.GetDiscountLabel();
             public string DiscountUnitText => Coupon.GetDiscountUnitLabel();
-            public FlowDirection DiscountFlowDirection => Coupon.couponType == 2 ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
+            public FlowDirection DiscountFlowDirection => Coupon.couponType == IneCoupon.COUPON_TYPE_REDUCE_PRICE ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
             public string UseNowText => evvetiaTranslate.GetString("S_Label_CouponUseNow");
             public string GiveGiftText => evvetiaTranslate.GetString("S_Label_CouponGiveGift");
         }

@@ -38,7 +38,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
             MyMainViewModel.Instance.AllCoupons.Clear();
 
             _couponManager.GetCouponFromServer(3, 0);
-            _couponManager.GetCouponFromServer(2, 0);
+            _couponManager.GetCouponFromServer(IneCoupon.COUPON_TYPE_REDUCE_PRICE, 0);
         }
 
         private void Button_Back_OnMouseEnter(object sender, MouseEventArgs e)

@@ -23,7 +23,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
             {
                 // A right-to-left horizontal stack reverses its children, so type 2 shows the unit
                 // before the value.
-                if (_model.couponType == 2)
+                if (_model.couponType == IneCoupon.COUPON_TYPE_REDUCE_PRICE)
                 {
                     return FlowDirection.RightToLeft;
                 }

@@ -42,7 +42,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
             // The list is emptied first so the server result replaces, rather than joins, the
             // coupons already held.
             MyNewVipViewModel.Instance.AllCoupons.Clear();
-            _couponManager.GetCouponFromServer(2, 1);
+            _couponManager.GetCouponFromServer(IneCoupon.COUPON_TYPE_REDUCE_PRICE, 1);
         }
 
         public void ResetDataPanel()
@@ -51,7 +51,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
             if(Models.IneVpnLoginTable.isLogin(MyMainViewModel.Instance.VpnLoginTable))
             {
                 MyNewVipViewModel.Instance.AllCoupons.Clear();
-                _couponManager.GetCouponFromServer(2, 0);
+                _couponManager.GetCouponFromServer(IneCoupon.COUPON_TYPE_REDUCE_PRICE, 0);
             }
 
             // Both the TextBox and its backing property are cleared. The page's properties raise
