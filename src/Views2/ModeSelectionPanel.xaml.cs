@@ -34,7 +34,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MainViewController.Instance.GetVpnMode() != 1)
+                if (MainViewController.Instance.GetVpnMode() != VpnMode.BrowserSmart)
                 {
                     return Visibility.Collapsed;
                 }
@@ -46,7 +46,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MainViewController.Instance.GetVpnMode() != 0)
+                if (MainViewController.Instance.GetVpnMode() != VpnMode.RunApp)
                 {
                     return Visibility.Collapsed;
                 }
@@ -58,7 +58,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MainViewController.Instance.GetVpnMode() != 3)
+                if (MainViewController.Instance.GetVpnMode() != VpnMode.Sockscap)
                 {
                     return Visibility.Collapsed;
                 }
@@ -70,7 +70,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MainViewController.Instance.GetVpnMode() != 2)
+                if (MainViewController.Instance.GetVpnMode() != VpnMode.BrowserGlobal)
                 {
                     return Visibility.Collapsed;
                 }
@@ -126,7 +126,7 @@ namespace cc.brirazo.evvetia.Views2
         private void Button_SmartMode_OnClick(object sender, RoutedEventArgs e)
         {
             // Code 1 is the value SmartModeCheckVisibility tests for.
-            MainViewController.Instance.SetVpnMode(1);
+            MainViewController.Instance.SetVpnMode(VpnMode.BrowserSmart);
         }
 
         private void Button_AppMode_OnMouseEnter(object sender, MouseEventArgs e)
@@ -141,7 +141,7 @@ namespace cc.brirazo.evvetia.Views2
 
         private void Button_AppMode_OnClick(object sender, RoutedEventArgs e)
         {
-            MainViewController.Instance.SetVpnMode(0);
+            MainViewController.Instance.SetVpnMode(VpnMode.RunApp);
         }
 
         private void Button_ManualMode_OnMouseEnter(object sender, MouseEventArgs e)
@@ -156,7 +156,7 @@ namespace cc.brirazo.evvetia.Views2
 
         private void Button_ManualMode_OnClick(object sender, RoutedEventArgs e)
         {
-            MainViewController.Instance.SetVpnMode(3);
+            MainViewController.Instance.SetVpnMode(VpnMode.Sockscap);
         }
 
         private void Button_GlobalMode_OnMouseEnter(object sender, MouseEventArgs e)
@@ -173,7 +173,7 @@ namespace cc.brirazo.evvetia.Views2
 
         private void Button_GlobalMode_OnClick(object sender, RoutedEventArgs e)
         {
-            MainViewController.Instance.SetVpnMode(2);
+            MainViewController.Instance.SetVpnMode(VpnMode.BrowserGlobal);
         }
     }
 }
