@@ -38,9 +38,9 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
                 // TempBannerVisibility and ServerBannerVisibility are opposites of the same null
                 // check, so exactly one of the text panel and the server image shows. Each getter
                 // calls GetLocalBanner on its own.
-                var myTempBanner = MyNewVipViewModel.Instance.GetLocalBanner("notuser");
+                var localBanner = MyNewVipViewModel.Instance.GetLocalBanner("notuser");
 
-                if (myTempBanner == null)
+                if (localBanner == null)
                     return Visibility.Visible;
 
                 return Visibility.Hidden;
@@ -51,9 +51,9 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-                var myTempBanner = MyNewVipViewModel.Instance.GetLocalBanner("notuser");
+                var localBanner = MyNewVipViewModel.Instance.GetLocalBanner("notuser");
 
-                if (myTempBanner != null)
+                if (localBanner != null)
                     return Visibility.Visible;
 
                 return Visibility.Hidden;
@@ -65,8 +65,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
             get
             {
                 // May be null; the image is then hidden by ServerBannerVisibility.
-                var myTempBanner = MyNewVipViewModel.Instance.GetLocalBanner("notuser");
-                return myTempBanner;
+                return MyNewVipViewModel.Instance.GetLocalBanner("notuser");
             }
         }
         #endregion

@@ -69,12 +69,12 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-                var typeNameList = MyNewVipViewModel.Instance.TypeList;
+                var typeList = MyNewVipViewModel.Instance.TypeList;
                 // Each getter bounds-checks against the current TypeList, so a tile built for an
                 // index that no longer exists shows an empty name, "0.0" and no image.
-                if (_typeIndex < typeNameList.Count)
+                if (_typeIndex < typeList.Count)
                 {
-                    return typeNameList[_typeIndex].name;
+                    return typeList[_typeIndex].name;
                 }
                 else
                 {
@@ -92,12 +92,12 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-                var priceList = MyNewVipViewModel.Instance.TypeList;
-                if (_typeIndex < priceList.Count)
+                var typeList = MyNewVipViewModel.Instance.TypeList;
+                if (_typeIndex < typeList.Count)
                 {
                     // The tile shows originalPrice; the final price is passed to the pay panel
                     // separately.
-                    return priceList[_typeIndex].originalPrice;
+                    return typeList[_typeIndex].originalPrice;
                 }
                 else
                 {
@@ -110,12 +110,12 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-                var activityImageList = MyNewVipViewModel.Instance.TypeList;
-                if (_typeIndex < activityImageList.Count)
+                var typeList = MyNewVipViewModel.Instance.TypeList;
+                if (_typeIndex < typeList.Count)
                 {
                     // The activity image is shown only when the type carries a title image; a
                     // missing one hides it rather than leaving a blank box.
-                    if (activityImageList[_typeIndex].evvetia_TitleImage != null)
+                    if (typeList[_typeIndex].evvetia_TitleImage != null)
                     {
                         return Visibility.Visible;
                     }
@@ -134,10 +134,10 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-                var activityImageList = MyNewVipViewModel.Instance.TypeList;
-                if (_typeIndex < activityImageList.Count)
+                var typeList = MyNewVipViewModel.Instance.TypeList;
+                if (_typeIndex < typeList.Count)
                 {
-                    return activityImageList[_typeIndex].evvetia_TitleImage;
+                    return typeList[_typeIndex].evvetia_TitleImage;
                 }
                 else
                 {

@@ -18,22 +18,22 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-                var localVisi = false;
+                var hasDescription = false;
 
                 if(MyNewVipViewModel.Instance.TypeList.Count > 0 &&
                     MyNewVipViewModel.Instance.SelectedType != null &&
                     !StringEx.IsNullOrEmpty(MyNewVipViewModel.Instance.SelectedType.desc?.Trim()))
                 {
-                    localVisi = true;
+                    hasDescription = true;
                 }
                 else
                 {
-                    localVisi = false;
+                    hasDescription = false;
                 }
 
                 // The plan count is checked again here, so an empty list hides the panel even if a
                 // selection is left over.
-                if (MyNewVipViewModel.Instance.TypeList.Count > 0 && localVisi)
+                if (MyNewVipViewModel.Instance.TypeList.Count > 0 && hasDescription)
                 {
                     return Visibility.Visible;
                 }
