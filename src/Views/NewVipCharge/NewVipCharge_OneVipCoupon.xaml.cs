@@ -59,7 +59,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         private void title_close_button_MouseEnter(object sender, MouseEventArgs e)
         {
-            Background = new SolidColorBrush(Color.FromRgb(0x1a, 0x1d, 0x2f)); ;
+            Background = new SolidColorBrush(Color.FromRgb(0x1a, 0x1d, 0x2f));
 
             // OverrideCursor applies to the whole application until replaced, so MouseLeave has to
             // put the arrow back.

@@ -42,9 +42,9 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
             foreach(var child in Stack_VipTypes.Children)
             {
-                if(child is NewVipCharge_OneVipType)
+                if(child is NewVipCharge_OneVipType oneVipType)
                 {
-                    (child as NewVipCharge_OneVipType).UpdateBindings();
+                    oneVipType.UpdateBindings();
                 }
             }
         }

@@ -190,10 +190,9 @@ namespace cc.brirazo.evvetia.Views.S2Vip
 
         private void Button_Purchase_OnClick(object sender, RoutedEventArgs e)
         {
-            var mydata = cc.brirazo.evvetia.Models.MyNewVipViewModel.Instance;
             // The plan is stored before either branch, so the payment panel can read it after
             // login too.
-            mydata.SelectedType = _model;  //将每个item对应的类型保存在viewModel里面来
+            cc.brirazo.evvetia.Models.MyNewVipViewModel.Instance.SelectedType = _model;  //将每个item对应的类型保存在viewModel里面来
             if (cc.brirazo.evvetia.Models.IneVpnLoginTable.isLogin(MyMainViewModel.Instance.VpnLoginTable) == false || cc.brirazo.evvetia.Models.IneVpnLoginTable.CheckVisitor(MyMainViewModel.Instance.VpnLoginTable) == true)
             {
                 //为了统一UI效果，将支付选择界面当做一个ControllerPanel来处理
