@@ -32,7 +32,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MyMainViewModel.Instance.CurrentPageIndex == 0)
+                if (MyMainViewModel.Instance.CurrentPageIndex == MyMainViewModel.PAGE_INDEX_MAIN)
                     return Utils.CreateBitmapImageFromResource("sidelines.png");
                 else
                     return Utils.CreateBitmapImageFromResource("sidelinesgray.png");
@@ -46,7 +46,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MyMainViewModel.Instance.CurrentPageIndex == 0)
+                if (MyMainViewModel.Instance.CurrentPageIndex == MyMainViewModel.PAGE_INDEX_MAIN)
                     return 0.95;
                 else
                     return 0.6;
@@ -57,7 +57,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MyMainViewModel.Instance.CurrentPageIndex == 1)
+                if (MyMainViewModel.Instance.CurrentPageIndex == MyMainViewModel.PAGE_INDEX_VIP)
                     return Utils.CreateBitmapImageFromResource("sidevipnormal.png");
                 else
                     return Utils.CreateBitmapImageFromResource("vipnormal.png");
@@ -68,7 +68,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MyMainViewModel.Instance.CurrentPageIndex == 1)
+                if (MyMainViewModel.Instance.CurrentPageIndex == MyMainViewModel.PAGE_INDEX_VIP)
                     return 0.95;
                 else
                     return 0.6;
@@ -79,7 +79,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MyMainViewModel.Instance.CurrentPageIndex == 2)
+                if (MyMainViewModel.Instance.CurrentPageIndex == MyMainViewModel.PAGE_INDEX_MY)
                     return Utils.CreateBitmapImageFromResource("sidemy.png");
                 else
                     return Utils.CreateBitmapImageFromResource("mynormal.png");
@@ -90,7 +90,7 @@ namespace cc.brirazo.evvetia.Views2
         {
             get
             {
-                if (MyMainViewModel.Instance.CurrentPageIndex == 2)
+                if (MyMainViewModel.Instance.CurrentPageIndex == MyMainViewModel.PAGE_INDEX_MY)
                     return 0.95;
                 else
                     return 0.6;
@@ -130,7 +130,7 @@ namespace cc.brirazo.evvetia.Views2
         
         private void Button_Start_OnClick(object sender, RoutedEventArgs e)
         {
-            MainViewController.Instance.SetWindowPageIndex(0);
+            MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MAIN);
         }
 
         private void Button_Vip_OnClick(object sender, RoutedEventArgs e)
@@ -138,12 +138,12 @@ namespace cc.brirazo.evvetia.Views2
             // This is called before the page switch, so the value is already in place when page 1
             // becomes current.
             MainViewController.Instance.SetVipProductFromLine(false);
-            MainViewController.Instance.SetWindowPageIndex(1);
+            MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_VIP);
         }
 
         private void Button_Me_OnClick(object sender, RoutedEventArgs e)
         {
-            MainViewController.Instance.SetWindowPageIndex(2);
+            MainViewController.Instance.SetWindowPageIndex(MyMainViewModel.PAGE_INDEX_MY);
         }
 
         /// <summary>
