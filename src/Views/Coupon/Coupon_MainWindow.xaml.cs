@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -39,7 +38,7 @@ namespace cc.brirazo.evvetia.Views.Coupon
             MyMainViewModel.Instance.AllCoupons.Clear();
 
             _couponManager.GetCouponFromServer(3, 0);
-            _couponManager.GetCouponFromServer(2, 0);
+            _couponManager.GetCouponFromServer(IneCoupon.COUPON_TYPE_REDUCE_PRICE, 0);
         }
 
         private void Button_Back_OnMouseEnter(object sender, MouseEventArgs e)

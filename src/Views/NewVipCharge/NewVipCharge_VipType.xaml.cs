@@ -1,9 +1,5 @@
-using System.Windows;
 using System.Windows.Controls;
-using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Models;
-using cc.brirazo.evvetia.Util;
-using cc.brirazo.evvetia.Views;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {
@@ -46,9 +42,9 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
             foreach(var child in Stack_VipTypes.Children)
             {
-                if(child is NewVipCharge_OneVipType)
+                if(child is NewVipCharge_OneVipType oneVipType)
                 {
-                    (child as NewVipCharge_OneVipType).UpdateBindings();
+                    oneVipType.UpdateBindings();
                 }
             }
         }

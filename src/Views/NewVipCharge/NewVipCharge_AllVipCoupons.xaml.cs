@@ -1,17 +1,12 @@
-using System;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using ZXing;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Localization;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {
     /// <summary>
-    /// newvipcharge_allvipcoupons.xaml 的交互逻辑
+    /// NewVipCharge_AllVipCoupons.xaml 的交互逻辑
     /// </summary>
     public partial class NewVipCharge_AllVipCoupons : UserControl
     {
@@ -23,9 +18,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
         {
             get
             {
-#pragma warning disable CS0618 // Type or member is obsolete
                 if (MyNewVipViewModel.Instance.ShowAllCoupons)
-#pragma warning restore CS0618 // Type or member is obsolete
                 {
                     return Visibility.Visible;
                 }

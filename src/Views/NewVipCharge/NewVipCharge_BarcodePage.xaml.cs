@@ -1,23 +1,17 @@
 using System;
-using System.Linq;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using ZXing;
 using System.Windows.Media.Imaging;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Localization;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 
 namespace cc.brirazo.evvetia.Views.NewVipCharge
 {
     /// <summary>
-    /// newvipcharge_barcodepage.xaml 的交互逻辑
+    /// NewVipCharge_BarcodePage.xaml 的交互逻辑
     /// </summary>
     public partial class NewVipCharge_BarcodePage : UserControl
     {
@@ -324,9 +318,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         public void Button_WechatPay_OnClick(object sender, RoutedEventArgs e)
         {
-#pragma warning disable CS0618 // Type or member is obsolete
             MyNewVipViewModel.Instance.SelectedBarcodePayIndex = 0;
-#pragma warning restore CS0618 // Type or member is obsolete
             // Bindings are refreshed first so the new wallet is highlighted at once. The loading
             // flags are set afterwards.
             this.UpdateBindings();
@@ -335,9 +327,7 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         private void Button_Alipay_OnClick(object sender, RoutedEventArgs e)
         {
-#pragma warning disable CS0618 // Type or member is obsolete
             MyNewVipViewModel.Instance.SelectedBarcodePayIndex = 1;
-#pragma warning restore CS0618 // Type or member is obsolete
             this.UpdateBindings();
             this.StartLoadingPayBarcode();
         }
@@ -374,14 +364,12 @@ namespace cc.brirazo.evvetia.Views.NewVipCharge
 
         private void StartLoadingPayBarcode()
         {
-#pragma warning disable CS0618 // Type or member is obsolete
             // These flags are reset before the request: the failure is cleared, the old code is
             // hidden, the spinner is shown and the order is marked not done.
             MyNewVipViewModel.Instance.OrderFailed = false;
             MyNewVipViewModel.Instance.ShowPayBarcode = false;
             MyNewVipViewModel.Instance.ShowLoadingBarcode = true;
             MyNewVipViewModel.Instance.BarcodePayOrderDone = false;
-#pragma warning restore CS0618 // Type or member is obsolete
             MainViewController.Instance.RefreshVipCouponListThenLoadBarcode();
         }
 
