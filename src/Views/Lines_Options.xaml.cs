@@ -7,6 +7,7 @@ using cc.brirazo.evvetia.Models;
 using cc.brirazo.evvetia.Views.Lines;
 using cc.brirazo.evvetia.Localization;
 using cc.brirazo.evvetia.Advertise;
+using cc.brirazo.evvetia.Util;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Views2;
 
@@ -167,7 +168,7 @@ namespace cc.brirazo.evvetia.Views
                 // The "1700" check applies only when not logged in. When it passes, it forces the
                 // 52 strip no matter what the "900" check says.
                 if (!IneVpnLoginTable.isLogin(MyMainViewModel.Instance.VpnLoginTable) 
-                    && AdvertiseManager.Instance.IsAdEnabled("1700"))
+                    && AdvertiseManager.Instance.IsAdEnabled(ConstConfig.NoLoginAdPositionId))
                 {
                     adHeight = 52;
                 }
@@ -176,7 +177,7 @@ namespace cc.brirazo.evvetia.Views
                     // non-ad hieght 12, ad height 52
                     // whether to have ad
                     if ((MyMainViewModel.Instance.VpnLoginTable != null && MyMainViewModel.Instance.VpnLoginTable.isVip)
-                        || !AdvertiseManager.Instance.IsAdEnabled("900"))
+                        || !AdvertiseManager.Instance.IsAdEnabled(ConstConfig.NoVipAdPositionId))
                     {
                         adHeight = 12;
                     }

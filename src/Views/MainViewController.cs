@@ -3751,7 +3751,7 @@ namespace cc.brirazo.evvetia.Views
         {
             Application.Current?.Dispatcher?.Invoke(new Action(delegate
             {
-                if (positionId == "1900")
+                if (positionId == ConstConfig.HomeAdPositionId)
                 {//第一个
                     if (_mainWindow.Page_Home.Image_Advertise != null)
                     {
@@ -3759,25 +3759,25 @@ namespace cc.brirazo.evvetia.Views
                         _mainWindow.Page_Home.TryShowAdvertise();
                     }
                 }
-                else if (positionId == "1700")
+                else if (positionId == ConstConfig.NoLoginAdPositionId)
                 {
                     if (_mainWindow.Page_Lines.Image_AdvertiseNoLogin != null)
                     {
                         _mainWindow.Page_Lines.Image_AdvertiseNoLogin.Source = adImage;
                     }
                 }
-                else if (positionId == "900")
+                else if (positionId == ConstConfig.NoVipAdPositionId)
                 {
                     if (_mainWindow.Page_Lines.Image_AdvertiseNoVip != null)
                     {
                         _mainWindow.Page_Lines.Image_AdvertiseNoVip.Source = adImage;
                     }
                 }
-                else if (positionId == "2100")
+                else if (positionId == ConstConfig.ServerPopPositionId)
                 {
                     _mainWindow.Page_ServerPop.TryShowTheWindow(adImage);
                 }
-                else if (positionId == "2000")
+                else if (positionId == ConstConfig.UserPagePositionId)
                 {
                     if (_mainWindow.Page_Character.Image_UserAd != null)
                     {
@@ -3785,7 +3785,7 @@ namespace cc.brirazo.evvetia.Views
                         _mainWindow.Page_Character.UpdateAdBindings();
                     }
                 }
-                else if (positionId == "2200")
+                else if (positionId == ConstConfig.NewUserCouponPositionId)
                 {
                     if (_mainWindow.NewUserBonusWindow.Image_Ad != null && adImage != null)
                     {
@@ -3794,7 +3794,7 @@ namespace cc.brirazo.evvetia.Views
                         _mainWindow.NewUserBonusWindow.AdPosition = positionId;
                     }
                 }
-                else if (positionId == "2300")
+                else if (positionId == ConstConfig.NewObtainCouponPositionId)
                 {
                     if (_mainWindow.NewCouponBonusWindow.Image_Ad != null && adImage != null)
                     {

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using cc.brirazo.evvetia.Advertise;
 using cc.brirazo.evvetia.Localization;
+using cc.brirazo.evvetia.Util;
 
 namespace cc.brirazo.evvetia.Views
 {
@@ -87,7 +88,7 @@ namespace cc.brirazo.evvetia.Views
             // Only a left-button release counts as an advert click.
             if (e.ChangedButton == MouseButton.Left)
             {
-                AdvertiseManager.Instance.OnAdvertiseClick("1900");
+                AdvertiseManager.Instance.OnAdvertiseClick(ConstConfig.HomeAdPositionId);
             }
         }
 

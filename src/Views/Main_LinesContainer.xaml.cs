@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using cc.brirazo.evvetia.Advertise;
 using cc.brirazo.evvetia.Localization;
+using cc.brirazo.evvetia.Util;
 using cc.brirazo.evvetia.Models;
 
 namespace cc.brirazo.evvetia.Views
@@ -26,7 +27,7 @@ namespace cc.brirazo.evvetia.Views
             get
             {
                 if (!IneVpnLoginTable.isLogin(MyMainViewModel.Instance.VpnLoginTable)
-                    && AdvertiseManager.Instance.IsAdEnabled("1700"))
+                    && AdvertiseManager.Instance.IsAdEnabled(ConstConfig.NoLoginAdPositionId))
                 {
                     return Visibility.Visible;
                 }
@@ -43,7 +44,7 @@ namespace cc.brirazo.evvetia.Views
                     return Visibility.Collapsed;
                 }
                 if ((MyMainViewModel.Instance.VpnLoginTable != null && MyMainViewModel.Instance.VpnLoginTable.isVip)
-                    || !AdvertiseManager.Instance.IsAdEnabled("900"))
+                    || !AdvertiseManager.Instance.IsAdEnabled(ConstConfig.NoVipAdPositionId))
                 {
                     return Visibility.Collapsed;
                 }
@@ -118,12 +119,12 @@ namespace cc.brirazo.evvetia.Views
 
         private void Image_AdvertiseNoLogin_OnMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            AdvertiseManager.Instance.OnAdvertiseClick("1700");
+            AdvertiseManager.Instance.OnAdvertiseClick(ConstConfig.NoLoginAdPositionId);
         }
 
         private void Image_AdvertiseNoVip_OnMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            AdvertiseManager.Instance.OnAdvertiseClick("900");
+            AdvertiseManager.Instance.OnAdvertiseClick(ConstConfig.NoVipAdPositionId);
         }
     }
 }
