@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using cc.brirazo.evvetia.Advertise;
+using cc.brirazo.evvetia.Util;
 
 
 namespace cc.brirazo.evvetia.Views2
@@ -42,7 +43,7 @@ namespace cc.brirazo.evvetia.Views2
             // if that call throws.
             _serverPopShown = true;
             this.Visibility = Visibility.Collapsed;
-            AdvertiseManager.Instance.OnAdvertiseClick("2100");
+            AdvertiseManager.Instance.OnAdvertiseClick(ConstConfig.ServerPopPositionId);
         }
 
         private void Button_Close_OnClick(object sender, RoutedEventArgs e)
